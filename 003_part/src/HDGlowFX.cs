@@ -1,0 +1,27 @@
+using System.Collections; [System.Serializable] 
+[UnityEngine.RequireComponent(typeof(GlowEffect))] 
+public class HDGlowFX : UnityEngine.MonoBehaviour
+{
+	public virtual void Start()
+	{
+		CustomizationMgr.Inst.AddRenderModeListener(new System.Action<CustomizationMgr.RenderMode>(this.ChangeRenderSettings));
+		// Only SD is applied at once; in other modes the glow stays as set in the editor.
+		if(CustomizationMgr.Inst.renderMode == CustomizationMgr.RenderMode.SD)
+		{
+			ChangeRenderSettings(CustomizationMgr.Inst.renderMode);
+		}
+	}
+
+	public virtual void ChangeRenderSettings(CustomizationMgr.RenderMode mode)
+	{
+		GlowEffect glow = (GlowEffect) GetComponent(typeof(GlowEffect));
+		glow.enabled = mode != CustomizationMgr.RenderMode.SD;
+	}
+
+	public virtual void OnDisable()
+	{
+		// Registration happens only in Start, so once this component is disabled and enabled again
+		// it no longer gets mode changes.
+		CustomizationMgr.Inst.RemoveRenderModeListener(new System.Action<CustomizationMgr.RenderMode>(this.ChangeRenderSettings));
+	}
+}
