@@ -312,7 +312,7 @@ public class CycleCamera : MonoBehaviour
 				if (mPullBackTime + restoreCameraDelaySeconds > Time.time) {
 					retval = true;
 				} else {
-					for (int i = 0; i < BlackGuardMgr.Inst.guards.Length; ++i) {
+					for (int i = 0; i < BlackGuardMgr.Inst.guards.Count; ++i) {
 						if (BlackGuardMgr.Inst.guards[i].ShouldTriggerCamera) {
 							mPullBackTime = Time.time;
 							retval = true;

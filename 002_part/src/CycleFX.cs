@@ -85,7 +85,7 @@ public class CycleFX : MonoBehaviour
 			if (LCGame.Inst.CurrTrack.IsArena || 
 			    (CustomizationMgr.Inst.isBlackGuard && UnityEngine.Random.value < 0.9f)) {
 				isPlayer = true;
-				if (CustomizationMgr.Inst.gender == Gender.Male) {
+				if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 					posePrefab = playerPosePrefab;
 					mDeresPrefab = playerDeresPrefab;
 				} else {
@@ -100,7 +100,7 @@ public class CycleFX : MonoBehaviour
 			posePrefab = guardPosePrefab;
 			mDeresPrefab = guardDeresPrefab;
 		} else {
-			if (CustomizationMgr.Inst && CustomizationMgr.Inst.gender == Gender.Male) {
+			if (CustomizationMgr.Inst && CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 				posePrefab = playerPosePrefab;
 				mDeresPrefab = playerDeresPrefab;
 			} else {
@@ -126,7 +126,7 @@ public class CycleFX : MonoBehaviour
 				ribbon.ribbonMaterial = new Material(ribbon.ribbonMaterial);
 				ribbon.ribbonMaterial.SetColor("_GlowColor", c);
 				DupMaterialSetColor(CycleMeshName, c);
-				if (CustomizationMgr.Inst.gender == Gender.Male) {
+				if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 					DupMaterialSetColor(RiderMeshName, c);
 					DupMaterialSetColor(HelmetMeshName, c);
 					DupMaterialSetColor(
@@ -261,7 +261,7 @@ public class CycleFX : MonoBehaviour
 					c);
 			} else {
 				c = CustomizationMgr.Inst.palette[mPaletteIndex];
-				if (CustomizationMgr.Inst.gender == Gender.Male) {
+				if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 					DupMaterialSetColor(RiderMeshName, c);
 					DupMaterialSetColor(HelmetMeshName, c);
 					DupMaterialSetColor(

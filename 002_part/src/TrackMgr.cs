@@ -350,7 +350,7 @@ public class TrackMgr : MonoBehaviour
 		int modCount = LCGame.Inst.CurrTrack.bootstrapMods.Count;
 		loadingGui.SetProgress(0, modCount);
 		foreach (LCGame.Mod mod in LCGame.Inst.CurrTrack.BootstrapMods) {
-			ResourceMgr.Inst.PushResoruce(mod.resource);
+			ResourceMgr.Inst.PushResource(mod.resource);
 			yield return mod.resource.PendingLoad;
 			// Each bootstrap mod is loaded and added one after another, so their TrackMod Start
 			// calls chain in track order.
@@ -582,7 +582,7 @@ public class TrackMgr : MonoBehaviour
 			yield break;
 		}
 		
-		ResourceMgr.Inst.PushResoruce(mod.resource);
+		ResourceMgr.Inst.PushResource(mod.resource);
 		yield return mod.resource.PendingLoad;
 		// While buffering at high priority the add is not awaited, so several pieces can be queued
 		// quickly.

@@ -19,7 +19,7 @@ public class GenderUI : MonoBehaviour {
 		// SelectedColor indexes frameSteps directly, so frameSteps needs at least as many entries
 		// as there are colours.
 		targetTime = frameSteps[CustomizationMgr.Inst.SelectedColor];
-		genderTime=(CustomizationMgr.Inst.gender==CustomizationMgr.Gender.fe?2.799f:1.75f);
+		genderTime=(CustomizationMgr.Inst.gender==CustomizationMgr.Gender.Female?2.799f:1.75f);
 		
 	}
 	

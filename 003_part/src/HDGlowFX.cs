@@ -5,8 +5,8 @@ public class HDGlowFX : UnityEngine.MonoBehaviour
 	public virtual void Start()
 	{
 		CustomizationMgr.Inst.AddRenderModeListener(new System.Action<CustomizationMgr.RenderMode>(this.ChangeRenderSettings));
-		// Only SD is applied at once; in other modes the glow stays as set in the editor.
-		if(CustomizationMgr.Inst.renderMode == CustomizationMgr.RenderMode.SD)
+		// Only Light is applied at once; in other modes the glow stays as set in the editor.
+		if(CustomizationMgr.Inst.renderMode == CustomizationMgr.RenderMode.Light)
 		{
 			ChangeRenderSettings(CustomizationMgr.Inst.renderMode);
 		}
@@ -15,7 +15,7 @@ public class HDGlowFX : UnityEngine.MonoBehaviour
 	public virtual void ChangeRenderSettings(CustomizationMgr.RenderMode mode)
 	{
 		GlowEffect glow = (GlowEffect) GetComponent(typeof(GlowEffect));
-		glow.enabled = mode != CustomizationMgr.RenderMode.SD;
+		glow.enabled = mode != CustomizationMgr.RenderMode.Light;
 	}
 
 	public virtual void OnDisable()

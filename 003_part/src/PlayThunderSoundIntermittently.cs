@@ -10,7 +10,7 @@ public class PlayThunderSoundIntermittently : MonoBehaviour {
 	public virtual void Start()
 	{
 		//we should not be playing thunder sound, so destroy
-		Track t = LCGame.Inst.CurrTrack;
+		LCGame.Track t = LCGame.Inst.CurrTrack;
 		if(t.id != "UrbanEasy")
 			Destroy(this);
 	}

@@ -31,7 +31,7 @@ public class QualitySettingsUI : MonoBehaviour {
         // Find render mode, and initialize to that highlight!
         switch (CustomizationMgr.Inst.CurrentRenderMode)
         {
-            case CustomizationMgr.RenderMode.Lite : chosenStep = 0; break;
+            case CustomizationMgr.RenderMode.Light : chosenStep = 0; break;
             case CustomizationMgr.RenderMode.Normal : chosenStep = 1; break;
             case CustomizationMgr.RenderMode.HD : chosenStep = 2; break;
         }
@@ -67,7 +67,7 @@ public class QualitySettingsUI : MonoBehaviour {
 		{
 		    case "Lite":
 		        targetTime = frameSteps[0];
-                CustomizationMgr.Inst.QualitySettings(CustomizationMgr.RenderMode.Lite);
+                CustomizationMgr.Inst.QualitySettings(CustomizationMgr.RenderMode.Light);
 		        break;
 		    case "Normal":
 		        targetTime = frameSteps[1];

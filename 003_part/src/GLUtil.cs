@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class GLUtil
+{
+	public static void UseLineMaterial()
+	{
+	}
+}

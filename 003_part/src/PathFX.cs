@@ -1,0 +1,10 @@
+using UnityEngine;
+
+//
+// Moves its object along its points by time, 0 to 1.
+//
+
+public class PathFX : MonoBehaviour
+{
+	public float time;
+}
