@@ -28,6 +28,9 @@ namespace UnityEngine
 		Dictionary<string, Color> mColors = new Dictionary<string, Color>();
 		public Vector2 mainTextureScale = new Vector2(1, 1);
 
+		// a blank placeholder material, as the host makes them
+		public Material() { }
+
 		public Material(Material source)
 		{
 			name = source.name;

@@ -1,0 +1,116 @@
+// The game's scenes and prefabs as the Unity editor would have saved them, built as blank
+// placeholders (no art): the first scene with the persistent managers and the publish data.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const string First = "Bootstrap";
+
+	// a placeholder asset: a scene, a clip or a material named as the editor named it
+	public static T Asset<T>(string name) where T : Object, new()
+	{
+		T asset = new T();
+		asset.name = name;
+		return asset;
+	}
+
+	public static void Register(bool demo)
+	{
+		Engine.RegisterLevel(First, () => Managers(demo));
+	}
+
+	// the track pieces: a straight, a left and a right turn, one voxel each
+	static TrackMod.Data Piece(string id, VoxelAABB.Side exitSide, int exitPosition)
+	{
+		return new TrackMod.Data { id = id, type = TrackMod.Type.Urban, exitSide = exitSide, exitPosition = exitPosition };
+	}
+
+	public static readonly TrackMod.Data[] Pieces = {
+		Piece("Straight", VoxelAABB.Side.North, 0),
+		Piece("Left", VoxelAABB.Side.West, 0),
+		Piece("Right", VoxelAABB.Side.East, 1),
+	};
+
+	// the tracks of JOBS "Content": five pairs, or a single ordinary track in the demo
+	public static LCPublishData PublishData(bool demo)
+	{
+		Dictionary<string, Object> scenes = new Dictionary<string, Object>();
+		foreach (TrackMod.Data piece in Pieces) scenes[piece.id] = Asset<Object>(piece.id);
+		System.Func<string, List<Object>> run = ids => new List<string>(ids.Split(' ')).ConvertAll(id => scenes[id]);
+
+		LCPublishData data = ScriptableObject.CreateInstance(typeof(LCPublishData)) as LCPublishData;
+		data.name = "PublishData";
+		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run("Straight Straight Left Straight Right Straight")));
+		if (!demo)
+		{
+			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Straight Left Left Straight Right Straight")));
+			data.tracks.Add(Track<LCPublishData.Track>("UrbanHard", 3, "UrbanMed", "", run("Straight Left Right Left Right Straight Left Straight Right Straight")));
+			LCPublishData.Track secret = Track<LCPublishData.Track>("UrbanSecret", 5, "", "", run("Straight Right Left Straight Left Right Straight"));
+			secret.unlockedByDefault = false;
+			data.tracks.Add(secret);
+			foreach (string sim in new[] { "UrbanEasy", "UrbanMed", "UrbanHard" })
+			{
+				LCPublishData.SurvivalTrack survival = Track<LCPublishData.SurvivalTrack>(sim + "Survival", data.tracks.Find(t => t.id == sim).levelId, sim, sim, run("Straight Straight"));
+				survival.lazyMods = run("Straight Left Right");
+				data.survivalTracks.Add(survival);
+			}
+			LCPublishData.ArenaTrack arena = Track<LCPublishData.ArenaTrack>("Arena", 4, "UrbanHard", "", run("Left Left Left Left"));
+			LCPublishData.ArenaTrack arenaSurvival = Track<LCPublishData.ArenaTrack>("ArenaSurvival", 4, "Arena", "Arena", run("Left Left Left Left"));
+			arenaSurvival.numLaps = 0;
+			data.arenaTracks.Add(arena);
+			data.arenaTracks.Add(arenaSurvival);
+		}
+		foreach (LCPublishData.Track t in data.tracks) t.orderId = t.levelId;
+		data.RegenerateProducts();
+		return data;
+	}
+
+	static T Track<T>(string id, int levelId, string unlockedBy, string siblingOf, List<Object> mods) where T : LCPublishData.Track, new()
+	{
+		T track = new T();
+		track.id = id;
+		track.levelId = levelId;
+		track.orderId = levelId;
+		track.unlockedBy = unlockedBy;
+		track.survivalSiblingOf = siblingOf;
+		track.unlockedByDefault = unlockedBy.Length == 0 && !id.Contains("Secret");
+		track.music = Asset<AudioClip>("Music" + id);
+		track.rootScene = Asset<Object>(id);
+		track.mods = mods;
+		return track;
+	}
+
+	// LCGame's lists as the editor computed and saved them from the publish data
+	public static void ComputeGameData(LCGame game, LCPublishData data)
+	{
+		game.ComputeGameData(data);
+		game.cachedModData = new TrackMod.Data[game.mods.Count];
+		for (int i = 0; i < game.mods.Count; ++i)
+			game.mods[i].data = game.cachedModData[i] = System.Array.Find(Pieces, p => p.id == game.mods[i].id).Clone();
+	}
+
+	// the first scene: one persistent object holding every manager and the portal's wrapper
+	public static GameObject Managers(bool demo)
+	{
+		GameObject root = new GameObject("LCGame");
+		LCGame game = root.AddComponent<LCGame>();
+		ResourceMgr resources = root.GetComponent<ResourceMgr>();
+		resources.publishData = PublishData(demo);
+		ComputeGameData(game, (LCPublishData)resources.publishData);
+		root.AddComponent<LocalizationMgr>();
+		root.AddComponent<UnlockMgr>();
+		CustomizationMgr custom = root.AddComponent<CustomizationMgr>();
+		custom.palette = new[] { new Color(0, 0.8f, 0.8f, 1), new Color(0.2f, 1, 0.2f, 1), new Color(0.2f, 0.4f, 1, 1) };
+		custom.blackGuardColor = new Color(1, 0.4f, 0, 1);
+		custom.secretColor = new Color(1, 0.85f, 0.2f, 1);
+		custom.playerMaterials = new[] { Asset<Material>("PlayerGlow") };
+		custom.grounds = new[] { Asset<Material>("Ground") };
+		root.AddComponent<AchievementMgr>();
+		root.AddComponent<CyteraMgr>();
+		root.AddComponent<Jukebox>();
+		root.AddComponent<Bootstrap>();
+		root.AddComponent<MinigameAPIWrapper>();
+		return root;
+	}
+}

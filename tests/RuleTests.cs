@@ -1,0 +1,172 @@
+// The rules the saved progress and the views rest on, through the game's own classes.
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class MaskTests
+{
+	[Fact]
+	public void CustomizationMaskRoundTripsEachFieldInItsOwnBits()
+	{
+		Game.Managers();
+		CustomizationMgr custom = CustomizationMgr.Inst;
+		// gender in bit 0, colour in bits 1-7, render mode in bits 8-9
+		custom.FromMask(2 << 1 | 1 << 8);
+		Assert.Equal(CustomizationMgr.Gender.Female, custom.gender);
+		Assert.Equal(2, custom.glowColor);
+		Assert.Equal(CustomizationMgr.RenderMode.Light, custom.renderMode);
+		custom.SetGender(CustomizationMgr.Gender.Male);
+		custom.QualitySettings(CustomizationMgr.RenderMode.HD);
+		Assert.Equal(1 | 2 << 1 | 2 << 8, custom.ToMask);
+		Assert.Equal(QualityLevel.Good, QualitySettings.currentLevel);
+	}
+
+	[Fact]
+	public void AchievementMaskKeepsTrackFlagsApartFromTheDerezCount()
+	{
+		Game.Managers();
+		AchievementMgr ach = AchievementMgr.Inst;
+		ach.FromMask(127 << 6);
+		Assert.DoesNotContain(true, ach.blackGuardSimTrackCompleted);
+		Assert.Equal(127 << 6, ach.ToMask);
+		ach.FromMask(0x3e | 5 << 6);
+		Assert.DoesNotContain(false, ach.blackGuardSimTrackCompleted);
+		Assert.Equal(0x3e | 5 << 6, ach.ToMask);
+	}
+}
+
+public class VoxelTests
+{
+	static VoxelAABB Piece(string id) { return System.Array.Find(Scenes.Pieces, p => p.id == id).LocalBounds; }
+
+	[Fact]
+	public void PiecesAttachEndToEndAndTurn()
+	{
+		VoxelAABB first = Piece("Straight");
+		VoxelAABB second = Piece("Straight");
+		second.AttachTo(first);
+		Assert.Equal(new VoxelAABB.Vector(0, 0, 1), second.WorldMin);
+		VoxelAABB turn = Piece("Left");
+		turn.AttachTo(second);
+		VoxelAABB after = Piece("Straight");
+		after.AttachTo(turn);
+		// a left turn leads on towards -x
+		Assert.Equal(new VoxelAABB.Vector(-1, 0, 2), after.WorldMin);
+		Assert.Equal(90, after.localToWorld.Degrees);
+	}
+
+	[Fact]
+	public void SharedFacesAreDisjointButOverlapsAreNot()
+	{
+		VoxelAABB first = Piece("Straight");
+		VoxelAABB second = Piece("Straight");
+		Assert.False(second.IsDisjoint(first));
+		second.AttachTo(first);
+		Assert.True(second.IsDisjoint(first));
+		Assert.True(first.IsDisjoint(second));
+	}
+
+	[Fact]
+	public void EnterAndExitAreClampedOntoTheirFace()
+	{
+		VoxelAABB box = new VoxelAABB(2, 1, 3);
+		box.SetEnterLocation(VoxelAABB.Side.North, 5, 9);
+		Assert.Equal(new VoxelAABB.Vector(2, 0, 3), box.enterToLocal.t);
+		box.SetExitLocation(VoxelAABB.Side.South, 0, -1);
+		Assert.Equal(new VoxelAABB.Vector(1, 0, 0), box.exitToLocal.t);
+		box.SetExitLocation(VoxelAABB.Side.West, 7, 0);
+		Assert.Equal(new VoxelAABB.Vector(0, 0, 2), box.exitToLocal.t);
+	}
+}
+
+public class AnimationTimeTests
+{
+	// a screen whose one layer runs from 0 to 2 seconds, instantiated from its prefab
+	static AnimationFX Screen(bool loop, float speed)
+	{
+		Engine.Reset();
+		Engine.Output = line => { };
+		AnimationData data = ScriptableObject.CreateInstance(typeof(AnimationData)) as AnimationData;
+		AnimationData.Layer layer = new AnimationData.Layer { id = "Img", text = new AnimationData.TextFormating(), containerLayerName = "" };
+		layer.keyFrames = new List<AnimationData.KeyFrame> { new AnimationData.KeyFrame(), new AnimationData.KeyFrame { time = 2 } };
+		data.layers.Add(layer);
+		GameObject prefab = Engine.MakePrefab(() => new GameObject("Screen"));
+		AnimationFX fx = prefab.AddComponent<AnimationFX>();
+		fx.data = data;
+		fx.instanceData = true;
+		fx.loop = loop;
+		fx.speed = speed;
+		return (AnimationFX)Object.Instantiate(fx);
+	}
+
+	[Fact]
+	public void LoopingTimeWrapsBothWays()
+	{
+		AnimationFX fx = Screen(true, 1);
+		fx.time = 2.5f;
+		Assert.False(fx.AtEnd);
+		Assert.InRange(fx.time, 0.50f, 0.51f);
+		fx.time = -0.5f;
+		Assert.False(fx.AtStart);
+		Assert.InRange(fx.time, 1.49f, 1.50f);
+	}
+
+	[Fact]
+	public void NonLoopingTimeStopsAtTheEnd()
+	{
+		AnimationFX fx = Screen(false, 1);
+		Engine.Wait(3);
+		Assert.True(fx.AtEnd);
+		Assert.Equal(fx.data.Length, fx.time);
+	}
+
+	[Fact]
+	public void ReversedTimeStopsAtTheStart()
+	{
+		AnimationFX fx = Screen(false, -1);
+		fx.GotoEnd();
+		Engine.Wait(1);
+		Assert.False(fx.AtStart);
+		Engine.Wait(1.5f);
+		Assert.True(fx.AtStart);
+	}
+}
+
+public class SavedProgressTests
+{
+	[Fact]
+	public void SurvivalTracksAreSavedApartFromTheirSimulationLevel()
+	{
+		Game.Managers();
+		UnlockMgr.Inst.UnlockTrack("UrbanMed", false);
+		UnlockMgr.Inst.UnlockTrack("UrbanEasySurvival", false);
+		Assert.Equal(new ArrayList { 1, 2, 60 }, UnlockMgr.Inst.ToJson());
+
+		Game.Managers();
+		UnlockMgr.Inst.FromJson(new ArrayList { 2.0, "90" });
+		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
+		Assert.True(LCGame.Inst.FindTrack("ArenaSurvival").isUnlocked);
+		Assert.False(LCGame.Inst.FindTrack("Arena").isUnlocked);
+		Assert.False(LCGame.Inst.FindTrack("UrbanMedSurvival").isUnlocked);
+	}
+
+	[Fact]
+	public void GameStateRoundTripsThroughJson()
+	{
+		Game.Managers();
+		UnlockMgr.Inst.UnlockTrack("UrbanMed", false);
+		CustomizationMgr.Inst.SetGender(CustomizationMgr.Gender.Female);
+		CustomizationMgr.Inst.SetGlowColor(1);
+		AchievementMgr.Inst.FromMask(0x3e | 9 << 6);
+		string json = LCGame.Inst.ToJson;
+		Assert.True(json.Length <= 100, json);
+
+		Game.Managers();
+		LCGame.Inst.FromJson(json);
+		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
+		Assert.Equal(CustomizationMgr.Gender.Female, CustomizationMgr.Inst.gender);
+		Assert.Equal(1, CustomizationMgr.Inst.glowColor);
+		Assert.Equal(0x3e | 9 << 6, AchievementMgr.Inst.ToMask);
+	}
+}
