@@ -9,12 +9,10 @@ static class Game
 	// the persistent managers object, its registries built
 	public static GameObject Managers()
 	{
-		Engine.Reset();
 		Engine.Output = line => { };
-		Scenes.Register(false);
-		Engine.LoadFirstLevel(Scenes.First);
-		GameObject root = GameObject.Find("LCGame");
-		root.SendMessage("OnResourcesReady");
-		return root;
+		Player.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lightcycle-none.save"), 0, false);
+		// the first frame starts the managers; ResourceMgr's registry is then ready
+		Engine.Step();
+		return GameObject.Find("LCGame");
 	}
 }

@@ -243,18 +243,105 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
+	// reads data/<path>.json into a new ScriptableObject of the type asked for
 	public static class Resources
 	{
-		public static Object Load(string path, System.Type type) { return null; }
+		public static Object Load(string path, System.Type type)
+		{
+			string file = System.IO.Path.Combine(Application.dataPath, path + ".json");
+			if (!System.IO.File.Exists(file)) return null;
+			Object asset = (Object)System.Activator.CreateInstance(type, true);
+			asset.name = System.IO.Path.GetFileName(path);
+			using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
+				JsonFields.Fill(asset, doc.RootElement);
+			Serial.FillDefaults(asset);
+			Engine.Invoke(asset, "OnEnable", null, false);
+			return asset;
+		}
 	}
 
+	// a plain JSON reading of Unity's serialized fields; an Object given as a string becomes a
+	// blank placeholder asset of the field's type with that name
+	static class JsonFields
+	{
+		internal static void Fill(object target, System.Text.Json.JsonElement json)
+		{
+			foreach (System.Text.Json.JsonProperty p in json.EnumerateObject())
+			{
+				System.Reflection.FieldInfo f = target.GetType().GetField(p.Name);
+				if (f != null) f.SetValue(target, Read(f.FieldType, p.Value));
+			}
+		}
+
+		static object Read(System.Type t, System.Text.Json.JsonElement v)
+		{
+			if (v.ValueKind == System.Text.Json.JsonValueKind.Null) return null;
+			if (t == typeof(string)) return v.GetString();
+			if (t == typeof(bool)) return v.GetBoolean();
+			if (t == typeof(int)) return v.GetInt32();
+			if (t == typeof(float)) return v.GetSingle();
+			if (t.IsEnum) return v.ValueKind == System.Text.Json.JsonValueKind.String ? System.Enum.Parse(t, v.GetString()) : System.Enum.ToObject(t, v.GetInt32());
+			if (typeof(Object).IsAssignableFrom(t))
+			{
+				Object asset = (Object)System.Activator.CreateInstance(t, true);
+				asset.name = v.GetString();
+				return asset;
+			}
+			if (t.IsArray || t.IsGenericType)
+			{
+				System.Type e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+				System.Collections.IList list = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
+				foreach (System.Text.Json.JsonElement item in v.EnumerateArray()) list.Add(Read(e, item));
+				if (!t.IsArray) return list;
+				System.Array a = System.Array.CreateInstance(e, list.Count);
+				list.CopyTo(a, 0);
+				return a;
+			}
+			object o = System.Activator.CreateInstance(t, true);
+			Fill(o, v);
+			if (!t.IsValueType) Serial.FillDefaults(o);
+			return o;
+		}
+	}
+
+	// done on the next frame: a registered asset bundle, a file, or an error
 	public class WWW : IWaitable
 	{
-		public WWW(string url) { this.url = url; }
+		int mFrame;
+		bool mLoaded;
+		string mError, mText;
+		byte[] mBytes;
+		AssetBundle mBundle;
+
+		public WWW(string url) { this.url = url; mFrame = Engine.Frame; }
+
 		public string url;
-		public string error;
-		public string text = "";
-		public bool isDone { get { return false; } }
-		public AssetBundle assetBundle;
+		public string error { get { return isDone ? mError : null; } }
+		public string text { get { return isDone ? mText : null; } }
+		public byte[] bytes { get { return isDone ? mBytes : null; } }
+		public AssetBundle assetBundle { get { return isDone ? mBundle : null; } }
+
+		public bool isDone
+		{
+			get
+			{
+				if (!mLoaded && Engine.Frame > mFrame) Load();
+				return mLoaded;
+			}
+		}
+
+		void Load()
+		{
+			mLoaded = true;
+			string path = url.StartsWith("file://") ? url.Substring(7) : url;
+			mBundle = Engine.MakeBundle(System.IO.Path.GetFileName(path));
+			if (mBundle != null) return;
+			if (System.IO.File.Exists(path))
+			{
+				mBytes = System.IO.File.ReadAllBytes(path);
+				mText = System.Text.Encoding.UTF8.GetString(mBytes);
+			}
+			else mError = "Couldn't open file " + path;
+		}
 	}
 }
