@@ -44,9 +44,54 @@ public static class Player
 			case "key": Engine.PressKey(Key(arg)); Engine.Step(); break;
 			case "hold": Engine.SetKey(Key(arg), true); break;
 			case "release": Engine.SetKey(Key(arg), false); break;
+			case "show": Show(); break;
+			case "hover": if (Point(arg)) Engine.Step(); break;
+			case "click":
+				if (!Point(arg)) break;
+				GUI.HostClick(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+				// one frame takes the click, the next lets the scripts answer it
+				Engine.Frames(2);
+				break;
+			case "type": GUI.HostType(arg); Engine.Step(); break;
+			case "portal": Portal(arg.Split(' ')); break;
 			default: Engine.Output("unknown command: " + words[0]); break;
 		}
 		return true;
+	}
+
+	// prints the screen size, what the last frame drew, front first, and the sounds playing
+	static void Show()
+	{
+		Engine.Output("screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : ""));
+		foreach (GUI.Entry e in GUI.Screen)
+			Engine.Output(string.Format(CultureInfo.InvariantCulture, "  {0,-6} {1}  at {2:0},{3:0} size {4:0}x{5:0}",
+				e.kind, e.kind == "text" || e.kind == "input" ? "\"" + e.content + "\"" : e.content, e.rect.x, e.rect.y, e.rect.width, e.rect.height));
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource source = (AudioSource)o;
+			if (source.isPlaying) Engine.Output("  sound  " + source.clip.name);
+		}
+	}
+
+	// moves the mouse to the middle of the image drawn last frame under that name
+	static bool Point(string name)
+	{
+		GUI.Entry entry = GUI.Screen.Find(e => (e.kind == "image" || e.kind == "button") && e.content == name);
+		if (entry == null)
+		{
+			Engine.Output("nothing named " + name + " on the screen");
+			return false;
+		}
+		Engine.SetMouse(entry.rect.x + entry.rect.width / 2, Screen.height - (entry.rect.y + entry.rect.height / 2));
+		return true;
+	}
+
+	static void Portal(string[] words)
+	{
+		MinigameAPIWrapper portal = (MinigameAPIWrapper)UnityEngine.Object.FindObjectOfType(typeof(MinigameAPIWrapper));
+		if (words[0] == "pause") portal.HostPause(words.Length > 1 && words[1] == "on");
+		else if (words[0] == "volume") portal.HostVolume(float.Parse(words[1], CultureInfo.InvariantCulture));
+		Engine.Step();
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
