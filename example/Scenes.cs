@@ -17,7 +17,23 @@ public static class Scenes
 
 	public static void Register(bool demo)
 	{
-		Engine.RegisterLevel(First, () => Managers(demo));
+		LCPublishData data = PublishData(demo);
+		Engine.RegisterLevel(First, () => Managers(data));
+		// every streamed player is a file the game downloads; the common bundle holds the music
+		foreach (PublishData.Player player in data.streamedPlayers)
+			Engine.RegisterAssetBundle(player.path, () => new AssetBundle());
+		Engine.RegisterAssetBundle("common.assetBundle", () => {
+			AssetBundle common = new AssetBundle();
+			foreach (LCPublishData.Track t in AllTracks(data)) common.assets.Add(Asset<AudioClip>(t.music.name));
+			return common;
+		});
+	}
+
+	static IEnumerable<LCPublishData.Track> AllTracks(LCPublishData data)
+	{
+		foreach (LCPublishData.Track t in data.tracks) yield return t;
+		foreach (LCPublishData.Track t in data.survivalTracks) yield return t;
+		foreach (LCPublishData.Track t in data.arenaTracks) yield return t;
 	}
 
 	// the track pieces: a straight, a left and a right turn, one voxel each
@@ -61,7 +77,12 @@ public static class Scenes
 			data.arenaTracks.Add(arena);
 			data.arenaTracks.Add(arenaSurvival);
 		}
-		foreach (LCPublishData.Track t in data.tracks) t.orderId = t.levelId;
+		// each track's root scene streams in its own player file
+		foreach (LCPublishData.Track t in AllTracks(data))
+		{
+			PublishData.Level level = new PublishData.Level { scene = t.rootScene };
+			data.streamedPlayers.Add(new PublishData.Player { path = t.id + ".unity3d", priority = ThreadPriority.Normal, levels = new List<PublishData.Level> { level } });
+		}
 		data.RegenerateProducts();
 		return data;
 	}
@@ -91,12 +112,12 @@ public static class Scenes
 	}
 
 	// the first scene: one persistent object holding every manager and the portal's wrapper
-	public static GameObject Managers(bool demo)
+	public static GameObject Managers(LCPublishData data)
 	{
 		GameObject root = new GameObject("LCGame");
 		LCGame game = root.AddComponent<LCGame>();
 		ResourceMgr resources = root.GetComponent<ResourceMgr>();
-		resources.publishData = PublishData(demo);
+		resources.publishData = data;
 		ComputeGameData(game, (LCPublishData)resources.publishData);
 		root.AddComponent<LocalizationMgr>();
 		root.AddComponent<UnlockMgr>();
