@@ -254,9 +254,13 @@ namespace UnityEngine
 			try
 			{
 				ParameterInfo[] ps = m.GetParameters();
+				// a number reaches a parameter of another number type, as in Unity
+				if (ps.Length == 1 && arg is IConvertible && !ps[0].ParameterType.IsInstanceOfType(arg) && ps[0].ParameterType.IsPrimitive)
+					arg = Convert.ChangeType(arg, ps[0].ParameterType);
 				result = m.Invoke(target, ps.Length == 0 ? null : new object[] { arg });
 			}
 			catch (TargetInvocationException e) { LogException(e.InnerException); return null; }
+			catch (ArgumentException e) { LogException(e); return null; }
 			MonoBehaviour b = target as MonoBehaviour;
 			if (result is IEnumerator && b != null && name != "StartCoroutine") return StartCoroutine(b, (IEnumerator)result) ?? result;
 			return result;

@@ -266,8 +266,8 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			object result = Engine.Invoke(this, methodName, null, false);
-			return result is IEnumerator ? StartCoroutine((IEnumerator)result) : null;
+			// Invoke runs an IEnumerator result as a coroutine
+			return Engine.Invoke(this, methodName, null, false) as Coroutine;
 		}
 
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
