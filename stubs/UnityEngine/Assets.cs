@@ -96,8 +96,7 @@ namespace UnityEngine
 	{
 		public bool emit;
 		public Vector3 worldVelocity;
-		public int emitted;
-		public void Emit() { emitted++; }
+		public void Emit() { }
 	}
 
 	public class Camera : Behaviour
@@ -105,7 +104,6 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public int cullingMask = -1;
 		public float farClipPlane = 1000f;
-		public float nearClipPlane = 0.3f;
 
 		public static Camera main
 		{
@@ -310,7 +308,6 @@ namespace UnityEngine
 		int mFrame;
 		bool mLoaded;
 		string mError, mText;
-		byte[] mBytes;
 		AssetBundle mBundle;
 
 		public WWW(string url) { this.url = url; mFrame = Engine.Frame; }
@@ -318,7 +315,6 @@ namespace UnityEngine
 		public string url;
 		public string error { get { return isDone ? mError : null; } }
 		public string text { get { return isDone ? mText : null; } }
-		public byte[] bytes { get { return isDone ? mBytes : null; } }
 		public AssetBundle assetBundle { get { return isDone ? mBundle : null; } }
 
 		public bool isDone
@@ -336,11 +332,7 @@ namespace UnityEngine
 			string path = url.StartsWith("file://") ? url.Substring(7) : url;
 			mBundle = Engine.MakeBundle(System.IO.Path.GetFileName(path));
 			if (mBundle != null) return;
-			if (System.IO.File.Exists(path))
-			{
-				mBytes = System.IO.File.ReadAllBytes(path);
-				mText = System.Text.Encoding.UTF8.GetString(mBytes);
-			}
+			if (System.IO.File.Exists(path)) mText = System.IO.File.ReadAllText(path);
 			else mError = "Couldn't open file " + path;
 		}
 	}

@@ -125,7 +125,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -224,7 +223,6 @@ namespace UnityEngine
 		public Collider collider { get { return mGameObject.collider; } }
 		public AudioSource audio { get { return mGameObject.audio; } }
 		public Animation animation { get { return mGameObject.animation; } }
-		public Camera camera { get { return mGameObject.camera; } }
 		public ParticleEmitter particleEmitter { get { return mGameObject.particleEmitter; } }
 
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
@@ -323,7 +321,6 @@ namespace UnityEngine
 	{
 		internal bool mDone;
 		public bool isDone { get { return mDone; } }
-		public float progress { get { return mDone ? 1f : 0f; } }
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

@@ -8,12 +8,10 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
 		public float mass = 1f;
 		public float drag;
 		public bool isKinematic;
-		public bool useGravity = true;
 		public bool freezeRotation;
 		public RigidbodyInterpolation interpolation;
 
@@ -43,11 +41,9 @@ namespace UnityEngine
 
 	public struct WheelFrictionCurve
 	{
-		public float extremumSlip { get; set; }
 		public float extremumValue { get; set; }
 		public float asymptoteSlip { get; set; }
 		public float asymptoteValue { get; set; }
-		public float stiffness { get; set; }
 	}
 
 	public struct WheelHit

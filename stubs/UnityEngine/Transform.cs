@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		public Transform root { get { return (object)mParent == null ? this : mParent.root; } }
 		public int childCount { get { return mChildren.Count; } }
-		public Transform GetChild(int index) { return mChildren[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(mChildren).GetEnumerator(); }
 
 		public Vector3 lossyScale
@@ -54,12 +53,6 @@ namespace UnityEngine
 		{
 			get { return (object)mParent == null ? localRotation : mParent.rotation * localRotation; }
 			set { localRotation = (object)mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
