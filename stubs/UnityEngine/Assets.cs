@@ -31,11 +31,16 @@ namespace UnityEngine
 		// a blank placeholder material, as the host makes them
 		public Material() { }
 
+		// a material made from shader source: kept, never compiled
+		public Material(string contents) { name = contents.Split('"')[1]; }
+
 		public Material(Material source)
 		{
 			name = source.name;
 			CopyPropertiesFromMaterial(source);
 		}
+
+		public bool SetPass(int pass) { return true; }
 
 		public void SetColor(string propertyName, Color color) { mColors[propertyName] = color; }
 
@@ -186,6 +191,7 @@ namespace UnityEngine
 		public static bool pause;
 	}
 
+	[System.Serializable]
 	public class AnimationState
 	{
 		public string name;
@@ -200,7 +206,8 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		List<AnimationState> mStates = new List<AnimationState>();
+		// the clips are serialized with the object, so a clone has them too
+		[SerializeField] List<AnimationState> mStates = new List<AnimationState>();
 
 		public void AddClip(string name, float length) { mStates.Add(new AnimationState { name = name, length = length }); }
 
