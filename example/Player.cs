@@ -49,8 +49,8 @@ public static class Player
 			case "click":
 				if (!Point(arg)) break;
 				GUI.HostClick(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-				// one frame takes the click, the next lets the scripts answer it
-				Engine.Frames(2);
+				// one frame takes the click, the next lets the scripts answer it, the last draws the answer
+				Engine.Frames(3);
 				break;
 			case "type": GUI.HostType(arg); Engine.Step(); break;
 			case "portal": Portal(arg.Split(' ')); break;

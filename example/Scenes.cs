@@ -15,8 +15,38 @@ public static class Scenes
 		return asset;
 	}
 
+	// a clip of that length in seconds
+	public static AudioClip Clip(string name, float length)
+	{
+		AudioClip clip = Asset<AudioClip>(name);
+		clip.length = length;
+		return clip;
+	}
+
+	// an object at a local position under a parent, or at the root for none
+	public static GameObject Child(GameObject parent, string name, float x, float y, float z)
+	{
+		GameObject child = new GameObject(name);
+		if (parent) child.transform.parent = parent.transform;
+		child.transform.localPosition = new Vector3(x, y, z);
+		return child;
+	}
+
+	// a GUI screen prefab: AnimationFX playing its view from data/views, with the screen's scripts
+	public static AnimationFX Gui(string view, params System.Type[] scripts)
+	{
+		return Engine.MakePrefab(() => {
+			GameObject screen = new GameObject(view);
+			AnimationFX fx = screen.AddComponent<AnimationFX>();
+			fx.data = (AnimationData)Resources.Load("views/" + view, typeof(AnimationData));
+			foreach (System.Type script in scripts) screen.AddComponent(script);
+			return screen;
+		}).GetComponent<AnimationFX>();
+	}
+
 	public static void Register(bool demo)
 	{
+		MainMenu.Register();
 		LCPublishData data = PublishData(demo);
 		Engine.RegisterLevel(First, () => Managers(data));
 		// every streamed player is a file the game downloads; the common bundle holds the music

@@ -1,4 +1,7 @@
 // Test helper: a fresh engine with the example's first scene, as the player builds it.
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +9,32 @@ using Xunit;
 
 static class Game
 {
+	// what the game printed since the last Start
+	public static List<string> Output = new List<string>();
+
+	// a first start, as a user makes it: a fresh process with no saved data
+	public static void Start(bool demo)
+	{
+		typeof(MainMenuFX).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		Output = new List<string>();
+		Engine.Output = Output.Add;
+		string save = Path.Combine(Path.GetTempPath(), "lightcycle-test.save");
+		File.Delete(save);
+		Player.Start(save, 0, demo);
+	}
+
+	// runs the example's commands
+	public static void Run(params string[] commands)
+	{
+		foreach (string command in commands) Player.Command(command);
+	}
+
+	// whether the last frame drew an image, button or text with that content
+	public static bool Shows(string content)
+	{
+		return GUI.Screen.Exists(e => e.content == content);
+	}
+
 	// the persistent managers object, its registries built
 	public static GameObject Managers()
 	{

@@ -1,0 +1,130 @@
+// The LightCycleMainMenu level and the menu's prefabs and model bundles, as the Unity editor would
+// have saved them, built as blank placeholders.
+using UnityEngine;
+
+public static class MainMenu
+{
+	public const string Level = "LightCycleMainMenu";
+	// the light cycle's bones, as MainMenuFX and Ribbon look them up
+	const string Rig = "tl_r_v_m_lightBikeStandard:";
+
+	public static void Register()
+	{
+		AnimationFX title = Scenes.Gui("title", typeof(ClickTest));
+		AnimationFX demoTitle = Scenes.Gui("demoTitle", typeof(ClickTest));
+		Animation lightCycle = Engine.MakePrefab(() => Cycle("LightCycle")).animation;
+		Engine.RegisterLevel(Level, () => Build(title, demoTitle, lightCycle));
+		Engine.RegisterAssetBundle("femaleCycle-mainMenu", () => Bundle("femaleCycle"));
+		Engine.RegisterAssetBundle("blackGuard-mainMenu", () => Bundle("blackGuard"));
+	}
+
+	static AssetBundle Bundle(string model)
+	{
+		AssetBundle bundle = new AssetBundle();
+		bundle.mainAsset = Engine.MakePrefab(() => Cycle(model));
+		bundle.assets.Add(bundle.mainAsset);
+		return bundle;
+	}
+
+	// a menu light cycle: its lean and landing clips and the bones the menu moves
+	static GameObject Cycle(string name)
+	{
+		GameObject cycle = new GameObject(name);
+		Animation animation = cycle.AddComponent<Animation>();
+		animation.AddClip("lean", 1);
+		animation.AddClip("landing", 1);
+		GameObject root = Scenes.Child(cycle, Rig + "dx_c_root", 0, 0, 0);
+		Scenes.Child(root, Rig + "def_main", 0, 0.4f, 0);
+		Scenes.Child(root, Rig + "def_c_wheelFront", 0.8f, 0.3f, 0);
+		Scenes.Child(root, Rig + "def_c_wheelRear", -0.8f, 0.3f, 0);
+		return cycle;
+	}
+
+	// the bike that rezzes in on the first start, moved along the intro path
+	static GameObject BikeRes(Transform[] path)
+	{
+		GameObject bikeRes = new GameObject("BikeRes");
+		BikeResFX fx = bikeRes.AddComponent<BikeResFX>();
+		bikeRes.AddComponent<PathFX>().points = path;
+		fx.anim = bikeRes.AddComponent<Animation>();
+		fx.anim.AddClip("rez", 2.6f);
+		fx.bike = Scenes.Child(bikeRes, "Bike", 0, 0, 0);
+		fx.bike.AddComponent<Animation>().AddClip("form", 1.25f);
+		fx.meshBike = Mesh(fx.bike, "MeshBike");
+		fx.meshCore = Mesh(fx.bike, "MeshCore");
+		fx.meshRings = Mesh(fx.bike, "MeshRings");
+		fx.grpParticle = Scenes.Child(bikeRes, "GrpParticle", 0, 0, 0);
+		fx.grpParticle.AddComponent<Animation>().AddClip("animParticle", 0.4f);
+		fx.particle = Scenes.Child(fx.grpParticle, "Particle", 0, 0, 0);
+		fx.particle.AddComponent<ParticleEmitter>();
+		fx.particlePolys = Scenes.Child(fx.grpParticle, "ParticlePolys", 0, 0, 0);
+		fx.particlePolys.AddComponent<ParticleEmitter>();
+		fx.sfx = Scenes.Child(bikeRes, "Sfx", 0, 0, 0).transform;
+		fx.sfx.gameObject.AddComponent<AudioSource>().clip = Scenes.Clip("BikeRez", 2.5f);
+		return bikeRes;
+	}
+
+	static GameObject Mesh(GameObject parent, string name)
+	{
+		GameObject mesh = Scenes.Child(parent, name, 0, 0, 0);
+		mesh.AddComponent<SkinnedMeshRenderer>();
+		return mesh;
+	}
+
+	static void Build(AnimationFX title, AnimationFX demoTitle, Animation lightCycle)
+	{
+		GameObject cameraRoot = Scenes.Child(null, "CameraRoot", 4, 1.5f, -7);
+		cameraRoot.transform.rotation = Quaternion.LookRotation(new Vector3(-4, -1, 7));
+		GameObject camera = Scenes.Child(cameraRoot, "Main Camera", 0, 0, 0);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<NoiseFX>().noise = new Noise { frequency = 0.5f, amplitude = 0.05f };
+		GameObject sideview = Scenes.Child(null, "SideviewLocation", 0, 1, -6);
+		GameObject cameraIntro = Scenes.Child(null, "CameraIntro", -6, 3, -10);
+		Animation cameraTrack = cameraIntro.AddComponent<Animation>();
+		cameraTrack.AddClip("MainMenuCameraTrack", 3);
+
+		GameObject ground = Scenes.Child(null, "Ground", 0, 0, 0);
+		ground.transform.localScale = new Vector3(10, 1, 10);
+		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
+		ground.AddComponent<MeshFilter>().sharedMesh = Scenes.Asset<Mesh>("Plane");
+		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(10, 0, 10));
+
+		GameObject menu = Scenes.Child(null, "MainMenu", 0, 0, 0);
+		MainMenuFX fx = menu.AddComponent<MainMenuFX>();
+		fx.lightCyclePrefab = lightCycle;
+		Transform[] path = { Scenes.Child(null, "IntroPathStart", -12, 0, 0).transform, menu.transform };
+		fx.bikeResPrefab = Engine.MakePrefab(() => BikeRes(path));
+		fx.cameraIntroAnimation = cameraTrack;
+		fx.ground = ground.transform;
+		fx.sideviewLocation = sideview.transform;
+		fx.cameraRoot = cameraRoot.transform;
+		fx.cameraNoiseX = new Noise { frequency = 0.3f, amplitude = 0.05f };
+		fx.cameraNoiseY = new Noise { frequency = 0.4f, amplitude = 0.03f };
+		MainMenuUI ui = menu.AddComponent<MainMenuUI>();
+		AnimationFX view = menu.GetComponent<AnimationFX>();
+		view.data = (AnimationData)Resources.Load("views/mainMenu", typeof(AnimationData));
+		view.depth = 20;
+		ui.titleGuiPrefab = title;
+		ui.demoTitleGuiPrefab = demoTitle;
+		ui.audioSourceForUISounds = menu.AddComponent<AudioSource>();
+
+		Ribbon ribbon = menu.AddComponent<Ribbon>();
+		ribbon.ribbonMaterial = Scenes.Asset<Material>("Ribbon");
+		ribbon.roots.top = Scenes.Child(menu, "RibbonTop", -0.9f, 0.5f, 0).transform;
+		ribbon.roots.topStart = Scenes.Child(menu, "RibbonTopStart", -0.6f, 0.5f, 0).transform;
+		ribbon.roots.topEnd = Scenes.Child(menu, "RibbonTopEnd", -1.2f, 0.5f, 0).transform;
+		ribbon.roots.bottom = Scenes.Child(menu, "RibbonBottom", -0.9f, 0.1f, 0).transform;
+		ribbon.roots.bottomStart = Scenes.Child(menu, "RibbonBottomStart", -0.6f, 0.1f, 0).transform;
+		ribbon.roots.bottomEnd = Scenes.Child(menu, "RibbonBottomEnd", -1.2f, 0.1f, 0).transform;
+
+		LoopMultipleMusicTracksInRandomOrder music = menu.AddComponent<LoopMultipleMusicTracksInRandomOrder>();
+		music.enabled = false;
+		music.musicTracks = new AudioSource[2];
+		for (int i = 0; i < music.musicTracks.Length; ++i)
+		{
+			music.musicTracks[i] = Scenes.Child(menu, "Music" + (i + 1), 0, 0, 0).AddComponent<AudioSource>();
+			music.musicTracks[i].clip = Scenes.Clip("MenuMusic" + (i + 1), 90 - 20 * i);
+		}
+	}
+}
