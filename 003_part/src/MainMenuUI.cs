@@ -337,7 +337,7 @@ public class MainMenuUI : MonoBehaviour {
 						if (CustomizationMgr.Inst.EnableBlackGuard(false))
 							yield return StartCoroutine(menuFX.LoadModel());
 			            break;
-			        case "Btn_ColorOrange":
+			        case "Btn_ColorTeal":
 						if (CustomizationMgr.Inst.EnableBlackGuard(false))
 							yield return StartCoroutine(menuFX.LoadModel());
 			            break;
