@@ -64,8 +64,9 @@ public static class Player
 	{
 		Engine.Output("screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : ""));
 		foreach (GUI.Entry e in GUI.Screen)
-			Engine.Output(string.Format(CultureInfo.InvariantCulture, "  {0,-6} {1}  at {2:0},{3:0} size {4:0}x{5:0}",
-				e.kind, e.kind == "text" || e.kind == "input" ? "\"" + e.content + "\"" : e.content, e.rect.x, e.rect.y, e.rect.width, e.rect.height));
+			Engine.Output(string.Format(CultureInfo.InvariantCulture, "  {0,-6} {1}  at {2:0},{3:0} size {4:0}x{5:0}{6}",
+				e.kind, e.kind == "text" || e.kind == "input" ? "\"" + e.content + "\"" : e.content, e.rect.x, e.rect.y, e.rect.width, e.rect.height,
+				e.alpha < 0.99f ? string.Format(CultureInfo.InvariantCulture, "  alpha {0:0.##}", e.alpha) : ""));
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
 		{
 			AudioSource source = (AudioSource)o;

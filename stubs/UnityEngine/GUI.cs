@@ -23,12 +23,13 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		// one thing drawn: "image", "button", "text" or "input", its content and screen rectangle
+		// one thing drawn: "image", "button", "text" or "input", its content, screen rectangle and alpha
 		public class Entry
 		{
 			public string kind, content;
 			public Rect rect;
 			public int depth;
+			public float alpha;
 		}
 
 		static List<Entry> sDrawing = new List<Entry>();
@@ -89,7 +90,7 @@ namespace UnityEngine
 
 		static Entry Record(string kind, string content, Rect position)
 		{
-			Entry e = new Entry { kind = kind, content = content, rect = ToScreen(position), depth = depth };
+			Entry e = new Entry { kind = kind, content = content, rect = ToScreen(position), depth = depth, alpha = color.a };
 			sDrawing.Add(e);
 			return e;
 		}
