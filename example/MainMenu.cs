@@ -10,12 +10,58 @@ public static class MainMenu
 
 	public static void Register()
 	{
-		AnimationFX title = Scenes.Gui("title", typeof(ClickTest));
-		AnimationFX demoTitle = Scenes.Gui("demoTitle", typeof(ClickTest));
+		AnimationFX title = Scenes.Gui("title", true, typeof(ClickTest));
+		AnimationFX demoTitle = Scenes.Gui("demoTitle", true, typeof(ClickTest));
+		AnimationFX genderColor = Scenes.Gui("genderColor", false, typeof(GenderUI));
+		GenderUI gender = genderColor.GetComponent<GenderUI>();
+		gender.frameSteps = new float[] { 1, 2, 3 };
+		gender.frameStart = 1;
+		AnimationFX track = Tracks("track", 5), demoTrack = Tracks("demoTrack", 1);
+		AnimationFX mode = Scenes.Gui("mode", false), instructions = Scenes.Gui("instructions", false);
+		AnimationFX enterCode = Scenes.Gui("enterCode", false, typeof(EnterCodeUI));
+		enterCode.depth = 5;
+		AnimationFX quality = Scenes.Gui("qualitySettings", false, typeof(QualitySettingsUI));
+		quality.depth = 5;
+		quality.GetComponent<QualitySettingsUI>().frameSteps = new float[] { 1, 2, 3 };
+		quality.GetComponent<QualitySettingsUI>().frameStart = 0.5f;
+		AnimationFX buffering = Scenes.Gui("buffering", true);
+		LoadingUI loading = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
 		Animation lightCycle = Engine.MakePrefab(() => Cycle("LightCycle")).animation;
-		Engine.RegisterLevel(Level, () => Build(title, demoTitle, lightCycle));
+		Engine.RegisterLevel(Level, () => {
+			MainMenuUI ui = Build(lightCycle);
+			ui.titleGuiPrefab = title;
+			ui.demoTitleGuiPrefab = demoTitle;
+			ui.genderColorGuiPrefab = genderColor;
+			ui.trackGuiPrefab = track;
+			ui.demoTrackGuiPrefab = demoTrack;
+			ui.modeGuiPrefab = mode;
+			ui.instructionsGuiPrefab = instructions;
+			ui.enterCodeGuiPrefab = enterCode;
+			ui.qualitysettingsGuiPrefab = quality;
+			ui.bufferingGuiPrefab = buffering;
+			ui.loadingGuiPrefab = loading;
+		});
 		Engine.RegisterAssetBundle("femaleCycle-mainMenu", () => Bundle("femaleCycle"));
 		Engine.RegisterAssetBundle("blackGuard-mainMenu", () => Bundle("blackGuard"));
+	}
+
+	// the track screen: a button a track of the page, its image once the track is open
+	static AnimationFX Tracks(string view, int count)
+	{
+		AnimationFX screen = Scenes.Gui(view, false, typeof(TrackUI));
+		TrackUI ui = screen.GetComponent<TrackUI>();
+		ui.unlockedTrackImages = new Texture2D[count];
+		ui.frameSteps = new float[count];
+		for (int i = 0; i < count; ++i)
+		{
+			ui.unlockedTrackImages[i] = Scenes.Asset<Texture2D>("Btn_Track" + (i + 1));
+			ui.frameSteps[i] = 0.2f * (i + 1);
+		}
+		ui.lockedTrackImage = Scenes.Asset<Texture2D>("TrackLocked");
+		ui.lockedSecretTrackImage = Scenes.Asset<Texture2D>("TrackSecretLocked");
+		ui.alternativeFont = Scenes.Asset<Font>("SmallFont");
+		ui.alternativeFontSize = 12;
+		return screen;
 	}
 
 	static AssetBundle Bundle(string model)
@@ -71,13 +117,14 @@ public static class MainMenu
 		return mesh;
 	}
 
-	static void Build(AnimationFX title, AnimationFX demoTitle, Animation lightCycle)
+	static MainMenuUI Build(Animation lightCycle)
 	{
 		GameObject cameraRoot = Scenes.Child(null, "CameraRoot", 4, 1.5f, -7);
 		cameraRoot.transform.rotation = Quaternion.LookRotation(new Vector3(-4, -1, 7));
 		GameObject camera = Scenes.Child(cameraRoot, "Main Camera", 0, 0, 0);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
+		camera.AddComponent<HDGlowFX>();
 		camera.AddComponent<NoiseFX>().noise = new Noise { frequency = 0.5f, amplitude = 0.05f };
 		GameObject sideview = Scenes.Child(null, "SideviewLocation", 0, 1, -6);
 		GameObject cameraIntro = Scenes.Child(null, "CameraIntro", -6, 3, -10);
@@ -88,6 +135,7 @@ public static class MainMenu
 		ground.transform.localScale = new Vector3(10, 1, 10);
 		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
 		ground.AddComponent<MeshFilter>().sharedMesh = Scenes.Asset<Mesh>("Plane");
+		ground.AddComponent<HDReflectionFX>().fallbackMaterial = Scenes.Asset<Material>("GroundFallback");
 		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(10, 0, 10));
 
 		GameObject menu = Scenes.Child(null, "MainMenu", 0, 0, 0);
@@ -105,8 +153,6 @@ public static class MainMenu
 		AnimationFX view = menu.GetComponent<AnimationFX>();
 		view.data = (AnimationData)Resources.Load("views/mainMenu", typeof(AnimationData));
 		view.depth = 20;
-		ui.titleGuiPrefab = title;
-		ui.demoTitleGuiPrefab = demoTitle;
 		ui.audioSourceForUISounds = menu.AddComponent<AudioSource>();
 
 		Ribbon ribbon = menu.AddComponent<Ribbon>();
@@ -126,5 +172,6 @@ public static class MainMenu
 			music.musicTracks[i] = Scenes.Child(menu, "Music" + (i + 1), 0, 0, 0).AddComponent<AudioSource>();
 			music.musicTracks[i].clip = Scenes.Clip("MenuMusic" + (i + 1), 90 - 20 * i);
 		}
+		return ui;
 	}
 }

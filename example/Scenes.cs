@@ -32,13 +32,16 @@ public static class Scenes
 		return child;
 	}
 
-	// a GUI screen prefab: AnimationFX playing its view from data/views, with the screen's scripts
-	public static AnimationFX Gui(string view, params System.Type[] scripts)
+	// a GUI screen prefab: AnimationFX playing its own copy of its view from data/views (looping,
+	// or stopping at its end where a script waits for that), with the screen's scripts
+	public static AnimationFX Gui(string view, bool loop, params System.Type[] scripts)
 	{
 		return Engine.MakePrefab(() => {
 			GameObject screen = new GameObject(view);
 			AnimationFX fx = screen.AddComponent<AnimationFX>();
 			fx.data = (AnimationData)Resources.Load("views/" + view, typeof(AnimationData));
+			fx.instanceData = true;
+			fx.loop = loop;
 			foreach (System.Type script in scripts) screen.AddComponent(script);
 			return screen;
 		}).GetComponent<AnimationFX>();
@@ -150,7 +153,7 @@ public static class Scenes
 		resources.publishData = data;
 		ComputeGameData(game, (LCPublishData)resources.publishData);
 		root.AddComponent<LocalizationMgr>();
-		root.AddComponent<UnlockMgr>();
+		root.AddComponent<UnlockMgr>().trackUnlockedGuiPrefab = Gui("trackUnlocked", false, typeof(UnlockUI));
 		CustomizationMgr custom = root.AddComponent<CustomizationMgr>();
 		custom.palette = new[] { new Color(0, 0.8f, 0.8f, 1), new Color(0.2f, 1, 0.2f, 1), new Color(0.2f, 0.4f, 1, 1) };
 		custom.blackGuardColor = new Color(1, 0.4f, 0, 1);

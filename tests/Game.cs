@@ -12,15 +12,17 @@ static class Game
 	// what the game printed since the last Start
 	public static List<string> Output = new List<string>();
 
+	// the portal's storage file of the tests
+	public static readonly string Save = Path.Combine(Path.GetTempPath(), "lightcycle-test.save");
+
 	// a first start, as a user makes it: a fresh process with no saved data
 	public static void Start(bool demo)
 	{
 		typeof(MainMenuFX).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		Output = new List<string>();
 		Engine.Output = Output.Add;
-		string save = Path.Combine(Path.GetTempPath(), "lightcycle-test.save");
-		File.Delete(save);
-		Player.Start(save, 0, demo);
+		File.Delete(Save);
+		Player.Start(Save, 0, demo);
 	}
 
 	// runs the example's commands
@@ -29,10 +31,10 @@ static class Game
 		foreach (string command in commands) Player.Command(command);
 	}
 
-	// whether the last frame drew an image, button or text with that content
-	public static bool Shows(string content)
+	// what the last frame drew under that content, or null
+	public static GUI.Entry Drawn(string content)
 	{
-		return GUI.Screen.Exists(e => e.content == content);
+		return GUI.Screen.Find(e => e.content == content);
 	}
 
 	// the persistent managers object, its registries built

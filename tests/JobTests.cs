@@ -1,5 +1,6 @@
 // One test a job of shared/JOBS.md, run through the example as a user runs it.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,13 +15,13 @@ public class StartTests
 		// the bike rezzes in while the camera rides the intro track
 		Assert.NotNull(Object.FindObjectOfType(typeof(BikeResFX)));
 		Assert.Equal("CameraIntro", GameObject.Find("CameraRoot").transform.parent.name);
-		Assert.False(Game.Shows("Btn_Play"));
+		Assert.Null(Game.Drawn("Btn_Play"));
 		Game.Run("wait 5", "show");
 		Assert.Null(Object.FindObjectOfType(typeof(BikeResFX)));
 		Assert.Null(GameObject.Find("CameraRoot").transform.parent);
 		foreach (string button in new[] { "Btn_Play", "Btn_Quality", "Btn_Fullscreen", "Btn_EnterCode", "Btn_MoreTronGames" })
-			Assert.True(Game.Shows(button), button);
-		Assert.True(Game.Shows("Full screen"));
+			Assert.NotNull(Game.Drawn(button));
+		Assert.NotNull(Game.Drawn("Full screen"));
 		Assert.Contains("  sound  MenuMusic1", Game.Output);
 		// the common bundle's music is registered under its own names
 		Assert.True(ResourceMgr.Inst.Find<AssetResource>("MusicUrbanEasy").IsLoaded);
@@ -38,13 +39,179 @@ public class TitleTests
 		Assert.True(Screen.fullScreen);
 		Assert.Equal(1024, Screen.width);
 		Assert.Equal(768, Screen.height);
-		Assert.True(Game.Shows("Windowed"));
+		Assert.NotNull(Game.Drawn("Windowed"));
 		Game.Run("click Btn_Fullscreen");
 		Assert.False(Screen.fullScreen);
-		Assert.True(Game.Shows("Full screen"));
+		Assert.NotNull(Game.Drawn("Full screen"));
 		Game.Run("click Btn_MoreTronGames");
 		Assert.Contains("portal: track(RequestMoreGames)", Game.Output);
 		Assert.Contains("[url] https://games.example.org/more-games", Game.Output);
+	}
+}
+
+public class QualityTests
+{
+	[Fact]
+	public void QualityDialogSetsTheRenderModeWithItsEffectsAndGivesTheTitleBack()
+	{
+		Game.Start(false);
+		Game.Run("wait 6", "click Btn_Quality", "wait 1", "click Btn_Lite", "wait 2");
+		Assert.Equal(CustomizationMgr.RenderMode.Light, CustomizationMgr.Inst.renderMode);
+		Assert.Equal(QualityLevel.Fastest, QualitySettings.currentLevel);
+		Assert.Equal(225, Game.Drawn("QualitySelect").rect.x);
+		Assert.False(Camera.main.GetComponent<GlowEffect>().enabled);
+		GameObject ground = GameObject.Find("Ground");
+		Assert.False(ground.GetComponent<MirrorReflection>().enabled);
+		Assert.Equal("GroundFallback", ground.renderer.sharedMaterial.name);
+		Game.Run("click Btn_HD");
+		Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
+		Assert.True(ground.GetComponent<MirrorReflection>().enabled);
+		Game.Run("click Btn_Ok");
+		Assert.Null(Game.Drawn("Btn_Ok"));
+		Game.Run("click Btn_Fullscreen");
+		Assert.True(Screen.fullScreen);
+	}
+}
+
+public class EnterCodeTests
+{
+	[Fact]
+	public void CodesUnlockTheSecretTrackTheHunterAndTheSecretColourOnceEach()
+	{
+		Game.Start(false);
+		Game.Run("wait 6", "click Btn_EnterCode", "wait 1", "click Btn_Submit");
+		Assert.NotNull(Game.Drawn("That code is not valid."));
+		Game.Run("type wrong", "click Btn_Submit", "click Btn_Back");
+		Assert.Null(Game.Drawn("Btn_Submit"));
+		Game.Run("click Btn_EnterCode", "wait 1", "type GridUnknown", "click Btn_Submit", "wait 1");
+		Assert.True(LCGame.Inst.FindTrack("UrbanSecret").isUnlocked);
+		Assert.NotNull(Game.Drawn("Hidden Sector is open"));
+		Game.Run("click Btn_EnterCode", "wait 1", "type sectorpatrol", "click Btn_Submit", "frames 2");
+		Assert.True(CustomizationMgr.Inst.isBlackGuard);
+		Assert.NotNull(GameObject.Find("blackGuard(Clone)"));
+		Game.Run("click Btn_EnterCode", "wait 1", "type uniqueuser", "click Btn_Submit", "frames 2");
+		Assert.True(CustomizationMgr.Inst.usingSecretColor);
+		Assert.False(CustomizationMgr.Inst.isBlackGuard);
+		Assert.NotNull(GameObject.Find("LightCycle(Clone)"));
+		Game.Run("click Btn_EnterCode", "wait 1", "type gridunknown", "click Btn_Submit");
+		Assert.NotNull(Game.Drawn("That code was already used."));
+		// the notices follow one another: the hunter's is showing once the track's has gone
+		Game.Run("wait 6");
+		Assert.NotNull(Game.Drawn("You can now ride as a hunter"));
+		Assert.Null(Game.Drawn("Hidden Sector is open"));
+	}
+}
+
+public class RiderTests
+{
+	[Fact]
+	public void RiderScreenSwapsTheModelSetsTheColourAndLeadsBackOrOn()
+	{
+		Game.Start(false);
+		Game.Run("wait 6", "click Btn_Play");
+		Transform camera = GameObject.Find("CameraRoot").transform, sideview = GameObject.Find("SideviewLocation").transform;
+		float before = (camera.position - sideview.position).magnitude;
+		Game.Run("wait 2", "click Btn_GenderFemale");
+		Assert.True((camera.position - sideview.position).magnitude < before / 2);
+		// buffering hides the screen while the female model's bundle loads
+		Assert.NotNull(GameObject.Find("buffering(Clone)"));
+		Assert.Null(Game.Drawn("Btn_Go"));
+		Game.Run("frames 2", "click Btn_ColorBlue", "wait 2");
+		Assert.NotNull(Game.Drawn("Btn_Go"));
+		Assert.NotNull(GameObject.Find("femaleCycle(Clone)"));
+		Assert.Null(GameObject.Find("LightCycle(Clone)"));
+		Assert.Equal(445, Game.Drawn("Btn_GenderSelect").rect.x);
+		Assert.Equal(425, Game.Drawn("Btn_ColorSelected").rect.x);
+		Assert.Equal(CustomizationMgr.Inst.palette[2], CustomizationMgr.Inst.playerMaterials[0].GetColor("_GlowColor"));
+		Game.Run("click Btn_BackArrow");
+		Assert.NotNull(Game.Drawn("Btn_EnterCode"));
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go");
+		Transform bike = GameObject.Find("femaleCycle(Clone)").transform;
+		float x = bike.position.x;
+		Game.Run("wait 1");
+		Assert.True(bike.position.x > x + 10);
+		Assert.NotNull(Game.Drawn("Btn_Next"));
+	}
+}
+
+public class RiderRuleTests
+{
+	[Fact]
+	public void EachColourButtonEndsTheHunterRiderAndBringsBackTheCycle()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		CustomizationMgr.Inst.EnableBlackGuard(true);
+		Game.Run("click Btn_Play", "wait 1");
+		Assert.NotNull(GameObject.Find("blackGuard(Clone)"));
+		Game.Run("click Btn_ColorTeal", "frames 2");
+		Assert.False(CustomizationMgr.Inst.isBlackGuard);
+		Assert.Equal(CustomizationMgr.Inst.palette[0], CustomizationMgr.Inst.playerMaterials[0].GetColor("_GlowColor"));
+		Assert.NotNull(GameObject.Find("LightCycle(Clone)"));
+	}
+}
+
+public class TrackSelectionTests
+{
+	[Fact]
+	public void UnlockedTracksAreChosenLockedOnesAreGreyAndOpeningSaves()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		UnlockMgr.Inst.UnlockTrack("UrbanMed", false);
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1");
+		Assert.Contains("\"um\":[1,2]", File.ReadAllText(Game.Save));
+		Assert.Equal(1, Game.Drawn("Btn_Track2").alpha);
+		Assert.Equal(0.5f, Game.Drawn("TrackLocked").alpha);
+		Assert.Equal(0.5f, Game.Drawn("TrackSecretLocked").alpha);
+		Assert.Equal(2, GUI.Screen.FindAll(e => e.content == "Locked").Count);
+		Assert.NotNull(Game.Drawn("Secret"));
+		Assert.NotNull(Game.Drawn("Downtown"));
+		Game.Run("click TrackLocked");
+		Assert.NotNull(Game.Drawn("Downtown"));
+		Game.Run("click Btn_Track1", "wait 1");
+		Assert.NotNull(Game.Drawn("City Loop"));
+		Assert.Equal(35, Game.Drawn("Btn_TrackSelected").rect.x);
+		Game.Run("click Btn_Next");
+		Assert.NotNull(Game.Drawn("Btn_Simulation"));
+		Game.Run("click Btn_BackArrow", "click Btn_BackArrow");
+		Assert.NotNull(Game.Drawn("Btn_GenderFemale"));
+	}
+}
+
+public class ModeTests
+{
+	[Fact]
+	public void ModeShowsItsRolloverGreysALockedModeAndGoesThroughTheInstructionsToTheTrack()
+	{
+		Game.Start(false);
+		Game.Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "hover Btn_Simulation");
+		Assert.NotNull(Game.Drawn("SimulationImage"));
+		Assert.NotNull(Game.Drawn("Race the track against the clock."));
+		Assert.Null(Game.Drawn("SurvivalImage"));
+		Assert.Equal(0.5f, Game.Drawn("Btn_Survival").alpha);
+		Game.Run("click Btn_Survival");
+		Assert.NotNull(Game.Drawn("Btn_Simulation"));
+		Game.Run("click Btn_Simulation", "click Btn_BackArrow", "click Btn_Simulation", "click Btn_Go");
+		Assert.Equal("UrbanEasy", LCGame.Inst.CurrTrack.id);
+		Assert.NotNull(Game.Drawn("25%"));
+	}
+}
+
+public class DemoMenuTests
+{
+	[Fact]
+	public void DemoTitleOffersTheFullVersionAndItsTrackScreenGoesToTheInstructions()
+	{
+		Game.Start(true);
+		Game.Run("wait 6", "click Btn_PlayFullVersion");
+		Assert.Contains("portal: track(GetFullGame)", Game.Output);
+		Assert.Contains("[url] https://games.example.org/full-version", Game.Output);
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1");
+		Assert.Null(Game.Drawn("Btn_Track2"));
+		Game.Run("click Btn_Next");
+		Assert.NotNull(Game.Drawn("Btn_Go"));
+		Assert.Null(Game.Drawn("Btn_Simulation"));
 	}
 }
 
