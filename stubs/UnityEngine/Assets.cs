@@ -11,6 +11,9 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
+		public Texture2D() { }
+		public Texture2D(int width, int height) { }
+
 		public void Compress(bool highQuality) { }
 	}
 
