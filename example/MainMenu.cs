@@ -5,9 +5,6 @@ using UnityEngine;
 public static class MainMenu
 {
 	public const string Level = "LightCycleMainMenu";
-	// the light cycle's bones, as MainMenuFX and Ribbon look them up
-	const string Rig = "tl_r_v_m_lightBikeStandard:";
-
 	public static void Register()
 	{
 		AnimationFX title = Scenes.Gui("title", true, typeof(ClickTest));
@@ -26,7 +23,7 @@ public static class MainMenu
 		quality.GetComponent<QualitySettingsUI>().frameStart = 0.5f;
 		AnimationFX buffering = Scenes.Gui("buffering", true);
 		LoadingUI loading = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
-		Animation lightCycle = Engine.MakePrefab(() => Cycle("LightCycle")).animation;
+		Animation lightCycle = Engine.MakePrefab(() => Scenes.Pose("LightCycle", "lean", "landing").gameObject).animation;
 		Engine.RegisterLevel(Level, () => {
 			MainMenuUI ui = Build(lightCycle);
 			ui.titleGuiPrefab = title;
@@ -67,23 +64,9 @@ public static class MainMenu
 	static AssetBundle Bundle(string model)
 	{
 		AssetBundle bundle = new AssetBundle();
-		bundle.mainAsset = Engine.MakePrefab(() => Cycle(model));
+		bundle.mainAsset = Engine.MakePrefab(() => Scenes.Pose(model, "lean", "landing").gameObject);
 		bundle.assets.Add(bundle.mainAsset);
 		return bundle;
-	}
-
-	// a menu light cycle: its lean and landing clips and the bones the menu moves
-	static GameObject Cycle(string name)
-	{
-		GameObject cycle = new GameObject(name);
-		Animation animation = cycle.AddComponent<Animation>();
-		animation.AddClip("lean", 1);
-		animation.AddClip("landing", 1);
-		GameObject root = Scenes.Child(cycle, Rig + "dx_c_root", 0, 0, 0);
-		Scenes.Child(root, Rig + "def_main", 0, 0.4f, 0);
-		Scenes.Child(root, Rig + "def_c_wheelFront", 0.8f, 0.3f, 0);
-		Scenes.Child(root, Rig + "def_c_wheelRear", -0.8f, 0.3f, 0);
-		return cycle;
 	}
 
 	// the bike that rezzes in on the first start, moved along the intro path

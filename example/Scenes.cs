@@ -23,6 +23,14 @@ public static class Scenes
 		return clip;
 	}
 
+	// a sound on its own object under a parent
+	public static AudioSource Sound(GameObject parent, string clip, float length)
+	{
+		AudioSource source = Child(parent, clip, 0, 0, 0).AddComponent<AudioSource>();
+		source.clip = Clip(clip, length);
+		return source;
+	}
+
 	// an object at a local position under a parent, or at the root for none
 	public static GameObject Child(GameObject parent, string name, float x, float y, float z)
 	{
@@ -30,6 +38,22 @@ public static class Scenes
 		if (parent) child.transform.parent = parent.transform;
 		child.transform.localPosition = new Vector3(x, y, z);
 		return child;
+	}
+
+	// a light cycle's rider and bike: its animation clips and the bones the scripts look up
+	public static Animation Pose(string name, params string[] clips)
+	{
+		const string Rig = "tl_r_v_m_lightBikeStandard:";
+		GameObject pose = new GameObject(name);
+		Animation animation = pose.AddComponent<Animation>();
+		foreach (string clip in clips) animation.AddClip(clip, 1);
+		GameObject root = Child(pose, Rig + "dx_c_root", 0, 0, 0);
+		Child(root, Rig + "def_main", 0, 0.4f, 0);
+		Child(root, Rig + "def_c_wheelFront", 0, 0.35f, 0.8f);
+		Child(root, Rig + "def_c_wheelRear", 0, 0.35f, -0.8f);
+		GameObject spine = Child(Child(Child(root, Rig + "def_c_spineA", 0, 0.8f, 0), Rig + "def_c_spineC", 0, 0.2f, 0), Rig + "def_c_spineD", 0, 0.2f, 0);
+		Child(spine, Rig + "def_c_neckA", 0, 0.2f, 0);
+		return animation;
 	}
 
 	// a GUI screen prefab: AnimationFX playing its own copy of its view from data/views (looping,
@@ -49,8 +73,9 @@ public static class Scenes
 
 	public static void Register(bool demo)
 	{
-		MainMenu.Register();
 		LCPublishData data = PublishData(demo);
+		MainMenu.Register();
+		Race.Register(data);
 		Engine.RegisterLevel(First, () => Managers(data));
 		// every streamed player is a file the game downloads; the common bundle holds the music
 		foreach (PublishData.Player player in data.streamedPlayers)
@@ -90,7 +115,7 @@ public static class Scenes
 
 		LCPublishData data = ScriptableObject.CreateInstance(typeof(LCPublishData)) as LCPublishData;
 		data.name = "PublishData";
-		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run("Straight Straight Left Straight Right Straight")));
+		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run(string.Join(" ", System.Linq.Enumerable.Repeat("Straight", 16)))));
 		if (!demo)
 		{
 			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Straight Left Left Straight Right Straight")));
@@ -162,6 +187,8 @@ public static class Scenes
 		custom.grounds = new[] { Asset<Material>("Ground") };
 		root.AddComponent<AchievementMgr>();
 		root.AddComponent<CyteraMgr>();
+		game.confirmGUIPrefab = Gui("confirm", false, typeof(ConfirmUI)).GetComponent<ConfirmUI>();
+		game.confirmGUIPrefab.GetComponent<AnimationFX>().depth = 1;
 		root.AddComponent<Jukebox>();
 		root.AddComponent<Bootstrap>();
 		root.AddComponent<MinigameAPIWrapper>();

@@ -31,6 +31,15 @@ static class Game
 		foreach (string command in commands) Player.Command(command);
 	}
 
+	// from a first start through the menus into UrbanEasy, past the pan-over and the countdown
+	public static void Race(bool demo)
+	{
+		Start(demo);
+		Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next");
+		if (!demo) Run("click Btn_Simulation");
+		Run("click Btn_Go", "wait 4", "key Space", "wait 7");
+	}
+
 	// what the last frame drew under that content, or null
 	public static GUI.Entry Drawn(string content)
 	{

@@ -97,8 +97,8 @@ public class EnterCodeTests
 		Assert.NotNull(Game.Drawn("That code was already used."));
 		// the notices follow one another: the hunter's is showing once the track's has gone
 		Game.Run("wait 6");
-		Assert.NotNull(Game.Drawn("You can now ride as a hunter"));
-		Assert.Null(Game.Drawn("Hidden Sector is open"));
+		Assert.True(Game.Drawn("You can now ride as a hunter").alpha > 0.9f);
+		Assert.True(Game.Drawn("Hidden Sector is open") == null || Game.Drawn("Hidden Sector is open").alpha == 0);
 	}
 }
 
@@ -212,6 +212,94 @@ public class DemoMenuTests
 		Game.Run("click Btn_Next");
 		Assert.NotNull(Game.Drawn("Btn_Go"));
 		Assert.Null(Game.Drawn("Btn_Simulation"));
+	}
+}
+
+public class RaceTests
+{
+	[Fact]
+	public void HoldingUpDrivesToTheLastPieceWinsUnlocksSavesAndContinuesToTheTrackScreen()
+	{
+		Game.Start(false);
+		Game.Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 1");
+		Assert.NotNull(Game.Drawn("Loading"));
+		Game.Run("wait 3");
+		Assert.Equal(TrackMgr.State.PanningOverScene, TrackMgr.Inst.state);
+		Assert.Equal(16, TrackMgr.Inst.NextModIndex);
+		Game.Run("key Space", "wait 7");
+		Assert.Equal(TrackMgr.State.Racing, TrackMgr.Inst.state);
+		Assert.Contains("  sound  MusicUrbanEasy", Capture("show"));
+		Game.Run("hold UpArrow", "wait 1");
+		Assert.True(CycleStatus.Inst.Actuator.output.speed > 50);
+		Assert.True(TrackMgr.Inst.CurrentMod.Index > 8);
+		Assert.True(CycleStatus.Inst.energy > 0.99f);
+		Game.Run("wait 3");
+		Assert.True(TrackMgr.Inst.HasWon);
+		Assert.NotNull(Game.Drawn("Track complete"));
+		Assert.NotNull(Game.Drawn("0/0"));
+		Assert.NotNull(Game.Drawn("Rookie"));
+		Assert.True(TrackMgr.Inst.winBonus > 0);
+		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
+		Assert.Contains("\"um\":[1,2,60]", File.ReadAllText(Game.Save));
+		Game.Run("release UpArrow", "click Btn_Continue", "wait 3");
+		Assert.NotNull(Game.Drawn("Btn_Track2"));
+		Assert.NotNull(Game.Drawn("Downtown"));
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	static List<string> Capture(string command)
+	{
+		int from = Game.Output.Count;
+		Game.Run(command);
+		return Game.Output.GetRange(from, Game.Output.Count - from);
+	}
+
+	[Fact]
+	public void StandingStillRunsOutOfEnergyThenPlayAgainRestartsAndMainMenuLeaves()
+	{
+		Game.Race(false);
+		Game.Run("wait 40");
+		Assert.Null(CycleStatus.Inst);
+		Assert.NotNull(Game.Drawn("Out of energy"));
+		Game.Run("click Btn_PlayAgain", "wait 1");
+		Assert.Contains("portal: endGame(1, 0, 0, simulation)", Game.Output);
+		Game.Run("wait 4", "key Space", "wait 7");
+		Assert.Equal(TrackMgr.State.Racing, TrackMgr.Inst.state);
+		Assert.True(CycleStatus.Inst.energy > 0.9f);
+		CycleStatus.Inst.DrainEnergy(1);
+		Game.Run("wait 2", "click Btn_MainMenu", "wait 1");
+		Assert.NotNull(Game.Drawn("Btn_Next"));
+	}
+
+	[Fact]
+	public void PauseStopsTimeAsksBeforeLeavingAndTogglesSoundAndFullScreen()
+	{
+		Game.Race(false);
+		Game.Run("key P", "wait 1");
+		Assert.Equal(0, Time.timeScale);
+		Game.Run("click Btn_Resume", "wait 1");
+		Assert.Equal(1, Time.timeScale);
+		Game.Run("click Btn_Mute", "click Btn_FullScreenIcon");
+		Assert.True(AudioListener.pause);
+		Assert.NotNull(Game.Drawn("Btn_MuteOff"));
+		Assert.True(Screen.fullScreen);
+		Game.Run("click Btn_Pause", "wait 1", "click Btn_MainMenu");
+		Assert.NotNull(Game.Drawn("Leave this race? Your progress in it will be lost."));
+		Game.Run("wait 1", "click Btn_No");
+		Assert.Null(Game.Drawn("Btn_Yes"));
+		Assert.Equal(0, Time.timeScale);
+		Game.Run("click Btn_MainMenu", "wait 1", "click Btn_Yes", "wait 2");
+		Assert.Equal("LightCycleMainMenu", Engine.LevelName);
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
+	public void DemoWinOffersTheFullVersion()
+	{
+		Game.Race(true);
+		Game.Run("hold UpArrow", "wait 4", "release UpArrow", "click Btn_PlayFullVersion");
+		Assert.Contains("portal: track(DemoEnd)", Game.Output);
+		Assert.Contains("[url] https://games.example.org/full-version", Game.Output);
 	}
 }
 

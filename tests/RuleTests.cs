@@ -170,3 +170,46 @@ public class SavedProgressTests
 		Assert.Equal(0x3e | 9 << 6, AchievementMgr.Inst.ToMask);
 	}
 }
+
+public class TrackRuleTests
+{
+	[Fact]
+	public void TimeScaleWaitsForTheLastUnlockAndComesBackWhenTheTrackIsLeft()
+	{
+		Game.Managers();
+		TimeMgr time = new GameObject("Track").AddComponent<TimeMgr>();
+		time.Lock();
+		time.Lock();
+		time.SetUnlockedTimeScale(0.5f);
+		time.Unlock();
+		Assert.Equal(1, Time.timeScale);
+		time.Unlock();
+		Assert.Equal(0.5f, Time.timeScale);
+		time.Lock();
+		Time.timeScale = 0;
+		Object.Destroy(time.gameObject);
+		Engine.Step();
+		Assert.Equal(0.5f, Time.timeScale);
+	}
+
+	[Fact]
+	public void FlowRunsRoundATurnFromTheMiddleOfItsEnterToItsExit()
+	{
+		Game.Managers();
+		TrackMod left = new GameObject("Left").AddComponent<TrackMod>();
+		left.data = System.Array.Find(Scenes.Pieces, p => p.id == "Left").Clone();
+		FlowField field = left.GetComponent<FlowField>();
+		Vector3 direction;
+		FlowFieldParam param;
+		field.Sample(new Vector3(17.5f, 0, 0), out direction, out param);
+		Assert.Equal(0, param.u);
+		Assert.Equal(0.5f, param.v, 2);
+		Assert.Equal(1, direction.z, 2);
+		// right of the line, a quarter of the way across
+		field.Sample(new Vector3(26.25f, 0, 0), out direction, out param);
+		Assert.Equal(0.75f, param.v, 2);
+		field.Sample(new Vector3(0, 0, 17.5f), out direction, out param);
+		Assert.Equal(1, param.u);
+		Assert.Equal(-1, direction.x, 2);
+	}
+}

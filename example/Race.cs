@@ -1,0 +1,209 @@
+// The race's scenes and prefabs, as the Unity editor would have saved them, built as blank
+// placeholders: each track's root scene, each piece's scene, the player's cycle, the race's
+// screens and the trampoline level that restarts a track.
+using UnityEngine;
+
+public static class Race
+{
+	const float Voxel = 35;
+
+	public static void Register(LCPublishData data)
+	{
+		GameObject track = Engine.MakePrefab(Track);
+		foreach (PublishData.Player player in data.streamedPlayers)
+		{
+			string level = player.levels[0].scene.name;
+			if (player.isGenerated)
+				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level)));
+			else
+				Engine.RegisterLevel(level, () => Root(track));
+		}
+		Engine.RegisterLevel("LightCycleTrampoline", Trampoline);
+	}
+
+	// a track's manager with the race's screens and the player's cycle
+	static GameObject Track()
+	{
+		GameObject track = new GameObject("Track");
+		TrackMgr mgr = track.AddComponent<TrackMgr>();
+		mgr.loadingGuiPrefab = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
+		mgr.countDownGuiPrefab = Scenes.Gui("countdown", false);
+		mgr.countDownGuiPrefab.depth = 5;
+		AnimationFX pause = Scenes.Gui("pause", false, typeof(PauseUI));
+		pause.depth = 5;
+		mgr.hudGuiPrefab = Scenes.Gui("hud", false, typeof(HudUI));
+		mgr.hudGuiPrefab.depth = 10;
+		mgr.hudGuiPrefab.GetComponent<HudUI>().pauseGuiPrefab = pause.GetComponent<PauseUI>();
+		PointsFX points = new GameObject("PointsFX").AddComponent<PointsFX>();
+		mgr.winGuiPrefab = Results("win", points);
+		mgr.demoWinGuiPrefab = Results("demoWin", points);
+		mgr.loseGuiPrefab = Scenes.Gui("lose", false, typeof(LoseUI));
+		mgr.loseGuiPrefab.depth = 5;
+		mgr.bufferingGuiPrefab = Scenes.Gui("buffering", true);
+		mgr.localPlayerPrefab = Cycle(points);
+		track.AddComponent<CivilianTrafficMgr>();
+		track.AddComponent<CollectableSFX>().collectableSound = Scenes.Sound(track, "Collect", 0.5f);
+		GameObject rain = Scenes.Child(track, "Rain", 0, 30, 0);
+		rain.AddComponent<ParticleEmitter>();
+		track.AddComponent<TurnOnRainFX>().rain = rain;
+		PlayThunderSoundIntermittently thunder = track.AddComponent<PlayThunderSoundIntermittently>();
+		thunder.thunderSound = Scenes.Sound(track, "Thunder", 3);
+		thunder.timeInBetweenTries = 5;
+		thunder.percentChangeOfActivation = 0.3f;
+		return track;
+	}
+
+	static AnimationFX Results(string view, PointsFX points)
+	{
+		AnimationFX screen = Scenes.Gui(view, false, typeof(WinUI));
+		screen.depth = 5;
+		WinUI win = screen.GetComponent<WinUI>();
+		win.pointsFX = points;
+		win.secondsToCountUpBonus = 2;
+		win.winSound = Scenes.Sound(screen.gameObject, "WinSound", 3);
+		return screen;
+	}
+
+	// a track's root scene: its manager and the main camera
+	static void Root(GameObject track)
+	{
+		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraFadeFX>();
+		Object.Instantiate(track).name = "Track";
+	}
+
+	// a track piece's scene: its TrackMod with the piece's data, a floor box, the player's start
+	// and the pan-over's two camera spots, in the piece's own metres
+	static void Piece(TrackMod.Data data)
+	{
+		GameObject piece = new GameObject(data.id);
+		TrackMod mod = piece.AddComponent<TrackMod>();
+		mod.data = data.Clone();
+		Scenes.Child(piece, "Floor", Voxel / 2, -0.5f, Voxel / 2).AddComponent<BoxCollider>().size = new Vector3(Voxel, 1, Voxel);
+		mod.playerStartLocation = Scenes.Child(piece, "PlayerStart", Voxel / 2, 0.2f, 5).transform;
+		mod.panOverStartLocation = Scenes.Child(piece, "PanOverStart", Voxel / 2, 25, -10).transform;
+		mod.panOverStartLocation.localRotation = Quaternion.Euler(30, 0, 0);
+		mod.panOverEndLocation = Scenes.Child(piece, "PanOverEnd", Voxel / 2, 8, Voxel).transform;
+	}
+
+	// the player's light cycle
+	static CycleInput Cycle(PointsFX points)
+	{
+		return Engine.MakePrefab(() => {
+			GameObject cycle = new GameObject("LightCyclePlayer");
+			cycle.AddComponent<Rigidbody>().drag = 0.5f;
+			BoxCollider box = cycle.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, 0.9f, 0);
+			box.size = new Vector3(0.6f, 1.2f, 2.2f);
+			foreach (float z in new[] { 0.8f, -0.8f })
+			{
+				WheelCollider wheel = Scenes.Child(cycle, z > 0 ? "FrontWheel" : "RearWheel", 0, 0.55f, z).AddComponent<WheelCollider>();
+				wheel.radius = 0.35f;
+				wheel.suspensionDistance = 0.2f;
+			}
+			FlowFieldSensor sensor = cycle.AddComponent<FlowFieldSensor>();
+			CycleInput input = cycle.AddComponent<CycleInput>();
+			cycle.GetComponent<Vehicle>().sampler = sensor;
+			CycleStatus status = cycle.AddComponent<CycleStatus>();
+			status.energyConsumptionPerSecond = 0.2f;
+			status.blackGuardPointsSimulation = 1000;
+			status.blackGuardPointsSurvival = 500;
+			status.cheerSound1 = Scenes.Sound(cycle, "Cheer", 2);
+			BoxCollider neighborhood = Scenes.Child(cycle, "PlayerNeighborhood", 0, 0, 0).AddComponent<BoxCollider>();
+			neighborhood.isTrigger = true;
+			neighborhood.size = new Vector3(2 * Voxel, Voxel, 2 * Voxel);
+
+			Ribbon ribbon = cycle.AddComponent<Ribbon>();
+			ribbon.ribbonMaterial = Scenes.Asset<Material>("Ribbon");
+			ribbon.breadcrumbMaterial = Scenes.Asset<PhysicMaterial>("Breadcrumb");
+			ribbon.roots.top = Scenes.Child(cycle, "RibbonTop", 0, 1.2f, -1.1f).transform;
+			ribbon.roots.topStart = Scenes.Child(cycle, "RibbonTopStart", 0, 1.2f, -0.9f).transform;
+			ribbon.roots.topEnd = Scenes.Child(cycle, "RibbonTopEnd", 0, 1.2f, -1.3f).transform;
+			ribbon.roots.bottom = Scenes.Child(cycle, "RibbonBottom", 0, 0.2f, -1.1f).transform;
+			ribbon.roots.bottomStart = Scenes.Child(cycle, "RibbonBottomStart", 0, 0.2f, -0.9f).transform;
+			ribbon.roots.bottomEnd = Scenes.Child(cycle, "RibbonBottomEnd", 0, 0.2f, -1.3f).transform;
+
+			GameObject cameras = Scenes.Child(cycle, "CameraLocationsContainer", 0, 0, 0);
+			Scenes.Child(cameras, "CameraNearLocation", 0, 2, -5);
+			Scenes.Child(cameras, "CameraFarLocation", 0, 3, -8);
+			Scenes.Child(cameras, "CameraVeryFarLocation", 0, 6, -14);
+			Scenes.Child(cycle, "CameraReverseLocation", 0, 2, 5).transform.localRotation = Quaternion.Euler(0, 180, 0);
+			Scenes.Child(cycle, "CameraPanLocation", 0, 10, -20);
+
+			CycleFX fx = cycle.AddComponent<CycleFX>();
+			fx.playerPosePrefab = Scenes.Pose("PlayerPose", "lean", "boost", "falling", "landing");
+			fx.femalePosePrefab = Scenes.Pose("FemalePose", "lean", "boost", "falling", "landing");
+			fx.guardPosePrefab = Scenes.Pose("GuardPose", "lean", "boost", "falling", "landing");
+			fx.playerDeresPrefab = Deres("PlayerDeres");
+			fx.femaleDeresPrefab = Deres("FemaleDeres");
+			fx.guardDeresPrefab = Deres("GuardDeres");
+			GameObject sparks = new GameObject("RibbonSparks");
+			Scenes.Child(sparks, "Sparks", 0, 0, 0).AddComponent<ParticleEmitter>();
+			fx.ribbonSparksPrefab = sparks.transform;
+			fx.ribbonSparksRoot = Scenes.Child(cycle, "RibbonSparksRoot", 0, 0.5f, -1).transform;
+			fx.ribbonHitSound = Scenes.Sound(cycle, "RibbonHit", 0.5f);
+			fx.accentMaterial = new[] { Scenes.Asset<Material>("Accent") };
+
+			CycleSFX sfx = cycle.AddComponent<CycleSFX>();
+			sfx.accelerateSound = Scenes.Sound(cycle, "Accelerate", 6.9f);
+			sfx.decelerateSound = Scenes.Sound(cycle, "Decelerate", 3);
+			sfx.idleSound = Scenes.Sound(cycle, "Idle", 2);
+			sfx.topSpeedSound = Scenes.Sound(cycle, "TopSpeed", 2);
+			AudioSource engine = Scenes.Sound(cycle, "EngineLoop", 2);
+			engine.loop = true;
+			cycle.AddComponent<EngineLoopSFX>().engineSound = engine;
+			CycleBoostFX boost = cycle.AddComponent<CycleBoostFX>();
+			boost.vaporRoot = Scenes.Child(cycle, "VaporRoot", 0, 0.3f, -1).transform;
+			Scenes.Child(boost.vaporRoot.gameObject, "VaporLeft", -0.2f, 0, 0);
+			Scenes.Child(boost.vaporRoot.gameObject, "VaporRight", 0.2f, 0, 0);
+			boost.vaporPrefab = new GameObject("Vapor").AddComponent<TrailRenderer>();
+			CycleCollectableFX collect = cycle.AddComponent<CycleCollectableFX>();
+			collect.root = cycle.transform;
+			collect.emitterPrefab = new GameObject("CollectSparkle").AddComponent<ParticleEmitter>();
+			cycle.AddComponent<CycleJumpFX>().sound = Scenes.Sound(cycle, "Jump", 1);
+			CyclePointsFX pointsFX = cycle.AddComponent<CyclePointsFX>();
+			pointsFX.pointsFX = points;
+			pointsFX.playerCycle = cycle.transform;
+			CycleRechargeTileFX recharge = cycle.AddComponent<CycleRechargeTileFX>();
+			recharge.root = cycle.transform;
+			recharge.emitterPrefab = new GameObject("RechargeSparkle").AddComponent<ParticleEmitter>();
+			return cycle;
+		}).GetComponent<CycleInput>();
+	}
+
+	// a derez: the rider's pose falling apart and the explosion
+	public static GameObject Deres(string name)
+	{
+		GameObject deres = new GameObject(name);
+		DeresFX fx = deres.AddComponent<DeresFX>();
+		fx.autoDestroy = true;
+		Animation pose = Scenes.Pose("pose", "death");
+		pose.transform.parent = deres.transform;
+		fx.body = pose.transform;
+		GameObject detonator = Scenes.Child(deres, "Detonator-Simple", 0, 0.5f, 0);
+		detonator.AddComponent<Detonator>();
+		detonator.AddComponent<WaitAndDestroy>().seconds = 2;
+		return deres;
+	}
+
+	// the level a restart passes through: a camera pan while the track is let go of
+	static void Trampoline()
+	{
+		new GameObject("Trampoline").AddComponent<Trampoline>();
+		Scenes.Child(null, "CamStart", 0, 10, -20);
+		Scenes.Child(null, "CamEnd", 0, 5, 10);
+		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<CameraFadeFX>();
+		CameraPan pan = camera.AddComponent<CameraPan>();
+		pan.panOverSeconds = 3;
+		pan.fadeInTime = 0.5f;
+		pan.fadeOutTime = 0.5f;
+		GameObject cycle = new GameObject("LightCycle");
+		cycle.AddComponent<Rigidbody>().isKinematic = true;
+		cycle.AddComponent<NudgeOnStart>();
+	}
+}
