@@ -28,9 +28,15 @@ namespace UnityEngine
 		public static int Frame { get; private set; }
 		public static string LevelName { get; private set; }
 
-		// forgets every object, level, bundle and setting: a fresh player
+		// forgets every object, level, bundle and setting: a fresh player, to which the last
+		// player's objects are gone (null)
 		public static void Reset()
 		{
+			foreach (GameObject go in sObjects)
+			{
+				go.mDestroyed = true;
+				foreach (Component c in go.mComponents) c.mDestroyed = true;
+			}
 			sObjects.Clear(); sCoroutines.Clear(); sPendingDestroy.Clear(); sPendingLoads.Clear();
 			sLevels.Clear(); sBundles.Clear(); sBuilding = null; sPrefabDepth = 0; sFixedBacklog = 0;
 			Errors.Clear(); Frame = 0; LevelName = null;
