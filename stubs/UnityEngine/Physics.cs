@@ -125,6 +125,7 @@ namespace UnityEngine
 		internal bool Overlaps(BoxCollider other)
 		{
 			Vector3 d = other.WorldCenter - WorldCenter, ha = HalfSize, hb = other.HalfSize;
+			if (d.magnitude > ha.magnitude + hb.magnitude) return false;
 			List<Vector3> axes = new List<Vector3>(15);
 			for (int i = 0; i < 3; i++) { axes.Add(Axis(i)); axes.Add(other.Axis(i)); }
 			for (int i = 0; i < 3; i++)
