@@ -10,11 +10,13 @@ public static class Race
 	public static void Register(LCPublishData data)
 	{
 		GameObject track = Engine.MakePrefab(Track);
+		BlackGuard hunter = Engine.MakePrefab(Hunter).GetComponent<BlackGuard>();
+		CivilianTraffic civilian = Engine.MakePrefab(Civilian).GetComponent<CivilianTraffic>();
 		foreach (PublishData.Player player in data.streamedPlayers)
 		{
 			string level = player.levels[0].scene.name;
 			if (player.isGenerated)
-				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level)));
+				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level), hunter, civilian));
 			else
 				Engine.RegisterLevel(level, () => Root(track));
 		}
@@ -26,6 +28,7 @@ public static class Race
 	{
 		GameObject track = new GameObject("Track");
 		TrackMgr mgr = track.AddComponent<TrackMgr>();
+		mgr.rollingStartThrottle = 0.05f;
 		mgr.loadingGuiPrefab = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
 		mgr.countDownGuiPrefab = Scenes.Gui("countdown", false);
 		mgr.countDownGuiPrefab.depth = 5;
@@ -72,11 +75,19 @@ public static class Race
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraFadeFX>();
 		Object.Instantiate(track).name = "Track";
+		// the ground under the whole track, following the camera
+		GameObject ground = Scenes.Child(null, "Ground", 0, -0.05f, 0);
+		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
+		ground.AddComponent<MeshFilter>().sharedMesh = Scenes.Asset<Mesh>("Plane");
+		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(1000, 0, 1000));
+		ground.AddComponent<HDReflectionFX>().fallbackMaterial = Scenes.Asset<Material>("GroundFallback");
+		ground.AddComponent<TrackFloorFX>();
 	}
 
-	// a track piece's scene: its TrackMod with the piece's data, a floor box, the player's start
-	// and the pan-over's two camera spots, in the piece's own metres
-	static void Piece(TrackMod.Data data)
+	// a track piece's scene: its TrackMod with the piece's data, a floor box, the player's start,
+	// the pan-over's two camera spots, its items on the centre line and its lights, in the piece's
+	// own metres
+	static void Piece(TrackMod.Data data, BlackGuard hunter, CivilianTraffic civilian)
 	{
 		GameObject piece = new GameObject(data.id);
 		TrackMod mod = piece.AddComponent<TrackMod>();
@@ -86,6 +97,129 @@ public static class Race
 		mod.panOverStartLocation = Scenes.Child(piece, "PanOverStart", Voxel / 2, 25, -10).transform;
 		mod.panOverStartLocation.localRotation = Quaternion.Euler(30, 0, 0);
 		mod.panOverEndLocation = Scenes.Child(piece, "PanOverEnd", Voxel / 2, 8, Voxel).transform;
+
+		RechargeTile recharge = Trigger(piece, "RechargeTile", 10, 4).AddComponent<RechargeTile>();
+		recharge.energySound = Scenes.Sound(recharge.gameObject, "Energy", 1);
+		GameObject control = Scenes.Child(piece, "CollectableControl", Voxel / 2, 0, 17.5f);
+		CollectableControl respawn = control.AddComponent<CollectableControl>();
+		respawn.respawnTime = 10;
+		respawn.collectable = Trigger(control, "Collectable", 0, 2);
+		respawn.collectable.transform.localPosition = new Vector3(0, 1, 0);
+		Collectable collectable = respawn.collectable.AddComponent<Collectable>();
+		collectable.pointsSimulation = 5000;
+		collectable.pointsSurvival = 2500;
+		respawn.collectable.AddComponent<MeshRenderer>();
+		respawn.collectable.AddComponent<SpinFX>().speed = 90;
+		// the boost is just right of the centre line: a rider steers onto it
+		BoostTile boost = Trigger(piece, "BoostTile", 28, 4).AddComponent<BoostTile>();
+		boost.transform.localPosition = new Vector3(20.3f, 0.5f, 28);
+		boost.boostSound = Scenes.Sound(boost.gameObject, "Boost", 1);
+
+		SpawnBlackGuard hunters = Spawner(piece, "HunterSpawner", Voxel / 2).AddComponent<SpawnBlackGuard>();
+		hunters.prefab = hunter;
+		// the hunter appears just behind a player who has passed
+		hunters.optionalAlternateSpawnPosition = Scenes.Child(piece, "HunterStart", Voxel / 2, 0.3f, 47.5f).transform;
+		hunters.spawnSound = Scenes.Sound(hunters.gameObject, "HunterSpawn", 1);
+		hunters.onExitProbability = 0.5f;
+		hunters.maxRibbonLength = 40;
+		hunters.kmPerLengthIncrease = 1;
+		hunters.kmPerCountIncrease = 1;
+		SpawnCivilianTraffic traffic = Spawner(piece, "TrafficSpawner", 6).AddComponent<SpawnCivilianTraffic>();
+		traffic.vehicleToSpawn = civilian;
+
+		GameObject lights = Scenes.Child(piece, "Lights", 0, 0, 0);
+		GameObject beacon = Scenes.Child(lights, "Beacon", 2, 6, 17.5f);
+		beacon.AddComponent<MeshRenderer>();
+		beacon.AddComponent<PulseFX>();
+		Scenes.Child(lights, "Fan", 33, 10, 17.5f).AddComponent<Rotate>().speedFactor = 45;
+		Scenes.Child(lights, "Lift", 33, 2, 5).AddComponent<PositionLerp>().changeInPosition = new Vector3(0, 6, 0);
+		piece.AddComponent<ToggleOnPlayerEnterOrExit>().objectsToToggle = new[] { lights };
+	}
+
+	// a trigger the player's cycle touches, on the centre line
+	static GameObject Trigger(GameObject parent, string name, float z, float size)
+	{
+		GameObject trigger = Scenes.Child(parent, name, Voxel / 2, 0.5f, z);
+		trigger.tag = "PlayerTrigger";
+		BoxCollider box = trigger.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(size, 2, size);
+		return trigger;
+	}
+
+	// a spawner's trigger in the middle of the piece, spawning at x across it
+	static GameObject Spawner(GameObject parent, string name, float x)
+	{
+		GameObject spawner = Scenes.Child(parent, name, x, 0.5f, Voxel / 2);
+		BoxCollider box = spawner.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4, 4, 4);
+		return spawner;
+	}
+
+	// a hunter: a light cycle the game drives, with its trail and its whisker
+	static GameObject Hunter()
+	{
+		GameObject hunter = new GameObject("Hunter");
+		Wheels(hunter);
+		TrackSensor sensor = hunter.AddComponent<TrackSensor>();
+		BlackGuard guard = hunter.AddComponent<BlackGuard>();
+		hunter.GetComponent<Vehicle>().sampler = sensor;
+		guard.perlinNoise = new Noise { frequency = 0.2f, amplitude = 0.02f };
+		guard.whiskerOrigin = Scenes.Child(hunter, "Whisker", 0, 0.8f, 1.2f).transform;
+		Trail(hunter.GetComponent<Ribbon>());
+		Dress(hunter.AddComponent<CycleFX>());
+		return hunter;
+	}
+
+	// a civilian vehicle that follows the flow
+	static GameObject Civilian()
+	{
+		GameObject car = new GameObject("Civilian");
+		Wheels(car);
+		car.AddComponent<CivilianTraffic>();
+		return car;
+	}
+
+	// a vehicle's body, box and two wheels
+	static void Wheels(GameObject vehicle)
+	{
+		vehicle.AddComponent<Rigidbody>().drag = 0.5f;
+		BoxCollider box = vehicle.AddComponent<BoxCollider>();
+		box.center = new Vector3(0, 0.9f, 0);
+		box.size = new Vector3(0.6f, 1.2f, 2.2f);
+		foreach (float z in new[] { 0.8f, -0.8f })
+		{
+			WheelCollider wheel = Scenes.Child(vehicle, z > 0 ? "FrontWheel" : "RearWheel", 0, 0.55f, z).AddComponent<WheelCollider>();
+			wheel.radius = 0.35f;
+			wheel.suspensionDistance = 0.2f;
+		}
+	}
+
+	// a light cycle's trail: its material, its boxes and where it leaves the bike
+	static void Trail(Ribbon ribbon)
+	{
+		GameObject cycle = ribbon.gameObject;
+		ribbon.ribbonMaterial = Scenes.Asset<Material>("Ribbon");
+		ribbon.breadcrumbMaterial = Scenes.Asset<PhysicMaterial>("Breadcrumb");
+		ribbon.roots.top = Scenes.Child(cycle, "RibbonTop", 0, 1.2f, -1.1f).transform;
+		ribbon.roots.topStart = Scenes.Child(cycle, "RibbonTopStart", 0, 1.2f, -0.9f).transform;
+		ribbon.roots.topEnd = Scenes.Child(cycle, "RibbonTopEnd", 0, 1.2f, -1.3f).transform;
+		ribbon.roots.bottom = Scenes.Child(cycle, "RibbonBottom", 0, 0.2f, -1.1f).transform;
+		ribbon.roots.bottomStart = Scenes.Child(cycle, "RibbonBottomStart", 0, 0.2f, -0.9f).transform;
+		ribbon.roots.bottomEnd = Scenes.Child(cycle, "RibbonBottomEnd", 0, 0.2f, -1.3f).transform;
+	}
+
+	// a light cycle's riders and derezzes
+	static void Dress(CycleFX fx)
+	{
+		fx.playerPosePrefab = Scenes.Pose("PlayerPose", "lean", "boost", "falling", "landing");
+		fx.femalePosePrefab = Scenes.Pose("FemalePose", "lean", "boost", "falling", "landing");
+		fx.guardPosePrefab = Scenes.Pose("GuardPose", "lean", "boost", "falling", "landing");
+		fx.playerDeresPrefab = Deres("PlayerDeres");
+		fx.femaleDeresPrefab = Deres("FemaleDeres");
+		fx.guardDeresPrefab = Deres("GuardDeres");
+		fx.ribbonHitSound = Scenes.Sound(fx.gameObject, "RibbonHit", 0.5f);
 	}
 
 	// the player's light cycle
@@ -93,16 +227,7 @@ public static class Race
 	{
 		return Engine.MakePrefab(() => {
 			GameObject cycle = new GameObject("LightCyclePlayer");
-			cycle.AddComponent<Rigidbody>().drag = 0.5f;
-			BoxCollider box = cycle.AddComponent<BoxCollider>();
-			box.center = new Vector3(0, 0.9f, 0);
-			box.size = new Vector3(0.6f, 1.2f, 2.2f);
-			foreach (float z in new[] { 0.8f, -0.8f })
-			{
-				WheelCollider wheel = Scenes.Child(cycle, z > 0 ? "FrontWheel" : "RearWheel", 0, 0.55f, z).AddComponent<WheelCollider>();
-				wheel.radius = 0.35f;
-				wheel.suspensionDistance = 0.2f;
-			}
+			Wheels(cycle);
 			FlowFieldSensor sensor = cycle.AddComponent<FlowFieldSensor>();
 			CycleInput input = cycle.AddComponent<CycleInput>();
 			cycle.GetComponent<Vehicle>().sampler = sensor;
@@ -115,15 +240,7 @@ public static class Race
 			neighborhood.isTrigger = true;
 			neighborhood.size = new Vector3(2 * Voxel, Voxel, 2 * Voxel);
 
-			Ribbon ribbon = cycle.AddComponent<Ribbon>();
-			ribbon.ribbonMaterial = Scenes.Asset<Material>("Ribbon");
-			ribbon.breadcrumbMaterial = Scenes.Asset<PhysicMaterial>("Breadcrumb");
-			ribbon.roots.top = Scenes.Child(cycle, "RibbonTop", 0, 1.2f, -1.1f).transform;
-			ribbon.roots.topStart = Scenes.Child(cycle, "RibbonTopStart", 0, 1.2f, -0.9f).transform;
-			ribbon.roots.topEnd = Scenes.Child(cycle, "RibbonTopEnd", 0, 1.2f, -1.3f).transform;
-			ribbon.roots.bottom = Scenes.Child(cycle, "RibbonBottom", 0, 0.2f, -1.1f).transform;
-			ribbon.roots.bottomStart = Scenes.Child(cycle, "RibbonBottomStart", 0, 0.2f, -0.9f).transform;
-			ribbon.roots.bottomEnd = Scenes.Child(cycle, "RibbonBottomEnd", 0, 0.2f, -1.3f).transform;
+			Trail(cycle.AddComponent<Ribbon>());
 
 			GameObject cameras = Scenes.Child(cycle, "CameraLocationsContainer", 0, 0, 0);
 			Scenes.Child(cameras, "CameraNearLocation", 0, 2, -5);
@@ -133,17 +250,11 @@ public static class Race
 			Scenes.Child(cycle, "CameraPanLocation", 0, 10, -20);
 
 			CycleFX fx = cycle.AddComponent<CycleFX>();
-			fx.playerPosePrefab = Scenes.Pose("PlayerPose", "lean", "boost", "falling", "landing");
-			fx.femalePosePrefab = Scenes.Pose("FemalePose", "lean", "boost", "falling", "landing");
-			fx.guardPosePrefab = Scenes.Pose("GuardPose", "lean", "boost", "falling", "landing");
-			fx.playerDeresPrefab = Deres("PlayerDeres");
-			fx.femaleDeresPrefab = Deres("FemaleDeres");
-			fx.guardDeresPrefab = Deres("GuardDeres");
+			Dress(fx);
 			GameObject sparks = new GameObject("RibbonSparks");
 			Scenes.Child(sparks, "Sparks", 0, 0, 0).AddComponent<ParticleEmitter>();
 			fx.ribbonSparksPrefab = sparks.transform;
 			fx.ribbonSparksRoot = Scenes.Child(cycle, "RibbonSparksRoot", 0, 0.5f, -1).transform;
-			fx.ribbonHitSound = Scenes.Sound(cycle, "RibbonHit", 0.5f);
 			fx.accentMaterial = new[] { Scenes.Asset<Material>("Accent") };
 
 			CycleSFX sfx = cycle.AddComponent<CycleSFX>();

@@ -118,7 +118,7 @@ public static class Scenes
 		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run(string.Join(" ", System.Linq.Enumerable.Repeat("Straight", 16)))));
 		if (!demo)
 		{
-			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Straight Left Left Straight Right Straight")));
+			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Left Straight Left Right Straight Straight")));
 			data.tracks.Add(Track<LCPublishData.Track>("UrbanHard", 3, "UrbanMed", "", run("Straight Left Right Left Right Straight Left Straight Right Straight")));
 			LCPublishData.Track secret = Track<LCPublishData.Track>("UrbanSecret", 5, "", "", run("Straight Right Left Straight Left Right Straight"));
 			secret.unlockedByDefault = false;

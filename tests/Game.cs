@@ -49,7 +49,8 @@ static class Game
 	// the persistent managers object, its registries built
 	public static GameObject Managers()
 	{
-		Engine.Output = line => { };
+		Output = new List<string>();
+		Engine.Output = Output.Add;
 		Player.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lightcycle-none.save"), 0, false);
 		// the first frame starts the managers; ResourceMgr's registry is then ready
 		Engine.Step();

@@ -231,12 +231,12 @@ public class RaceTests
 		Assert.Contains("  sound  MusicUrbanEasy", Capture("show"));
 		Game.Run("hold UpArrow", "wait 1");
 		Assert.True(CycleStatus.Inst.Actuator.output.speed > 50);
-		Assert.True(TrackMgr.Inst.CurrentMod.Index > 8);
+		Assert.True(TrackMgr.Inst.CurrentMod.Index > 3);
 		Assert.True(CycleStatus.Inst.energy > 0.99f);
-		Game.Run("wait 3");
+		Game.Run("wait 15");
 		Assert.True(TrackMgr.Inst.HasWon);
 		Assert.NotNull(Game.Drawn("Track complete"));
-		Assert.NotNull(Game.Drawn("0/0"));
+		Assert.NotNull(Game.Drawn("15/16"));
 		Assert.NotNull(Game.Drawn("Rookie"));
 		Assert.True(TrackMgr.Inst.winBonus > 0);
 		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
@@ -262,7 +262,7 @@ public class RaceTests
 		Assert.Null(CycleStatus.Inst);
 		Assert.NotNull(Game.Drawn("Out of energy"));
 		Game.Run("click Btn_PlayAgain", "wait 1");
-		Assert.Contains("portal: endGame(1, 0, 0, simulation)", Game.Output);
+		Assert.Contains(Game.Output, line => line.StartsWith("portal: endGame(1, "));
 		Game.Run("wait 4", "key Space", "wait 7");
 		Assert.Equal(TrackMgr.State.Racing, TrackMgr.Inst.state);
 		Assert.True(CycleStatus.Inst.energy > 0.9f);
@@ -278,7 +278,7 @@ public class RaceTests
 		Game.Run("key P", "wait 1");
 		Assert.Equal(0, Time.timeScale);
 		Game.Run("click Btn_Resume", "wait 1");
-		Assert.Equal(1, Time.timeScale);
+		Assert.True(Time.timeScale > 0);
 		Game.Run("click Btn_Mute", "click Btn_FullScreenIcon");
 		Assert.True(AudioListener.pause);
 		Assert.NotNull(Game.Drawn("Btn_MuteOff"));
@@ -297,7 +297,7 @@ public class RaceTests
 	public void DemoWinOffersTheFullVersion()
 	{
 		Game.Race(true);
-		Game.Run("hold UpArrow", "wait 4", "release UpArrow", "click Btn_PlayFullVersion");
+		Game.Run("hold UpArrow", "wait 15", "release UpArrow", "click Btn_PlayFullVersion");
 		Assert.Contains("portal: track(DemoEnd)", Game.Output);
 		Assert.Contains("[url] https://games.example.org/full-version", Game.Output);
 	}
@@ -325,5 +325,76 @@ public class GameDataTests
 		Assert.False(game.FindTrack("UrbanSecret").isUnlocked);
 		Assert.Null(game.FindTrack("Nowhere"));
 		Assert.Equal(VoxelAABB.Side.West, game.FindMod("Left").data.exitSide);
+	}
+}
+
+public class TrackThingsTests
+{
+	[Fact]
+	public void CollectablesBoostRechargeAndTrafficWorkOnTheWay()
+	{
+		Game.Race(false);
+		CycleStatus.Inst.DrainEnergy(0.5f);
+		// a little to the right, onto the boost lane, and straight on again
+		Game.Run("hold UpArrow", "hold RightArrow", "frames 20", "release RightArrow", "hold LeftArrow", "frames 20", "release LeftArrow");
+		Assert.True(TrackMgr.Inst.collectiblesCollected > 0);
+		Assert.True(CycleStatus.Inst.energy > 0.6f);
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(CivilianTraffic)));
+		Game.Run("wait 0.5");
+		Assert.True(CycleStatus.Inst.Actuator.output.isBoosting);
+		Assert.True(Camera.main.fieldOfView > 70);
+		Transform player = CycleStatus.Inst.transform;
+		foreach (Object car in Object.FindObjectsOfType(typeof(CivilianTraffic)))
+			Assert.True(((CivilianTraffic)car).transform.position.z > player.position.z - 2 * VoxelAABB.kSizeToMeter);
+		Game.Run("wait 15");
+		Assert.NotNull(Game.Drawn(TrackMgr.Inst.collectiblesCollected + "/" + TrackMgr.Inst.collectiblesSpawned));
+	}
+}
+
+public class HunterTests
+{
+	[Fact]
+	public void HuntersDerezOnThePlayersTrailForPointsAndNotices()
+	{
+		Game.Race(false);
+		Game.Run("hold UpArrow");
+		int most = 0;
+		float slowest = 1;
+		bool popup = false;
+		for (int i = 0; i < 300; i++)
+		{
+			Engine.Step();
+			most = System.Math.Max(most, BlackGuardMgr.Inst.guards.Count);
+			slowest = System.Math.Min(slowest, Time.timeScale);
+			popup |= Game.Drawn("+1000") != null;
+		}
+		Assert.InRange(most, 1, BlackGuardMgr.MaxCount);
+		Assert.True(TrackMgr.Inst.blackGuardsDerezzed > 0);
+		Assert.True(popup);
+		Assert.True(slowest < 1);
+		Assert.Contains(Game.Output, line => line.StartsWith("portal: submitGameEvent(") && line.Contains("derez"));
+	}
+}
+
+public class AchievementTests
+{
+	[Fact]
+	public void RaceEndChecksAreSentAndNoticedOneAtATime()
+	{
+		Game.Race(false);
+		Game.Run("hold UpArrow", "wait 15");
+		Assert.Contains("portal: submitGameEvent(no damage taken)", Game.Output);
+		Assert.Contains("portal: submitGameEvent(finished track under 75 seconds)", Game.Output);
+		string first = Notice();
+		Game.Run("wait 7");
+		Assert.NotEqual(first, Notice());
+	}
+
+	// the one notice showing: its second line
+	static string Notice()
+	{
+		List<GUI.Entry> shown = GUI.Screen.FindAll(e => e.content == "Achievement unlocked" && e.alpha > 0.5f);
+		Assert.Single(shown);
+		return GUI.Screen[GUI.Screen.IndexOf(shown[0]) + 1].content;
 	}
 }

@@ -213,3 +213,106 @@ public class TrackRuleTests
 		Assert.Equal(-1, direction.x, 2);
 	}
 }
+
+public class DerezRuleTests
+{
+	static AchievementMgr Achievements()
+	{
+		Game.Managers();
+		// the portal has answered
+		Engine.Frames(2);
+		return AchievementMgr.Inst;
+	}
+
+	[Fact]
+	public void ARaceCountsMilestonesAndThreeQuickDerezzesMakeATriple()
+	{
+		AchievementMgr ach = Achievements();
+		for (int i = 1; i <= 5; i++) ach.BlackGuardDerezzed(i);
+		Assert.Contains("portal: submitGameEvent(5 opponents de-rezzed)", Game.Output);
+		Assert.Single(Game.Output.FindAll(line => line.EndsWith("(triple derez)")));
+		Assert.DoesNotContain("portal: submitGameEvent(double derez)", Game.Output);
+	}
+
+	[Fact]
+	public void TwoDerezzesMakeADoubleOnceTheTripleWindowHasPassed()
+	{
+		AchievementMgr ach = Achievements();
+		ach.BlackGuardDerezzed(1);
+		Engine.Wait(20);
+		ach.BlackGuardDerezzed(2);
+		Engine.Wait(0.4f);
+		Assert.DoesNotContain("portal: submitGameEvent(double derez)", Game.Output);
+		Engine.Wait(0.2f);
+		Assert.Contains("portal: submitGameEvent(double derez)", Game.Output);
+		// a second derez after the double window starts a new pair
+		ach.BlackGuardDerezzed(3);
+		Engine.Wait(26);
+		ach.BlackGuardDerezzed(4);
+		Engine.Wait(1);
+		Assert.Single(Game.Output.FindAll(line => line.EndsWith("(double derez)")));
+	}
+
+	[Fact]
+	public void TheTotalCountReachesItsMilestoneAndIsSaved()
+	{
+		AchievementMgr ach = Achievements();
+		ach.FromMask(49 << 6);
+		ach.BlackGuardDerezzed(1);
+		Assert.Contains("portal: submitGameEvent(50 opponents de-rezzed)", Game.Output);
+		Assert.Equal(50 << 6, ach.ToMask);
+	}
+
+	[Fact]
+	public void SurvivalDistancesAreAwardedOneStepAtATime()
+	{
+		AchievementMgr ach = Achievements();
+		ach.Survived(60);
+		Assert.Contains("portal: submitGameEvent(survived 10km)", Game.Output);
+		Assert.DoesNotContain("portal: submitGameEvent(survived 15km)", Game.Output);
+		ach.Survived(60);
+		ach.Survived(12);
+		Assert.Contains("portal: submitGameEvent(survived 15km)", Game.Output);
+		Assert.DoesNotContain("portal: submitGameEvent(survived 20km)", Game.Output);
+	}
+}
+
+public class TrailRuleTests
+{
+	// a trail box across the player's way, its forward along or against the player's
+	static void TrailAhead(float yaw)
+	{
+		Transform player = CycleStatus.Inst.transform;
+		GameObject crumb = new GameObject("Crumb");
+		crumb.tag = "Ribbon";
+		crumb.transform.position = player.position + 30 * player.forward + Vector3.up;
+		crumb.transform.rotation = player.rotation * Quaternion.Euler(0, yaw, 0);
+		BoxCollider box = crumb.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(6, 2, 0.25f);
+		crumb.AddComponent<Rigidbody>().isKinematic = true;
+	}
+
+	[Fact]
+	public void PassingThroughATrailCostsEnergyButCrossingItHeadOnDerezzes()
+	{
+		Game.Race(false);
+		TrailAhead(0);
+		Game.Run("hold UpArrow", "wait 1");
+		Assert.InRange(CycleStatus.Inst.energy, 0.9f, 0.999f);
+		TrailAhead(180);
+		Game.Run("wait 1");
+		Assert.Null(CycleStatus.Inst);
+	}
+
+	[Fact]
+	public void TrafficSpawnsUpToOneOverItsLimit()
+	{
+		Game.Managers();
+		CivilianTrafficMgr traffic = new GameObject("Track").AddComponent<CivilianTrafficMgr>();
+		traffic.currentCivilianTraffic = traffic.maxCivilianTraffic;
+		Assert.False(traffic.ReachedLimit());
+		traffic.currentCivilianTraffic++;
+		Assert.True(traffic.ReachedLimit());
+	}
+}
