@@ -18,7 +18,11 @@ public static class Race
 			if (player.isGenerated)
 				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level), hunter, civilian));
 			else
-				Engine.RegisterLevel(level, () => Root(track));
+			{
+				// an arena starts from a standstill, as its first piece already turns
+				float rolling = data.arenaTracks.Exists(t => t.rootScene.name == level) ? 0 : 0.05f;
+				Engine.RegisterLevel(level, () => Root(track, rolling));
+			}
 		}
 		Engine.RegisterLevel("LightCycleTrampoline", Trampoline);
 	}
@@ -28,7 +32,6 @@ public static class Race
 	{
 		GameObject track = new GameObject("Track");
 		TrackMgr mgr = track.AddComponent<TrackMgr>();
-		mgr.rollingStartThrottle = 0.05f;
 		mgr.loadingGuiPrefab = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
 		mgr.countDownGuiPrefab = Scenes.Gui("countdown", false);
 		mgr.countDownGuiPrefab.depth = 5;
@@ -43,6 +46,8 @@ public static class Race
 		mgr.loseGuiPrefab = Scenes.Gui("lose", false, typeof(LoseUI));
 		mgr.loseGuiPrefab.depth = 5;
 		mgr.bufferingGuiPrefab = Scenes.Gui("buffering", true);
+		mgr.lapGuiPrefab = Scenes.Gui("lap", false, typeof(LapUI));
+		mgr.goalGuiPrefab = Scenes.Gui("goal", false, typeof(GoalUI));
 		mgr.localPlayerPrefab = Cycle(points);
 		track.AddComponent<CivilianTrafficMgr>();
 		track.AddComponent<CollectableSFX>().collectableSound = Scenes.Sound(track, "Collect", 0.5f);
@@ -68,13 +73,15 @@ public static class Race
 	}
 
 	// a track's root scene: its manager and the main camera
-	static void Root(GameObject track)
+	static void Root(GameObject track, float rolling)
 	{
 		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<CameraFadeFX>();
-		Object.Instantiate(track).name = "Track";
+		GameObject mgr = (GameObject)Object.Instantiate(track);
+		mgr.name = "Track";
+		mgr.GetComponent<TrackMgr>().rollingStartThrottle = rolling;
 		// the ground under the whole track, following the camera
 		GameObject ground = Scenes.Child(null, "Ground", 0, -0.05f, 0);
 		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
@@ -98,7 +105,7 @@ public static class Race
 		mod.panOverStartLocation.localRotation = Quaternion.Euler(30, 0, 0);
 		mod.panOverEndLocation = Scenes.Child(piece, "PanOverEnd", Voxel / 2, 8, Voxel).transform;
 
-		RechargeTile recharge = Trigger(piece, "RechargeTile", 10, 4).AddComponent<RechargeTile>();
+		RechargeTile recharge = Trigger(piece, "RechargeTile", 10, 12).AddComponent<RechargeTile>();
 		recharge.energySound = Scenes.Sound(recharge.gameObject, "Energy", 1);
 		GameObject control = Scenes.Child(piece, "CollectableControl", Voxel / 2, 0, 17.5f);
 		CollectableControl respawn = control.AddComponent<CollectableControl>();
@@ -231,6 +238,9 @@ public static class Race
 			FlowFieldSensor sensor = cycle.AddComponent<FlowFieldSensor>();
 			CycleInput input = cycle.AddComponent<CycleInput>();
 			cycle.GetComponent<Vehicle>().sampler = sensor;
+			CycleActuator actuator = cycle.GetComponent<CycleActuator>();
+			actuator.engine.minTurn = 60;
+			actuator.engine.maxTurn = 120;
 			CycleStatus status = cycle.AddComponent<CycleStatus>();
 			status.energyConsumptionPerSecond = 0.2f;
 			status.blackGuardPointsSimulation = 1000;

@@ -125,8 +125,11 @@ public static class Scenes
 			data.tracks.Add(secret);
 			foreach (string sim in new[] { "UrbanEasy", "UrbanMed", "UrbanHard" })
 			{
-				LCPublishData.SurvivalTrack survival = Track<LCPublishData.SurvivalTrack>(sim + "Survival", data.tracks.Find(t => t.id == sim).levelId, sim, sim, run("Straight Straight"));
+				LCPublishData.SurvivalTrack survival = Track<LCPublishData.SurvivalTrack>(sim + "Survival", data.tracks.Find(t => t.id == sim).levelId, sim, sim, run("Straight Straight Straight Straight"));
 				survival.lazyMods = run("Straight Left Right");
+				survival.minimumConcurrent = 5;
+				survival.maximumConcurrent = 8;
+				survival.bufferingComplete = 6;
 				data.survivalTracks.Add(survival);
 			}
 			LCPublishData.ArenaTrack arena = Track<LCPublishData.ArenaTrack>("Arena", 4, "UrbanHard", "", run("Left Left Left Left"));

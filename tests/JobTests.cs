@@ -336,11 +336,11 @@ public class TrackThingsTests
 		Game.Race(false);
 		CycleStatus.Inst.DrainEnergy(0.5f);
 		// a little to the right, onto the boost lane, and straight on again
-		Game.Run("hold UpArrow", "hold RightArrow", "frames 20", "release RightArrow", "hold LeftArrow", "frames 20", "release LeftArrow");
+		Game.Run("hold UpArrow", "hold RightArrow", "frames 8", "release RightArrow", "hold LeftArrow", "frames 8", "release LeftArrow");
 		Assert.True(TrackMgr.Inst.collectiblesCollected > 0);
-		Assert.True(CycleStatus.Inst.energy > 0.6f);
 		Assert.NotEmpty(Object.FindObjectsOfType(typeof(CivilianTraffic)));
 		Game.Run("wait 0.5");
+		Assert.True(CycleStatus.Inst.energy > 0.6f);
 		Assert.True(CycleStatus.Inst.Actuator.output.isBoosting);
 		Assert.True(Camera.main.fieldOfView > 70);
 		Transform player = CycleStatus.Inst.transform;
