@@ -398,3 +398,61 @@ public class AchievementTests
 		return GUI.Screen[GUI.Screen.IndexOf(shown[0]) + 1].content;
 	}
 }
+
+public class SurvivalTests
+{
+	[Fact]
+	public void SurvivalStreamsFittingPiecesBuffersUnloadsAndEndsAsAWinByDistance()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		UnlockMgr.Inst.UnlockTrack("UrbanEasySurvival", false);
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Survival", "click Btn_Go", "wait 4", "key Space");
+		bool buffered = false;
+		for (int i = 0; i < 60; i++)
+		{
+			Engine.Step();
+			buffered |= Game.Drawn("Buffering") != null && Time.timeScale == 0;
+		}
+		Assert.True(buffered);
+		Assert.True(TrackMgr.Inst.NextModIndex >= 6);
+		TrackMod[] mods = System.Array.ConvertAll(Object.FindObjectsOfType(typeof(TrackMod)), o => (TrackMod)o);
+		foreach (TrackMod a in mods)
+			foreach (TrackMod b in mods)
+				Assert.True(a == b || a.Bounds.IsDisjoint(b.Bounds));
+		Game.Run("wait 7", "hold UpArrow", "wait 1");
+		Assert.NotNull(Game.Drawn("Distance"));
+		Game.Run("wait 15");
+		Assert.True(TrackMgr.Inst.HeadModIndex > 0);
+		Assert.True(TrackMgr.Inst.HasWon);
+		Assert.NotNull(Game.Drawn("Run complete"));
+		Assert.Contains(GUI.Screen, e => e.content.EndsWith(" km"));
+		Assert.True(TrackMgr.Inst.winBonus > 0);
+	}
+}
+
+public class ArenaTests
+{
+	[Fact]
+	public void ArenaShowsItsGoalCountsLapsAndIsWonAfterThree()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		UnlockMgr.Inst.UnlockTrack("Arena", false);
+		CustomizationMgr.Inst.SetTrackChoice(3);
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4", "key Space", "wait 1");
+		Assert.NotNull(Game.Drawn("Complete three laps"));
+		Game.Run("wait 6", "hold LeftArrow");
+		bool secondLap = false;
+		for (int i = 0; i < 600 && !TrackMgr.Inst.HasWon; i++)
+		{
+			// a rider on the arena's circle taps the throttle to keep a speed it can turn at
+			Engine.SetKey(KeyCode.UpArrow, CycleStatus.Inst.Actuator.output.speed < 25);
+			Engine.Step();
+			secondLap |= Game.Drawn("Lap") != null && Game.Drawn("2") != null;
+		}
+		Assert.True(secondLap);
+		Assert.Equal(3, TrackMgr.Inst.currentLap);
+		Assert.True(TrackMgr.Inst.HasWon);
+	}
+}

@@ -316,3 +316,18 @@ public class TrailRuleTests
 		Assert.True(traffic.ReachedLimit());
 	}
 }
+
+public class ModeRuleTests
+{
+	[Fact]
+	public void AZeroLapArenaPlaysAsSurvivalAndALappedOneAsASimulation()
+	{
+		Game.Managers();
+		LCGame.Inst.LoadTrack("ArenaSurvival");
+		Assert.True(LCGame.Inst.SurvivalMode);
+		LCGame.Inst.LoadTrack("Arena");
+		Assert.False(LCGame.Inst.SurvivalMode);
+		LCGame.Inst.LoadTrack("UrbanEasySurvival");
+		Assert.True(LCGame.Inst.SurvivalMode);
+	}
+}
