@@ -18,10 +18,16 @@ static class Game
 	// a first start, as a user makes it: a fresh process with no saved data
 	public static void Start(bool demo)
 	{
+		File.Delete(Save);
+		Restart(demo);
+	}
+
+	// a start that finds what the last one stored
+	public static void Restart(bool demo)
+	{
 		typeof(MainMenuFX).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		Output = new List<string>();
 		Engine.Output = Output.Add;
-		File.Delete(Save);
 		Player.Start(Save, 0, demo);
 	}
 

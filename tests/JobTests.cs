@@ -456,3 +456,76 @@ public class ArenaTests
 		Assert.True(TrackMgr.Inst.HasWon);
 	}
 }
+
+public class ProgressTests
+{
+	[Fact]
+	public void TheNextStartLoadsTracksRiderQualityAndDerezCount()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		UnlockMgr.Inst.UnlockTrack("UrbanMed", false);
+		AchievementMgr.Inst.BlackGuardDerezzed(1);
+		Game.Run("click Btn_Quality", "wait 1", "click Btn_Lite", "click Btn_Ok", "click Btn_Play", "wait 1", "click Btn_GenderFemale", "frames 3", "click Btn_ColorBlue", "click Btn_Go");
+
+		Game.Restart(false);
+		Game.Run("wait 6");
+		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
+		Assert.False(LCGame.Inst.FindTrack("UrbanHard").isUnlocked);
+		Assert.Equal(CustomizationMgr.Gender.Female, CustomizationMgr.Inst.gender);
+		Assert.Equal(2, CustomizationMgr.Inst.glowColor);
+		Assert.Equal(CustomizationMgr.RenderMode.Light, CustomizationMgr.Inst.renderMode);
+		Assert.Equal(QualityLevel.Fastest, QualitySettings.currentLevel);
+		Assert.Equal(1 << 6, AchievementMgr.Inst.ToMask);
+	}
+}
+
+public class PortalTests
+{
+	[Fact]
+	public void RacesAreReportedAndThePortalsPauseAndVolumeReachTheGame()
+	{
+		Game.Race(false);
+		Assert.Contains("portal: startGame(1, 0, 0, simulation, time)", Game.Output);
+		Game.Run("portal pause on", "wait 1");
+		Assert.Equal(0, Time.timeScale);
+		Game.Run("click Btn_Resume", "wait 1");
+		Assert.Equal(0, Time.timeScale);
+		Game.Run("portal pause off", "click Btn_Resume", "wait 1");
+		Assert.True(Time.timeScale > 0);
+		Game.Run("portal volume 0.5");
+		Assert.Equal(0.5f, AudioListener.volume);
+		Game.Run("click Btn_Mute");
+		Assert.Equal(0, AudioListener.volume);
+		Game.Run("click Btn_MuteOff");
+		Assert.Equal(0.5f, AudioListener.volume);
+		CycleStatus.Inst.DrainEnergy(1);
+		Game.Run("wait 2", "click Btn_MainMenu", "wait 1");
+		Assert.Contains(Game.Output, line => line.StartsWith("portal: endGame(1, ") && line.EndsWith(", simulation, time)"));
+	}
+}
+
+public class MusicTests
+{
+	static List<string> Playing()
+	{
+		List<string> playing = new List<string>();
+		foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource)))
+			if (((AudioSource)o).isPlaying && ((AudioSource)o).clip.name.Contains("Music")) playing.Add(((AudioSource)o).clip.name);
+		return playing;
+	}
+
+	[Fact]
+	public void TheMenuPlaysItsFirstTrackThenOthersAndARacePlaysItsOwnUntilLeft()
+	{
+		Game.Start(false);
+		Game.Run("wait 6");
+		Assert.Equal(new[] { "MenuMusic1" }, Playing());
+		Game.Run("wait 90");
+		Assert.Single(Playing());
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4");
+		Assert.Equal(new[] { "MusicUrbanEasy" }, Playing());
+		Game.Run("key Space", "wait 7", "key Escape", "wait 1", "click Btn_MainMenu", "wait 1", "click Btn_Yes", "wait 3");
+		Assert.Equal(new[] { "MenuMusic1" }, Playing());
+	}
+}
