@@ -28,7 +28,6 @@ namespace UnityEngine
 		{
 			public string kind, content;
 			public Rect rect;
-			public int depth;
 			public float alpha;
 		}
 
@@ -90,7 +89,7 @@ namespace UnityEngine
 
 		static Entry Record(string kind, string content, Rect position)
 		{
-			Entry e = new Entry { kind = kind, content = content, rect = ToScreen(position), depth = depth, alpha = color.a };
+			Entry e = new Entry { kind = kind, content = content, rect = ToScreen(position), alpha = color.a };
 			sDrawing.Add(e);
 			return e;
 		}

@@ -167,8 +167,7 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 		public float suspensionDistance = 0.1f;
-		public float spring = 150f;
-		public float damper = 15f;
+		const float Spring = 150f, Damper = 15f;
 		public WheelFrictionCurve forwardFriction;
 		public WheelFrictionCurve sidewaysFriction;
 		bool mGrounded;
@@ -200,7 +199,7 @@ namespace UnityEngine
 				mHit = new WheelHit { point = transform.position + t * down, normal = normal, forwardDir = forward, sidewaysDir = Vector3.Cross(normal, forward), collider = box };
 			}
 			if (mGrounded && body && !body.isKinematic)
-				body.AddForce(mHit.normal * (spring * (reach - nearest) - damper * Vector3.Dot(body.velocity, mHit.normal)), ForceMode.Acceleration);
+				body.AddForce(mHit.normal * (Spring * (reach - nearest) - Damper * Vector3.Dot(body.velocity, mHit.normal)), ForceMode.Acceleration);
 		}
 	}
 
