@@ -114,12 +114,8 @@ public static class MainMenu
 		Animation cameraTrack = cameraIntro.AddComponent<Animation>();
 		cameraTrack.AddClip("MainMenuCameraTrack", 3);
 
-		GameObject ground = Scenes.Child(null, "Ground", 0, 0, 0);
+		GameObject ground = Scenes.Ground(0, 10);
 		ground.transform.localScale = new Vector3(10, 1, 10);
-		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
-		ground.AddComponent<MeshFilter>().sharedMesh = Scenes.Asset<Mesh>("Plane");
-		ground.AddComponent<HDReflectionFX>().fallbackMaterial = Scenes.Asset<Material>("GroundFallback");
-		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(10, 0, 10));
 
 		GameObject menu = Scenes.Child(null, "MainMenu", 0, 0, 0);
 		MainMenuFX fx = menu.AddComponent<MainMenuFX>();

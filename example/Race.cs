@@ -72,23 +72,25 @@ public static class Race
 		return screen;
 	}
 
-	// a track's root scene: its manager and the main camera
-	static void Root(GameObject track, float rolling)
+	// the main camera with its fade
+	static GameObject Camera()
 	{
 		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
 		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
+		camera.AddComponent<UnityEngine.Camera>();
 		camera.AddComponent<CameraFadeFX>();
+		return camera;
+	}
+
+	// a track's root scene: its manager and the main camera
+	static void Root(GameObject track, float rolling)
+	{
+		Camera();
 		GameObject mgr = (GameObject)Object.Instantiate(track);
 		mgr.name = "Track";
 		mgr.GetComponent<TrackMgr>().rollingStartThrottle = rolling;
 		// the ground under the whole track, following the camera
-		GameObject ground = Scenes.Child(null, "Ground", 0, -0.05f, 0);
-		ground.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Asset<Material>("Ground");
-		ground.AddComponent<MeshFilter>().sharedMesh = Scenes.Asset<Mesh>("Plane");
-		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(1000, 0, 1000));
-		ground.AddComponent<HDReflectionFX>().fallbackMaterial = Scenes.Asset<Material>("GroundFallback");
-		ground.AddComponent<TrackFloorFX>();
+		Scenes.Ground(-0.05f, 1000).AddComponent<TrackFloorFX>();
 	}
 
 	// a track piece's scene: its TrackMod with the piece's data, a floor box, the player's start,
@@ -315,10 +317,7 @@ public static class Race
 		new GameObject("Trampoline").AddComponent<Trampoline>();
 		Scenes.Child(null, "CamStart", 0, 10, -20);
 		Scenes.Child(null, "CamEnd", 0, 5, 10);
-		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraFadeFX>();
+		GameObject camera = Camera();
 		CameraPan pan = camera.AddComponent<CameraPan>();
 		pan.panOverSeconds = 3;
 		pan.fadeInTime = 0.5f;

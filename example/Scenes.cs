@@ -23,6 +23,17 @@ public static class Scenes
 		return clip;
 	}
 
+	// the ground under a scene: a plane of that width with the floor's mirror
+	public static GameObject Ground(float y, float width)
+	{
+		GameObject ground = Child(null, "Ground", 0, y, 0);
+		ground.AddComponent<MeshRenderer>().sharedMaterial = Asset<Material>("Ground");
+		ground.AddComponent<MeshFilter>().sharedMesh = Asset<Mesh>("Plane");
+		ground.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(width, 0, width));
+		ground.AddComponent<HDReflectionFX>().fallbackMaterial = Asset<Material>("GroundFallback");
+		return ground;
+	}
+
 	// a sound on its own object under a parent
 	public static AudioSource Sound(GameObject parent, string clip, float length)
 	{
