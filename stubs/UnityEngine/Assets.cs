@@ -145,6 +145,8 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static QualityLevel currentLevel = QualityLevel.Good;
+
+		internal static void Reset() { currentLevel = QualityLevel.Good; }
 	}
 
 	public static class GL

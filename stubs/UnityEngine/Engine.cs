@@ -40,7 +40,7 @@ namespace UnityEngine
 			sObjects.Clear(); sCoroutines.Clear(); sPendingDestroy.Clear(); sPendingLoads.Clear();
 			sLevels.Clear(); sBundles.Clear(); sBuilding = null; sPrefabDepth = 0; sFixedBacklog = 0;
 			Errors.Clear(); Frame = 0; LevelName = null;
-			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); GUI.Reset(); Physics.Reset();
+			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); GUI.Reset(); Physics.Reset(); QualitySettings.Reset();
 			AudioListener.volume = 1f; AudioListener.pause = false;
 			Random.seed = 0;
 		}

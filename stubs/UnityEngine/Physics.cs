@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics, plainly (see shared/DESIGN.md "Physics, plainly"): rigidbodies
 // integrate their forces, wheels cast down and spring their bodies up, boxes overlap and send
-// trigger and collision messages; no joints, friction or collision response.
+// trigger and collision messages, a body's box is pushed out of solid boxes without a body; no
+// joints, friction, bounce or body-against-body response.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -124,25 +125,42 @@ namespace UnityEngine
 		// the separating axis test of two oriented boxes
 		internal bool Overlaps(BoxCollider other)
 		{
+			Vector3 push;
+			return Depth(other, out push) >= 0f;
+		}
+
+		// how deep two oriented boxes overlap along the shallowest axis (negative where they are
+		// apart), and that axis pointing from the other box to this one
+		internal float Depth(BoxCollider other, out Vector3 push)
+		{
 			Vector3 d = other.WorldCenter - WorldCenter, ha = HalfSize, hb = other.HalfSize;
-			if (d.magnitude > ha.magnitude + hb.magnitude) return false;
+			push = Vector3.zero;
+			if (d.magnitude > ha.magnitude + hb.magnitude) return -1f;
 			List<Vector3> axes = new List<Vector3>(15);
 			for (int i = 0; i < 3; i++) { axes.Add(Axis(i)); axes.Add(other.Axis(i)); }
 			for (int i = 0; i < 3; i++)
 				for (int j = 0; j < 3; j++)
 					axes.Add(Vector3.Cross(Axis(i), other.Axis(j)));
+			float depth = float.MaxValue;
 			foreach (Vector3 axis in axes)
 			{
 				if (axis.sqrMagnitude < 1E-8f) continue;
+				Vector3 n = axis.normalized;
 				float ra = 0f, rb = 0f;
 				for (int i = 0; i < 3; i++)
 				{
-					ra += At(ha, i) * Mathf.Abs(Vector3.Dot(Axis(i), axis));
-					rb += At(hb, i) * Mathf.Abs(Vector3.Dot(other.Axis(i), axis));
+					ra += At(ha, i) * Mathf.Abs(Vector3.Dot(Axis(i), n));
+					rb += At(hb, i) * Mathf.Abs(Vector3.Dot(other.Axis(i), n));
 				}
-				if (Mathf.Abs(Vector3.Dot(d, axis)) > ra + rb) return false;
+				float over = ra + rb - Mathf.Abs(Vector3.Dot(d, n));
+				if (over < 0f) return over;
+				if (over < depth)
+				{
+					depth = over;
+					push = Vector3.Dot(d, n) > 0f ? -n : n;
+				}
 			}
-			return true;
+			return depth;
 		}
 	}
 
@@ -242,7 +260,30 @@ namespace UnityEngine
 			List<BoxCollider> boxes = Live<BoxCollider>();
 			foreach (WheelCollider wheel in Live<WheelCollider>()) wheel.Step(boxes);
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Integrate(dt);
+			PushOut(boxes);
 			Contacts(boxes);
+		}
+
+		// a moving body's solid box leaves the solid boxes without a body along the shallowest axis,
+		// and loses the part of its velocity that goes into them
+		static void PushOut(List<BoxCollider> boxes)
+		{
+			List<BoxCollider> walls = boxes.FindAll(b => !b.isTrigger && !b.Body);
+			foreach (BoxCollider box in boxes)
+			{
+				Rigidbody body = box.Body;
+				if (box.isTrigger || !body || body.isKinematic) continue;
+				foreach (BoxCollider wall in walls)
+				{
+					Vector3 push;
+					if (Ignored(box, wall) || box.Depth(wall, out push) is float depth && depth <= 0f) continue;
+					body.transform.position += depth * push;
+					float into = Vector3.Dot(body.velocity, push);
+					if (into < 0f) body.velocity -= into * push;
+					// held still against the wall, it is at rest, as a sleeping body in Unity
+					if (body.velocity.sqrMagnitude < 1E-8f) body.velocity = Vector3.zero;
+				}
+			}
 		}
 
 		// pairs that start or stop overlapping get their trigger or collision messages

@@ -83,15 +83,22 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; }
 		public static int height { get; private set; }
-		public static bool fullScreen;
+		static bool sFullScreen;
 
-		internal static void Reset() { width = 750; height = 500; fullScreen = false; }
+		// leaving full screen gives the player its page's size back
+		public static bool fullScreen
+		{
+			get { return sFullScreen; }
+			set { if (!value) Reset(); else sFullScreen = true; }
+		}
+
+		internal static void Reset() { width = 750; height = 500; sFullScreen = false; }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
+			sFullScreen = fullscreen;
 		}
 	}
 
