@@ -198,7 +198,7 @@ public class TrackMgr : MonoBehaviour
 			int index = mod.Index - 1;
 	        // Only unloads behind the current mod, and only when at least the head itself is
 	        // behind, so count is at least one.
-	        if (index < mCurrentMod.Index && index <= mModHead) {
+	        if (index < mCurrentMod.Index && index >= mModHead) {
 				int count = index - mModHead + 1;
 				// Unload all mods from out of the play area
 				for (int i = 0; i < count; i ++) {
@@ -584,10 +584,14 @@ public class TrackMgr : MonoBehaviour
 		
 		ResourceMgr.Inst.PushResource(mod.resource);
 		yield return mod.resource.PendingLoad;
-		// While buffering at high priority the add is not awaited, so several pieces can be queued
-		// quickly.
+		// While buffering at high priority the add is not streamed, but the piece must still start,
+		// and so become the tail, before the next piece is checked against it.
 		if (Application.backgroundLoadingPriority == ThreadPriority.High) {
+			int tail = mModTail;
 			mod.resource.AddToLevel(false);
+			while (mModTail == tail) {
+				yield return null;
+			}
 		} else {
 			yield return mod.resource.AddToLevel(true);
 		}

@@ -62,6 +62,12 @@ public class HudUI : MonoBehaviour {
 	}
 	
 	public void Update () {
+		// Last frame's pinned time is released once the animation passes it, handing the layer
+		// back to the normal timeline unless the bars below pin it again.
+		if ((speedBar.time.HasValue) && (anim.time > speedBar.time))
+			speedBar.time = null;
+		if ((energyBar.time.HasValue) && (anim.time > energyBar.time))
+			energyBar.time = null;
 		if (!pauseGui) {
 			float time = 0;
 			if (CycleStatus.Inst) {
@@ -126,12 +132,6 @@ public class HudUI : MonoBehaviour {
 			// reaches the target instead of stopping one short.
 			txtScoreNum.ShowText(MakeIntoScore(Mathf.FloorToInt(visibleScore >= TrackMgr.Inst.Score ? visibleScore : visibleScore + 1)));
 		}
-		// A bar's pinned time is released once the animation passes it, handing the layer back to
-		// the normal timeline.
-		if ((speedBar.time.HasValue) && (anim.time > speedBar.time))
-			speedBar.time = null;
-		if ((energyBar.time.HasValue) && (anim.time > energyBar.time))
-			energyBar.time = null;
 		
 		if (anim.HasClick)
 			if (anim.Click.id == "Btn_FullScreenIcon")

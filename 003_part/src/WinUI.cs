@@ -168,9 +168,9 @@ public class WinUI : MonoBehaviour
 
 	public virtual void LateUpdate()
 	{
-		// showedPopUp makes sure the bonus popup appears only once, including when Start already
-		// showed it in survival.
-		if (!(this.anim.speed <= 1) && !this.showedPopUp)
+		// The bonus popup shows once the intro is back at full speed; showedPopUp makes sure it
+		// appears only once, including when Start already showed it in survival.
+		if (!(this.anim.speed < 1) && !this.showedPopUp)
 		{
 			Vector3 location = this.anim["Txt_TimeNum"].ImageCenter;
 			this.pointsFX.ShowPopup(location, TrackMgr.Inst.winBonus, false);
