@@ -135,7 +135,7 @@ public static class MainMenu
 		ui.audioSourceForUISounds = menu.AddComponent<AudioSource>();
 
 		Ribbon ribbon = menu.AddComponent<Ribbon>();
-		ribbon.ribbonMaterial = Scenes.Asset<Material>("Ribbon");
+		ribbon.ribbonMaterial = Scenes.PlayerGlow;
 		ribbon.roots.top = Scenes.Child(menu, "RibbonTop", -0.9f, 0.5f, 0).transform;
 		ribbon.roots.topStart = Scenes.Child(menu, "RibbonTopStart", -0.6f, 0.5f, 0).transform;
 		ribbon.roots.topEnd = Scenes.Child(menu, "RibbonTopEnd", -1.2f, 0.5f, 0).transform;

@@ -54,6 +54,8 @@ public static class Player
 				break;
 			case "type": GUI.HostType(arg); Engine.Step(); break;
 			case "portal": Portal(arg.Split(' ')); break;
+			// the web page's call to the player
+			case "page": LCGame.Inst.InstructionsVisible(arg == "instructions on"); Engine.Step(); break;
 			default: Engine.Output("unknown command: " + words[0]); break;
 		}
 		return true;

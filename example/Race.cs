@@ -19,8 +19,10 @@ public static class Race
 				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level), hunter, civilian));
 			else
 			{
-				// an arena starts from a standstill, as its first piece already turns
-				float rolling = data.arenaTracks.Exists(t => t.rootScene.name == level) ? 0 : 0.05f;
+				// the rolling start carries the cycle about three pieces before the rider has control:
+				// a track that turns sooner starts from a standstill
+				LCPublishData.Track t = System.Linq.Enumerable.First(Scenes.AllTracks(data), x => x.rootScene.name == level);
+				float rolling = t.mods.Count >= 3 && t.mods.GetRange(0, 3).TrueForAll(m => m.name == "Straight") ? 0.05f : 0;
 				Engine.RegisterLevel(level, () => Root(track, rolling));
 			}
 		}
@@ -72,13 +74,14 @@ public static class Race
 		return screen;
 	}
 
-	// the main camera with its fade
+	// the main camera with its fade and its glow
 	static GameObject Camera()
 	{
 		GameObject camera = Scenes.Child(null, "Main Camera", 0, 10, -20);
 		camera.tag = "MainCamera";
 		camera.AddComponent<UnityEngine.Camera>();
 		camera.AddComponent<CameraFadeFX>();
+		camera.AddComponent<HDGlowFX>();
 		return camera;
 	}
 
@@ -93,7 +96,8 @@ public static class Race
 		Scenes.Ground(-0.05f, 1000).AddComponent<TrackFloorFX>();
 	}
 
-	// a track piece's scene: its TrackMod with the piece's data, a floor box, the player's start,
+	// a track piece's scene: its TrackMod with the piece's data, a floor box, walls on the sides
+	// where the track does not go on, the player's start,
 	// the pan-over's two camera spots, its items on the centre line and its lights, in the piece's
 	// own metres
 	static void Piece(TrackMod.Data data, BlackGuard hunter, CivilianTraffic civilian)
@@ -102,6 +106,14 @@ public static class Race
 		TrackMod mod = piece.AddComponent<TrackMod>();
 		mod.data = data.Clone();
 		Scenes.Child(piece, "Floor", Voxel / 2, -0.5f, Voxel / 2).AddComponent<BoxCollider>().size = new Vector3(Voxel, 1, Voxel);
+		foreach (VoxelAABB.Side side in new[] { VoxelAABB.Side.West, VoxelAABB.Side.East, VoxelAABB.Side.North })
+		{
+			if (side == data.exitSide) continue;
+			// thick and deep, so that a step at top speed can't carry a cycle through
+			bool north = side == VoxelAABB.Side.North;
+			GameObject wall = Scenes.Child(piece, side + "Wall", north ? Voxel / 2 : side == VoxelAABB.Side.West ? 2.5f : Voxel - 2.5f, 1, north ? Voxel - 2.5f : Voxel / 2);
+			wall.AddComponent<BoxCollider>().size = north ? new Vector3(Voxel, 10, 5) : new Vector3(5, 10, Voxel);
+		}
 		mod.playerStartLocation = Scenes.Child(piece, "PlayerStart", Voxel / 2, 0.2f, 5).transform;
 		mod.panOverStartLocation = Scenes.Child(piece, "PanOverStart", Voxel / 2, 25, -10).transform;
 		mod.panOverStartLocation.localRotation = Quaternion.Euler(30, 0, 0);
@@ -109,16 +121,21 @@ public static class Race
 
 		RechargeTile recharge = Trigger(piece, "RechargeTile", 10, 12).AddComponent<RechargeTile>();
 		recharge.energySound = Scenes.Sound(recharge.gameObject, "Energy", 1);
-		GameObject control = Scenes.Child(piece, "CollectableControl", Voxel / 2, 0, 17.5f);
-		CollectableControl respawn = control.AddComponent<CollectableControl>();
-		respawn.respawnTime = 10;
-		respawn.collectable = Trigger(control, "Collectable", 0, 2);
-		respawn.collectable.transform.localPosition = new Vector3(0, 1, 0);
-		Collectable collectable = respawn.collectable.AddComponent<Collectable>();
-		collectable.pointsSimulation = 5000;
-		collectable.pointsSurvival = 2500;
-		respawn.collectable.AddComponent<MeshRenderer>();
-		respawn.collectable.AddComponent<SpinFX>().speed = 90;
+		// the finish, whose entry wins the race, holds no collectable
+		if (data.id != "Finish")
+		{
+			GameObject control = Scenes.Child(piece, "CollectableControl", Voxel / 2, 0, 17.5f);
+			CollectableControl respawn = control.AddComponent<CollectableControl>();
+			respawn.respawnTime = 10;
+			respawn.collectable = Trigger(control, "Collectable", 0, 2);
+			respawn.collectable.transform.localPosition = new Vector3(0, 1, 0);
+			Collectable collectable = respawn.collectable.AddComponent<Collectable>();
+			// points on the scale the ranks are given by: millions
+			collectable.pointsSimulation = 500000;
+			collectable.pointsSurvival = 250000;
+			respawn.collectable.AddComponent<MeshRenderer>();
+			respawn.collectable.AddComponent<SpinFX>().speed = 90;
+		}
 		// the boost is just right of the centre line: a rider steers onto it
 		BoostTile boost = Trigger(piece, "BoostTile", 28, 4).AddComponent<BoostTile>();
 		boost.transform.localPosition = new Vector3(20.3f, 0.5f, 28);
@@ -171,11 +188,14 @@ public static class Race
 	{
 		GameObject hunter = new GameObject("Hunter");
 		Wheels(hunter);
+		// the drive closes mass × fixed step of the gap to its speed each step: all of it
+		hunter.rigidbody.mass = 1 / Time.fixedDeltaTime;
 		TrackSensor sensor = hunter.AddComponent<TrackSensor>();
 		BlackGuard guard = hunter.AddComponent<BlackGuard>();
 		hunter.GetComponent<Vehicle>().sampler = sensor;
 		guard.perlinNoise = new Noise { frequency = 0.2f, amplitude = 0.02f };
 		guard.whiskerOrigin = Scenes.Child(hunter, "Whisker", 0, 0.8f, 1.2f).transform;
+		guard.whiskerDistance = 10;
 		Trail(hunter.GetComponent<Ribbon>());
 		Dress(hunter.AddComponent<CycleFX>());
 		return hunter;
@@ -186,6 +206,7 @@ public static class Race
 	{
 		GameObject car = new GameObject("Civilian");
 		Wheels(car);
+		car.rigidbody.mass = 1 / Time.fixedDeltaTime;
 		car.AddComponent<CivilianTraffic>();
 		return car;
 	}
@@ -245,14 +266,16 @@ public static class Race
 			actuator.engine.maxTurn = 120;
 			CycleStatus status = cycle.AddComponent<CycleStatus>();
 			status.energyConsumptionPerSecond = 0.2f;
-			status.blackGuardPointsSimulation = 1000;
-			status.blackGuardPointsSurvival = 500;
+			status.blackGuardPointsSimulation = 150000;
+			status.blackGuardPointsSurvival = 75000;
 			status.cheerSound1 = Scenes.Sound(cycle, "Cheer", 2);
 			BoxCollider neighborhood = Scenes.Child(cycle, "PlayerNeighborhood", 0, 0, 0).AddComponent<BoxCollider>();
 			neighborhood.isTrigger = true;
 			neighborhood.size = new Vector3(2 * Voxel, Voxel, 2 * Voxel);
 
-			Trail(cycle.AddComponent<Ribbon>());
+			Ribbon trail = cycle.AddComponent<Ribbon>();
+			Trail(trail);
+			trail.ribbonMaterial = Scenes.PlayerGlow;
 
 			GameObject cameras = Scenes.Child(cycle, "CameraLocationsContainer", 0, 0, 0);
 			Scenes.Child(cameras, "CameraNearLocation", 0, 2, -5);

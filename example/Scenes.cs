@@ -82,8 +82,12 @@ public static class Scenes
 		}).GetComponent<AnimationFX>();
 	}
 
+	// the glow the player's own cycle renders with: its trail in the race and the menu bike's
+	public static Material PlayerGlow;
+
 	public static void Register(bool demo)
 	{
+		PlayerGlow = Asset<Material>("PlayerGlow");
 		LCPublishData data = PublishData(demo);
 		MainMenu.Register();
 		Race.Register(data);
@@ -98,14 +102,15 @@ public static class Scenes
 		});
 	}
 
-	static IEnumerable<LCPublishData.Track> AllTracks(LCPublishData data)
+	public static IEnumerable<LCPublishData.Track> AllTracks(LCPublishData data)
 	{
 		foreach (LCPublishData.Track t in data.tracks) yield return t;
 		foreach (LCPublishData.Track t in data.survivalTracks) yield return t;
 		foreach (LCPublishData.Track t in data.arenaTracks) yield return t;
 	}
 
-	// the track pieces: a straight, a left and a right turn, one voxel each
+	// the track pieces: a straight, a left and a right turn, one voxel each, and the straight that
+	// ends an ordinary track
 	static TrackMod.Data Piece(string id, VoxelAABB.Side exitSide, int exitPosition)
 	{
 		return new TrackMod.Data { id = id, type = TrackMod.Type.Urban, exitSide = exitSide, exitPosition = exitPosition };
@@ -115,6 +120,7 @@ public static class Scenes
 		Piece("Straight", VoxelAABB.Side.North, 0),
 		Piece("Left", VoxelAABB.Side.West, 0),
 		Piece("Right", VoxelAABB.Side.East, 1),
+		Piece("Finish", VoxelAABB.Side.North, 0),
 	};
 
 	// the tracks of JOBS "Content": five pairs, or a single ordinary track in the demo
@@ -126,12 +132,12 @@ public static class Scenes
 
 		LCPublishData data = ScriptableObject.CreateInstance(typeof(LCPublishData)) as LCPublishData;
 		data.name = "PublishData";
-		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run(string.Join(" ", System.Linq.Enumerable.Repeat("Straight", 16)))));
+		data.tracks.Add(Track<LCPublishData.Track>("UrbanEasy", 1, "", "", run(string.Join(" ", System.Linq.Enumerable.Repeat("Straight", 15)) + " Finish")));
 		if (!demo)
 		{
-			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Left Straight Left Right Straight Straight")));
-			data.tracks.Add(Track<LCPublishData.Track>("UrbanHard", 3, "UrbanMed", "", run("Straight Left Right Left Right Straight Left Straight Right Straight")));
-			LCPublishData.Track secret = Track<LCPublishData.Track>("UrbanSecret", 5, "", "", run("Straight Right Left Straight Left Right Straight"));
+			data.tracks.Add(Track<LCPublishData.Track>("UrbanMed", 2, "UrbanEasy", "", run("Straight Right Left Straight Left Right Straight Finish")));
+			data.tracks.Add(Track<LCPublishData.Track>("UrbanHard", 3, "UrbanMed", "", run("Straight Left Right Left Right Straight Left Straight Right Finish")));
+			LCPublishData.Track secret = Track<LCPublishData.Track>("UrbanSecret", 5, "", "", run("Straight Right Left Straight Left Right Finish"));
 			secret.unlockedByDefault = false;
 			data.tracks.Add(secret);
 			foreach (string sim in new[] { "UrbanEasy", "UrbanMed", "UrbanHard" })
@@ -197,7 +203,7 @@ public static class Scenes
 		custom.palette = new[] { new Color(0, 0.8f, 0.8f, 1), new Color(0.2f, 1, 0.2f, 1), new Color(0.2f, 0.4f, 1, 1) };
 		custom.blackGuardColor = new Color(1, 0.4f, 0, 1);
 		custom.secretColor = new Color(1, 0.85f, 0.2f, 1);
-		custom.playerMaterials = new[] { Asset<Material>("PlayerGlow") };
+		custom.playerMaterials = new[] { PlayerGlow };
 		custom.grounds = new[] { Asset<Material>("Ground") };
 		root.AddComponent<AchievementMgr>();
 		root.AddComponent<CyteraMgr>();
