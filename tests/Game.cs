@@ -16,19 +16,19 @@ static class Game
 	public static readonly string Save = Path.Combine(Path.GetTempPath(), "lightcycle-test.save");
 
 	// a first start, as a user makes it: a fresh process with no saved data
-	public static void Start(bool demo)
+	public static void Start(bool demo, int seed = 0)
 	{
 		File.Delete(Save);
-		Restart(demo);
+		Restart(demo, seed);
 	}
 
 	// a start that finds what the last one stored
-	public static void Restart(bool demo)
+	public static void Restart(bool demo, int seed = 0)
 	{
 		typeof(MainMenuFX).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		Output = new List<string>();
 		Engine.Output = Output.Add;
-		Player.Start(Save, 0, demo);
+		Player.Start(Save, seed, demo);
 	}
 
 	// runs the example's commands
@@ -44,6 +44,30 @@ static class Game
 		Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next");
 		if (!demo) Run("click Btn_Simulation");
 		Run("click Btn_Go", "wait 4", "key Space", "wait 7");
+	}
+
+	// a rider's hands for one frame: the throttle up to a speed, and the arrow that turns the cycle
+	// towards the middle of the track ahead
+	public static void Steer(float speed)
+	{
+		Transform cycle = CycleStatus.Inst.transform;
+		FlowFieldSensor flow = cycle.GetComponent<FlowFieldSensor>();
+		Vector3 ahead = flow.direction + 2 * (flow.smoothedParam.v - 0.5f) * Vector3.Cross(flow.direction, Vector3.up);
+		float turn = Vector3.Cross(cycle.forward, ahead.normalized).y;
+		Engine.SetKey(KeyCode.UpArrow, CycleStatus.Inst.Actuator.output.speed < speed);
+		Engine.SetKey(KeyCode.RightArrow, turn > 0.3f);
+		Engine.SetKey(KeyCode.LeftArrow, turn < -0.3f);
+	}
+
+	// rides until the race is over or the frames have run, then lets go of the keys
+	public static void Ride(float speed, int frames)
+	{
+		for (int i = 0; i < frames && CycleStatus.Inst && !TrackMgr.Inst.HasWon; i++)
+		{
+			Steer(speed);
+			Engine.Step();
+		}
+		Run("release UpArrow", "release LeftArrow", "release RightArrow");
 	}
 
 	// what the last frame drew under that content, or null

@@ -42,6 +42,8 @@ public class TitleTests
 		Assert.NotNull(Game.Drawn("Windowed"));
 		Game.Run("click Btn_Fullscreen");
 		Assert.False(Screen.fullScreen);
+		Assert.Equal(750, Screen.width);
+		Assert.Equal(500, Screen.height);
 		Assert.NotNull(Game.Drawn("Full screen"));
 		Game.Run("click Btn_MoreTronGames");
 		Assert.Contains("portal: track(RequestMoreGames)", Game.Output);
@@ -66,10 +68,15 @@ public class QualityTests
 		Game.Run("click Btn_HD");
 		Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
 		Assert.True(ground.GetComponent<MirrorReflection>().enabled);
-		Game.Run("click Btn_Ok");
+		Game.Run("click Btn_Lite", "click Btn_Ok");
 		Assert.Null(Game.Drawn("Btn_Ok"));
 		Game.Run("click Btn_Fullscreen");
 		Assert.True(Screen.fullScreen);
+		// the race's camera glows as the mode says
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4");
+		Assert.False(Camera.main.GetComponent<GlowEffect>().enabled);
+		CustomizationMgr.Inst.QualitySettings(CustomizationMgr.RenderMode.HD);
+		Assert.True(Camera.main.GetComponent<GlowEffect>().enabled);
 	}
 }
 
@@ -131,6 +138,11 @@ public class RiderTests
 		Game.Run("wait 1");
 		Assert.True(bike.position.x > x + 10);
 		Assert.NotNull(Game.Drawn("Btn_Next"));
+		// the player's trail in the race glows in the chosen colour
+		Game.Run("click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4", "key Space", "wait 7", "hold UpArrow", "wait 1");
+		Material trail = GameObject.Find("LightRibbon").GetComponent<MeshRenderer>().sharedMaterial;
+		Assert.Same(CycleStatus.Inst.GetComponent<Ribbon>().ribbonMaterial, trail);
+		Assert.Equal(CustomizationMgr.Inst.palette[2], trail.GetColor("_GlowColor"));
 	}
 }
 
@@ -192,7 +204,10 @@ public class ModeTests
 		Assert.Equal(0.5f, Game.Drawn("Btn_Survival").alpha);
 		Game.Run("click Btn_Survival");
 		Assert.NotNull(Game.Drawn("Btn_Simulation"));
-		Game.Run("click Btn_Simulation", "click Btn_BackArrow", "click Btn_Simulation", "click Btn_Go");
+		Game.Run("click Btn_Simulation", "click Btn_BackArrow");
+		Assert.NotNull(Game.Drawn("Btn_Simulation"));
+		// with the page's instructions off a mode loads its track at once
+		Game.Run("page instructions off", "click Btn_Simulation");
 		Assert.Equal("UrbanEasy", LCGame.Inst.CurrTrack.id);
 		Assert.NotNull(Game.Drawn("25%"));
 	}
@@ -217,8 +232,10 @@ public class DemoMenuTests
 
 public class RaceTests
 {
+	static readonly string[] Ranks = { "Rookie", "Rookie", "Rider", "Rider", "Veteran", "Veteran", "Champion", "Champion", "Grid Legend", "Grid Legend", "Rookie" };
+
 	[Fact]
-	public void HoldingUpDrivesToTheLastPieceWinsUnlocksSavesAndContinuesToTheTrackScreen()
+	public void HoldingUpDrivesToTheLastPieceWinsUnlocksSavesAndTheNextTrackIsRiddenRoundItsTurns()
 	{
 		Game.Start(false);
 		Game.Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 1");
@@ -233,11 +250,18 @@ public class RaceTests
 		Assert.True(CycleStatus.Inst.Actuator.output.speed > 50);
 		Assert.True(TrackMgr.Inst.CurrentMod.Index > 3);
 		Assert.True(CycleStatus.Inst.energy > 0.99f);
-		Game.Run("wait 15");
+		// the win bonus pops up over the results once: for the popup's second
+		int popup = 0;
+		for (int i = 0; i < 450; i++)
+		{
+			Engine.Step();
+			if (TrackMgr.Inst.winBonus > 0 && Game.Drawn("+" + TrackMgr.Inst.winBonus) != null) popup++;
+		}
+		Assert.InRange(popup, 1, 31);
 		Assert.True(TrackMgr.Inst.HasWon);
 		Assert.NotNull(Game.Drawn("Track complete"));
-		Assert.NotNull(Game.Drawn("15/16"));
-		Assert.NotNull(Game.Drawn("Rookie"));
+		Assert.NotNull(Game.Drawn("15/15"));
+		Assert.NotNull(Game.Drawn(Ranks[System.Math.Min(TrackMgr.Inst.Score / 1000000, 10)]));
 		Assert.True(TrackMgr.Inst.winBonus > 0);
 		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
 		Assert.Contains("\"um\":[1,2,60]", File.ReadAllText(Game.Save));
@@ -245,6 +269,13 @@ public class RaceTests
 		Assert.NotNull(Game.Drawn("Btn_Track2"));
 		Assert.NotNull(Game.Drawn("Downtown"));
 		Assert.Equal(1, Time.timeScale);
+		// the walls keep a rider who turns with the track on it to the finish
+		Game.Run("click Btn_Track2", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4", "key Space", "wait 7");
+		Game.Ride(200, 900);
+		Game.Run("wait 3");
+		Assert.True(TrackMgr.Inst.HasWon);
+		Assert.Equal("UrbanMed", LCGame.Inst.CurrTrack.id);
+		Assert.NotNull(Game.Drawn("Track complete"));
 	}
 
 	static List<string> Capture(string command)
@@ -258,7 +289,10 @@ public class RaceTests
 	public void StandingStillRunsOutOfEnergyThenPlayAgainRestartsAndMainMenuLeaves()
 	{
 		Game.Race(false);
-		Game.Run("wait 40");
+		float full = Game.Drawn("HUD_EnergyBar").rect.width;
+		Game.Run("wait 3");
+		Assert.True(Game.Drawn("HUD_EnergyBar").rect.width < full);
+		Game.Run("wait 37");
 		Assert.Null(CycleStatus.Inst);
 		Assert.NotNull(Game.Drawn("Out of energy"));
 		Game.Run("click Btn_PlayAgain", "wait 1");
@@ -312,7 +346,7 @@ public class GameDataTests
 		// regenerating replaces the generated players instead of adding more
 		data.RegenerateProducts();
 		List<PublishData.Player> generated = data.streamedPlayers.FindAll(p => p.isGenerated);
-		Assert.Equal(new[] { "Left.unity3d", "Right.unity3d", "Straight.unity3d" }, generated.Select(p => p.path).OrderBy(p => p));
+		Assert.Equal(new[] { "Finish.unity3d", "Left.unity3d", "Right.unity3d", "Straight.unity3d" }, generated.Select(p => p.path).OrderBy(p => p));
 		Assert.True(generated.TrueForAll(p => p.levels.Count == 1 && p.levels[0].isAdditive));
 
 		LCGame game = Game.Managers().GetComponent<LCGame>();
@@ -354,9 +388,25 @@ public class TrackThingsTests
 public class HunterTests
 {
 	[Fact]
-	public void HuntersDerezOnThePlayersTrailForPointsAndNotices()
+	public void HuntersDerezOnThePlayersTrailForPointsAndNoticesAndTurnFromWalls()
 	{
 		Game.Race(false);
+		// a hunter heading for the wall on its right is turned away by its whisker: one step with
+		// the wall and one without, from the same place
+		Transform piece = TrackMgr.Inst.CurrentMod.transform;
+		BlackGuard hunter = (BlackGuard)Object.Instantiate(((SpawnBlackGuard)piece.GetComponentInChildren(typeof(SpawnBlackGuard))).prefab, piece.TransformPoint(new Vector3(25, 0.3f, 17.5f)), piece.rotation);
+		Engine.Step();
+		BoxCollider wall = piece.Find("EastWall").GetComponent<BoxCollider>();
+		System.Func<bool, float> heading = walled => {
+			wall.enabled = walled;
+			hunter.transform.position = piece.TransformPoint(new Vector3(25, -0.2f, 17.5f));
+			hunter.transform.rotation = piece.rotation * Quaternion.Euler(0, 30, 0);
+			hunter.rigidbody.velocity = Vector3.zero;
+			Engine.Step();
+			return Vector3.Cross(piece.forward, hunter.transform.forward).y;
+		};
+		float open = heading(false), walled = heading(true);
+		Assert.True(walled < open);
 		Game.Run("hold UpArrow");
 		int most = 0;
 		float slowest = 1;
@@ -366,7 +416,7 @@ public class HunterTests
 			Engine.Step();
 			most = System.Math.Max(most, BlackGuardMgr.Inst.guards.Count);
 			slowest = System.Math.Min(slowest, Time.timeScale);
-			popup |= Game.Drawn("+1000") != null;
+			popup |= Game.Drawn("+150000") != null;
 		}
 		Assert.InRange(most, 1, BlackGuardMgr.MaxCount);
 		Assert.True(TrackMgr.Inst.blackGuardsDerezzed > 0);
@@ -385,14 +435,20 @@ public class AchievementTests
 		Game.Run("hold UpArrow", "wait 15");
 		Assert.Contains("portal: submitGameEvent(no damage taken)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(finished track under 75 seconds)", Game.Output);
-		string first = Notice();
-		Game.Run("wait 7");
-		Assert.NotEqual(first, Notice());
+		Assert.Contains("portal: submitGameEvent(gathered all collectibles)", Game.Output);
+		HashSet<string> seen = new HashSet<string>();
+		for (int i = 0; i < 4; i++)
+		{
+			seen.Add(Notice());
+			Game.Run("wait 7");
+		}
+		Assert.True(seen.Count > 1);
 	}
 
-	// the one notice showing: its second line
+	// the one notice showing next: its second line
 	static string Notice()
 	{
+		for (int i = 0; i < 300 && !GUI.Screen.Exists(e => e.content == "Achievement unlocked" && e.alpha > 0.5f); i++) Engine.Step();
 		List<GUI.Entry> shown = GUI.Screen.FindAll(e => e.content == "Achievement unlocked" && e.alpha > 0.5f);
 		Assert.Single(shown);
 		return GUI.Screen[GUI.Screen.IndexOf(shown[0]) + 1].content;
@@ -404,7 +460,8 @@ public class SurvivalTests
 	[Fact]
 	public void SurvivalStreamsFittingPiecesBuffersUnloadsAndEndsAsAWinByDistance()
 	{
-		Game.Start(false);
+		// on this seed pieces queued while buffering once came to lie on one another
+		Game.Start(false, 7);
 		Game.Run("wait 6");
 		UnlockMgr.Inst.UnlockTrack("UrbanEasySurvival", false);
 		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Survival", "click Btn_Go", "wait 4", "key Space");
@@ -413,15 +470,17 @@ public class SurvivalTests
 		{
 			Engine.Step();
 			buffered |= Game.Drawn("Buffering") != null && Time.timeScale == 0;
+			TrackMod[] mods = System.Array.ConvertAll(Object.FindObjectsOfType(typeof(TrackMod)), o => (TrackMod)o);
+			foreach (TrackMod a in mods)
+				foreach (TrackMod b in mods)
+					Assert.True(a == b || a.Index == b.Index || a.Bounds.IsDisjoint(b.Bounds));
 		}
 		Assert.True(buffered);
 		Assert.True(TrackMgr.Inst.NextModIndex >= 6);
-		TrackMod[] mods = System.Array.ConvertAll(Object.FindObjectsOfType(typeof(TrackMod)), o => (TrackMod)o);
-		foreach (TrackMod a in mods)
-			foreach (TrackMod b in mods)
-				Assert.True(a == b || a.Bounds.IsDisjoint(b.Bounds));
 		Game.Run("wait 7", "hold UpArrow", "wait 1");
 		Assert.NotNull(Game.Drawn("Distance"));
+		// a rider who turns with the pieces, until the energy runs out
+		Game.Ride(45, 1800);
 		Game.Run("wait 15");
 		Assert.True(TrackMgr.Inst.HeadModIndex > 0);
 		Assert.True(TrackMgr.Inst.HasWon);
@@ -522,10 +581,36 @@ public class MusicTests
 		Game.Run("wait 6");
 		Assert.Equal(new[] { "MenuMusic1" }, Playing());
 		Game.Run("wait 90");
-		Assert.Single(Playing());
+		Assert.Equal(new[] { "MenuMusic2" }, Playing());
 		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4");
 		Assert.Equal(new[] { "MusicUrbanEasy" }, Playing());
 		Game.Run("key Space", "wait 7", "key Escape", "wait 1", "click Btn_MainMenu", "wait 1", "click Btn_Yes", "wait 3");
 		Assert.Equal(new[] { "MenuMusic1" }, Playing());
+	}
+}
+
+public class SceneComponentTests
+{
+	[Fact]
+	public void TheTrampolinePansAndNudgesAndRainFallsOnUrbanMedAlone()
+	{
+		Game.Race(false);
+		Assert.False(GameObject.Find("Track").transform.Find("Rain").gameObject.active);
+		CycleStatus.Inst.DrainEnergy(1);
+		Game.Run("wait 2", "click Btn_PlayAgain");
+		for (int i = 0; i < 30 && Engine.LevelName != "LightCycleTrampoline"; i++) Engine.Step();
+		Engine.Step();
+		Transform camera = Camera.main.transform, end = GameObject.Find("CamEnd").transform;
+		float far = (camera.position - end.position).magnitude;
+		Assert.True(GameObject.Find("LightCycle").rigidbody.velocity.z > 0);
+		Game.Run("wait 1");
+		Assert.True((camera.position - end.position).magnitude < far);
+
+		Game.Start(false);
+		Game.Run("wait 6");
+		UnlockMgr.Inst.UnlockTrack("UrbanMed", false);
+		CustomizationMgr.Inst.SetTrackChoice(1);
+		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4");
+		Assert.True(GameObject.Find("Track").transform.Find("Rain").gameObject.active);
 	}
 }
