@@ -260,18 +260,22 @@ namespace UnityEngine
 			List<BoxCollider> boxes = Live<BoxCollider>();
 			foreach (WheelCollider wheel in Live<WheelCollider>()) wheel.Step(boxes);
 			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Integrate(dt);
-			PushOut(boxes);
-			Contacts(boxes);
+			List<Rigidbody> bodies = boxes.ConvertAll(b => b.Body);
+			PushOut(boxes, bodies);
+			Contacts(boxes, bodies);
 		}
 
 		// a moving body's solid box leaves the solid boxes without a body along the shallowest axis,
 		// and loses the part of its velocity that goes into them
-		static void PushOut(List<BoxCollider> boxes)
+		static void PushOut(List<BoxCollider> boxes, List<Rigidbody> bodies)
 		{
-			List<BoxCollider> walls = boxes.FindAll(b => !b.isTrigger && !b.Body);
-			foreach (BoxCollider box in boxes)
+			List<BoxCollider> walls = new List<BoxCollider>();
+			for (int i = 0; i < boxes.Count; i++)
+				if (!boxes[i].isTrigger && !bodies[i]) walls.Add(boxes[i]);
+			for (int i = 0; i < boxes.Count; i++)
 			{
-				Rigidbody body = box.Body;
+				BoxCollider box = boxes[i];
+				Rigidbody body = bodies[i];
 				if (box.isTrigger || !body || body.isKinematic) continue;
 				foreach (BoxCollider wall in walls)
 				{
@@ -287,10 +291,9 @@ namespace UnityEngine
 		}
 
 		// pairs that start or stop overlapping get their trigger or collision messages
-		static void Contacts(List<BoxCollider> boxes)
+		static void Contacts(List<BoxCollider> boxes, List<Rigidbody> bodies)
 		{
 			sTouching.RemoveWhere(p => !p.Item1.Live || !p.Item2.Live);
-			List<Rigidbody> bodies = boxes.ConvertAll(b => b.Body);
 			for (int i = 0; i < boxes.Count; i++)
 				for (int j = i + 1; j < boxes.Count; j++)
 				{
