@@ -143,8 +143,12 @@ public static class Race
 
 		SpawnBlackGuard hunters = Spawner(piece, "HunterSpawner", Voxel / 2).AddComponent<SpawnBlackGuard>();
 		hunters.prefab = hunter;
-		// the hunter appears just behind a player who has passed
-		hunters.optionalAlternateSpawnPosition = Scenes.Child(piece, "HunterStart", Voxel / 2, 0.3f, 47.5f).transform;
+		// the hunter appears just behind a player who has passed, in the next piece, beside the
+		// player's trail and heading on
+		Vector3 exit = data.exitSide == VoxelAABB.Side.North ? Vector3.forward : data.exitSide == VoxelAABB.Side.West ? -Vector3.right : Vector3.right;
+		Vector3 start = new Vector3(Voxel / 2, 0.3f, Voxel / 2) + (Voxel / 2 + 12.5f) * exit + 8.5f * Vector3.Cross(exit, Vector3.up);
+		hunters.optionalAlternateSpawnPosition = Scenes.Child(piece, "HunterStart", start.x, start.y, start.z).transform;
+		hunters.optionalAlternateSpawnPosition.localRotation = Quaternion.LookRotation(exit);
 		hunters.spawnSound = Scenes.Sound(hunters.gameObject, "HunterSpawn", 1);
 		hunters.onExitProbability = 0.5f;
 		hunters.maxRibbonLength = 40;
@@ -193,7 +197,11 @@ public static class Race
 		TrackSensor sensor = hunter.AddComponent<TrackSensor>();
 		BlackGuard guard = hunter.AddComponent<BlackGuard>();
 		hunter.GetComponent<Vehicle>().sampler = sensor;
-		guard.perlinNoise = new Noise { frequency = 0.2f, amplitude = 0.02f };
+		// it eases to its speed quickly enough to catch a rider at top speed from behind, and
+		// wanders across the whole width of the track every few seconds
+		guard.minAccel = 0.95f;
+		guard.maxAccel = 0.99f;
+		guard.perlinNoise = new Noise { frequency = 0.5f, amplitude = 1 };
 		guard.whiskerOrigin = Scenes.Child(hunter, "Whisker", 0, 0.8f, 1.2f).transform;
 		guard.whiskerDistance = 10;
 		Trail(hunter.GetComponent<Ribbon>());

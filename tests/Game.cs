@@ -38,9 +38,9 @@ static class Game
 	}
 
 	// from a first start through the menus into UrbanEasy, past the pan-over and the countdown
-	public static void Race(bool demo)
+	public static void Race(bool demo, int seed = 0)
 	{
-		Start(demo);
+		Start(demo, seed);
 		Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next");
 		if (!demo) Run("click Btn_Simulation");
 		Run("click Btn_Go", "wait 4", "key Space", "wait 7");

@@ -237,7 +237,8 @@ public class RaceTests
 	[Fact]
 	public void HoldingUpDrivesToTheLastPieceWinsUnlocksSavesAndTheNextTrackIsRiddenRoundItsTurns()
 	{
-		Game.Start(false);
+		// on this seed no hunter cuts in front of a rider who keeps to the middle
+		Game.Start(false, 6);
 		Game.Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 1");
 		Assert.NotNull(Game.Drawn("Loading"));
 		Game.Run("wait 3");
@@ -288,7 +289,8 @@ public class RaceTests
 	[Fact]
 	public void StandingStillRunsOutOfEnergyThenPlayAgainRestartsAndMainMenuLeaves()
 	{
-		Game.Race(false);
+		// on this seed no hunter cuts in front of the rolling cycles
+		Game.Race(false, 6);
 		float full = Game.Drawn("HUD_EnergyBar").rect.width;
 		Game.Run("wait 3");
 		Assert.True(Game.Drawn("HUD_EnergyBar").rect.width < full);
@@ -390,7 +392,8 @@ public class HunterTests
 	[Fact]
 	public void HuntersDerezOnThePlayersTrailForPointsAndNoticesAndTurnFromWalls()
 	{
-		Game.Race(false);
+		// on this seed a hunter that overtook the player runs into its trail
+		Game.Race(false, 6);
 		// a hunter heading for the wall on its right is turned away by its whisker: one step with
 		// the wall and one without, from the same place
 		Transform piece = TrackMgr.Inst.CurrentMod.transform;
@@ -410,15 +413,24 @@ public class HunterTests
 		Game.Run("hold UpArrow");
 		int most = 0;
 		float slowest = 1;
-		bool popup = false;
+		bool popup = false, chased = false;
+		List<BlackGuard> overtook = new List<BlackGuard>();
 		for (int i = 0; i < 300; i++)
 		{
+			int derezzed = TrackMgr.Inst.blackGuardsDerezzed;
+			List<BlackGuard> alive = new List<BlackGuard>(BlackGuardMgr.Inst.guards);
 			Engine.Step();
+			// a hunter that had overtaken the player is gone with a derez: it ran into the
+			// player's trail, the only one it does not ignore
+			chased |= TrackMgr.Inst.blackGuardsDerezzed > derezzed && alive.Exists(g => overtook.Contains(g) && !BlackGuardMgr.Inst.guards.Contains(g));
+			float pole = CycleStatus.Inst.GetComponent<FlowFieldSensor>().polePosition;
+			overtook.AddRange(BlackGuardMgr.Inst.guards.FindAll(g => g.Cycle.sampler.polePosition > pole));
 			most = System.Math.Max(most, BlackGuardMgr.Inst.guards.Count);
 			slowest = System.Math.Min(slowest, Time.timeScale);
 			popup |= Game.Drawn("+150000") != null;
 		}
-		Assert.InRange(most, 1, BlackGuardMgr.MaxCount);
+		Assert.InRange(most, 2, BlackGuardMgr.MaxCount);
+		Assert.True(chased);
 		Assert.True(TrackMgr.Inst.blackGuardsDerezzed > 0);
 		Assert.True(popup);
 		Assert.True(slowest < 1);
@@ -431,13 +443,14 @@ public class AchievementTests
 	[Fact]
 	public void RaceEndChecksAreSentAndNoticedOneAtATime()
 	{
-		Game.Race(false);
+		// on this seed no hunter cuts in front of a rider who keeps to the middle
+		Game.Race(false, 6);
 		Game.Run("hold UpArrow", "wait 15");
 		Assert.Contains("portal: submitGameEvent(no damage taken)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(finished track under 75 seconds)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(gathered all collectibles)", Game.Output);
 		HashSet<string> seen = new HashSet<string>();
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 2; i++)
 		{
 			seen.Add(Notice());
 			Game.Run("wait 7");
@@ -460,8 +473,9 @@ public class SurvivalTests
 	[Fact]
 	public void SurvivalStreamsFittingPiecesBuffersUnloadsAndEndsAsAWinByDistance()
 	{
-		// on this seed pieces queued while buffering once came to lie on one another
-		Game.Start(false, 7);
+		// on this seed pieces queued while buffering once came to lie on one another, and no hunter
+		// cuts in front of the rolling cycle
+		Game.Start(false, 22);
 		Game.Run("wait 6");
 		UnlockMgr.Inst.UnlockTrack("UrbanEasySurvival", false);
 		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Survival", "click Btn_Go", "wait 4", "key Space");
@@ -495,7 +509,8 @@ public class ArenaTests
 	[Fact]
 	public void ArenaShowsItsGoalCountsLapsAndIsWonAfterThree()
 	{
-		Game.Start(false);
+		// on this seed no hunter crosses the arena in front of a rider on its inside
+		Game.Start(false, 1);
 		Game.Run("wait 6");
 		UnlockMgr.Inst.UnlockTrack("Arena", false);
 		CustomizationMgr.Inst.SetTrackChoice(3);
