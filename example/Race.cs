@@ -20,9 +20,10 @@ public static class Race
 			else
 			{
 				// the rolling start carries the cycle about three pieces before the rider has control:
-				// a track that turns sooner starts from a standstill
+				// a track that turns sooner starts from a standstill, and so does a survival run, whose
+				// hunters would meet a rider without control
 				LCPublishData.Track t = System.Linq.Enumerable.First(Scenes.AllTracks(data), x => x.rootScene.name == level);
-				float rolling = t.mods.Count >= 3 && t.mods.GetRange(0, 3).TrueForAll(m => m.name == "Straight") ? 0.05f : 0;
+				float rolling = !(t is LCPublishData.SurvivalTrack) && t.mods.Count >= 3 && t.mods.GetRange(0, 3).TrueForAll(m => m.name == "Straight") ? 0.05f : 0;
 				Engine.RegisterLevel(level, () => Root(track, rolling));
 			}
 		}
@@ -105,6 +106,7 @@ public static class Race
 		GameObject piece = new GameObject(data.id);
 		TrackMod mod = piece.AddComponent<TrackMod>();
 		mod.data = data.Clone();
+		Vector3 exit = data.exitSide == VoxelAABB.Side.North ? Vector3.forward : data.exitSide == VoxelAABB.Side.West ? -Vector3.right : Vector3.right;
 		Scenes.Child(piece, "Floor", Voxel / 2, -0.5f, Voxel / 2).AddComponent<BoxCollider>().size = new Vector3(Voxel, 1, Voxel);
 		foreach (VoxelAABB.Side side in new[] { VoxelAABB.Side.West, VoxelAABB.Side.East, VoxelAABB.Side.North })
 		{
@@ -124,7 +126,9 @@ public static class Race
 		// the finish, whose entry wins the race, holds no collectable
 		if (data.id != "Finish")
 		{
-			GameObject control = Scenes.Child(piece, "CollectableControl", Voxel / 2, 0, 17.5f);
+			// halfway along the centre line, which cuts the corner of a turn
+			Vector3 middle = new Vector3(Voxel / 2, 0, Voxel / 2) + Voxel / 8 * (exit - Vector3.forward);
+			GameObject control = Scenes.Child(piece, "CollectableControl", middle.x, 0, middle.z);
 			CollectableControl respawn = control.AddComponent<CollectableControl>();
 			respawn.respawnTime = 10;
 			respawn.collectable = Trigger(control, "Collectable", 0, 2);
@@ -145,7 +149,6 @@ public static class Race
 		hunters.prefab = hunter;
 		// the hunter appears just behind a player who has passed, in the next piece, beside the
 		// player's trail and heading on
-		Vector3 exit = data.exitSide == VoxelAABB.Side.North ? Vector3.forward : data.exitSide == VoxelAABB.Side.West ? -Vector3.right : Vector3.right;
 		Vector3 start = new Vector3(Voxel / 2, 0.3f, Voxel / 2) + (Voxel / 2 + 12.5f) * exit + 8.5f * Vector3.Cross(exit, Vector3.up);
 		hunters.optionalAlternateSpawnPosition = Scenes.Child(piece, "HunterStart", start.x, start.y, start.z).transform;
 		hunters.optionalAlternateSpawnPosition.localRotation = Quaternion.LookRotation(exit);

@@ -473,9 +473,8 @@ public class SurvivalTests
 	[Fact]
 	public void SurvivalStreamsFittingPiecesBuffersUnloadsAndEndsAsAWinByDistance()
 	{
-		// on this seed pieces queued while buffering once came to lie on one another, and no hunter
-		// cuts in front of the rolling cycle
-		Game.Start(false, 22);
+		// on this seed pieces queued while buffering once came to lie on one another
+		Game.Start(false, 7);
 		Game.Run("wait 6");
 		UnlockMgr.Inst.UnlockTrack("UrbanEasySurvival", false);
 		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Survival", "click Btn_Go", "wait 4", "key Space");
