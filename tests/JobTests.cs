@@ -449,6 +449,7 @@ public class AchievementTests
 		Assert.Contains("portal: submitGameEvent(no damage taken)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(finished track under 75 seconds)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(gathered all collectibles)", Game.Output);
+		Assert.Contains("portal: submitGameEvent(highest rank)", Game.Output);
 		HashSet<string> seen = new HashSet<string>();
 		for (int i = 0; i < 2; i++)
 		{
