@@ -18,14 +18,7 @@ public static class Race
 			if (player.isGenerated)
 				Engine.RegisterLevel(level, () => Piece(System.Array.Find(Scenes.Pieces, p => p.id == level), hunter, civilian));
 			else
-			{
-				// the rolling start carries the cycle about three pieces before the rider has control:
-				// a track that turns sooner starts from a standstill, and so does a survival run, whose
-				// hunters would meet a rider without control
-				LCPublishData.Track t = System.Linq.Enumerable.First(Scenes.AllTracks(data), x => x.rootScene.name == level);
-				float rolling = !(t is LCPublishData.SurvivalTrack) && t.mods.Count >= 3 && t.mods.GetRange(0, 3).TrueForAll(m => m.name == "Straight") ? 0.05f : 0;
-				Engine.RegisterLevel(level, () => Root(track, rolling));
-			}
+				Engine.RegisterLevel(level, () => Root(track));
 		}
 		Engine.RegisterLevel("LightCycleTrampoline", Trampoline);
 	}
@@ -35,6 +28,9 @@ public static class Race
 	{
 		GameObject track = new GameObject("Track");
 		TrackMgr mgr = track.AddComponent<TrackMgr>();
+		// the cycle waits at its start through the countdown: any rolling start carries it to the
+		// first piece's collectable and on to pieces whose hunters meet a rider without control
+		mgr.rollingStartThrottle = 0;
 		mgr.loadingGuiPrefab = Scenes.Gui("loading", true, typeof(LoadingUI)).GetComponent<LoadingUI>();
 		mgr.countDownGuiPrefab = Scenes.Gui("countdown", false);
 		mgr.countDownGuiPrefab.depth = 5;
@@ -87,12 +83,11 @@ public static class Race
 	}
 
 	// a track's root scene: its manager and the main camera
-	static void Root(GameObject track, float rolling)
+	static void Root(GameObject track)
 	{
 		Camera();
 		GameObject mgr = (GameObject)Object.Instantiate(track);
 		mgr.name = "Track";
-		mgr.GetComponent<TrackMgr>().rollingStartThrottle = rolling;
 		// the ground under the whole track, following the camera
 		Scenes.Ground(-0.05f, 1000).AddComponent<TrackFloorFX>();
 	}

@@ -197,9 +197,11 @@ public static class Scenes
 		ResourceMgr resources = root.GetComponent<ResourceMgr>();
 		resources.publishData = data;
 		ComputeGameData(game, (LCPublishData)resources.publishData);
-		// the win bonus on the scale the ranks are given by: a quick clean race reaches the top
-		game.simulationPointsMax = 3000000;
-		game.survivalPointsMax = 3000000;
+		// the win bonus on the scale the ranks are given by: a quick clean race that gathers all
+		// fifteen collectables of a track reaches the top, and stays under the ten millions at which
+		// the ranks begin again
+		game.simulationPointsMax = 2000000;
+		game.survivalPointsMax = 2000000;
 		root.AddComponent<LocalizationMgr>();
 		root.AddComponent<UnlockMgr>().trackUnlockedGuiPrefab = Gui("trackUnlocked", false, typeof(UnlockUI));
 		CustomizationMgr custom = root.AddComponent<CustomizationMgr>();

@@ -37,11 +37,12 @@ static class Game
 		foreach (string command in commands) Player.Command(command);
 	}
 
-	// from a first start through the menus into UrbanEasy, past the pan-over and the countdown
+	// from a first start through the menus into UrbanEasy, past the pan-over and the countdown, with
+	// the README's clicks: a seed rides here as it does there
 	public static void Race(bool demo, int seed = 0)
 	{
 		Start(demo, seed);
-		Run("wait 6", "click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next");
+		Run("wait 6", "click Btn_Play", "click Btn_Go", "click Btn_Next");
 		if (!demo) Run("click Btn_Simulation");
 		Run("click Btn_Go", "wait 4", "key Space", "wait 7");
 	}

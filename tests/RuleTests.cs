@@ -279,13 +279,14 @@ public class DerezRuleTests
 
 public class TrailRuleTests
 {
-	// a trail box across the player's way, its forward along or against the player's
+	// a trail box across the player's way, its forward along or against the player's, 20 m ahead:
+	// from the start, between the first piece's recharge tile and the next one's
 	static void TrailAhead(float yaw)
 	{
 		Transform player = CycleStatus.Inst.transform;
 		GameObject crumb = new GameObject("Crumb");
 		crumb.tag = "Ribbon";
-		crumb.transform.position = player.position + 30 * player.forward + Vector3.up;
+		crumb.transform.position = player.position + 20 * player.forward + Vector3.up;
 		crumb.transform.rotation = player.rotation * Quaternion.Euler(0, yaw, 0);
 		BoxCollider box = crumb.AddComponent<BoxCollider>();
 		box.isTrigger = true;
@@ -297,9 +298,11 @@ public class TrailRuleTests
 	public void PassingThroughATrailCostsEnergyButCrossingItHeadOnDerezzes()
 	{
 		Game.Race(false);
+		float energy = CycleStatus.Inst.energy;
 		TrailAhead(0);
-		Game.Run("hold UpArrow", "wait 1");
-		Assert.InRange(CycleStatus.Inst.energy, 0.9f, 0.999f);
+		// through it and short of the next tile: more than the drain of setting off is gone
+		Game.Run("hold UpArrow", "frames 22");
+		Assert.InRange(CycleStatus.Inst.energy, energy - 0.1f, energy - 0.03f);
 		TrailAhead(180);
 		Game.Run("wait 1");
 		Assert.Null(CycleStatus.Inst);
