@@ -252,14 +252,7 @@ public class RaceTests
 		Assert.True(CycleStatus.Inst.Actuator.output.speed > 50);
 		Assert.True(TrackMgr.Inst.CurrentMod.Index > 2);
 		Assert.True(CycleStatus.Inst.energy > energy - 0.01f);
-		// the win bonus pops up over the results once: for the popup's second
-		int popup = 0;
-		for (int i = 0; i < 450; i++)
-		{
-			Engine.Step();
-			if (TrackMgr.Inst.winBonus > 0 && Game.Drawn("+" + TrackMgr.Inst.winBonus) != null) popup++;
-		}
-		Assert.InRange(popup, 1, 31);
+		Assert.InRange(BonusPopup(), 1, 31);
 		Assert.True(TrackMgr.Inst.HasWon);
 		Assert.NotNull(Game.Drawn("Track complete"));
 		// what was collected, and no more, is in the score
@@ -276,10 +269,24 @@ public class RaceTests
 		// the walls keep a rider who turns with the track on it to the finish
 		Game.Run("click Btn_Track2", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4", "key Space", "wait 7");
 		Game.Ride(200, 900);
-		Game.Run("wait 3");
+		Assert.InRange(BonusPopup(), 1, 31);
 		Assert.True(TrackMgr.Inst.HasWon);
 		Assert.Equal("UrbanMed", LCGame.Inst.CurrTrack.id);
 		Assert.NotNull(Game.Drawn("Track complete"));
+	}
+
+	// the frames of the win bonus's popup, in whole points and rising from the time row, over the
+	// results' first seconds: it shows once, for a second
+	static int BonusPopup()
+	{
+		int popup = 0;
+		for (int i = 0; i < 450; i++)
+		{
+			Engine.Step();
+			GUI.Entry bonus = Game.Drawn("+" + Mathf.FloorToInt(TrackMgr.Inst.winBonus));
+			if (TrackMgr.Inst.winBonus > 0 && bonus != null && bonus.rect.xMin >= 375 && bonus.rect.xMax <= 575 && bonus.rect.yMin >= 0 && bonus.rect.yMax <= 200) popup++;
+		}
+		return popup;
 	}
 
 	static List<string> Capture(string command)

@@ -18,7 +18,7 @@ public class PointsFX : MonoBehaviour
 	{
 		PointsFX popup = (PointsFX)Instantiate(this);
 		popup.mPosition = fromWorld ? new Vector3(position.x, Screen.height - position.y, 0.0f) : position;
-		popup.mText = "+" + points;
+		popup.mText = "+" + Mathf.FloorToInt(points);
 		popup.mStart = Time.realtimeSinceStartup;
 	}
 	
