@@ -102,7 +102,7 @@ public static class Scenes
 		});
 	}
 
-	public static IEnumerable<LCPublishData.Track> AllTracks(LCPublishData data)
+	static IEnumerable<LCPublishData.Track> AllTracks(LCPublishData data)
 	{
 		foreach (LCPublishData.Track t in data.tracks) yield return t;
 		foreach (LCPublishData.Track t in data.survivalTracks) yield return t;
