@@ -198,8 +198,7 @@ public static class Scenes
 		resources.publishData = data;
 		ComputeGameData(game, (LCPublishData)resources.publishData);
 		// the win bonus on the scale the ranks are given by: a quick clean race that gathers all
-		// fifteen collectables of a track reaches the top, and stays under the ten millions at which
-		// the ranks begin again
+		// fifteen collectables of a track reaches the top
 		game.simulationPointsMax = 2000000;
 		game.survivalPointsMax = 2000000;
 		root.AddComponent<LocalizationMgr>();

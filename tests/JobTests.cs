@@ -455,9 +455,13 @@ public class AchievementTests
 	[Fact]
 	public void RaceEndChecksAreSentAndNoticedOneAtATime()
 	{
-		// on this seed no hunter cuts in front of a rider who keeps to the middle
-		Game.Race(false, 53);
-		Game.Run("hold UpArrow", "wait 15");
+		// on this seed a rider who lets go a while derezzes every hunter and gathers all: more
+		// points than the score holds
+		Game.Race(false, 9);
+		Game.Run("hold UpArrow", "wait 2", "release UpArrow", "wait 4", "hold UpArrow", "wait 15");
+		Assert.InRange(TrackMgr.Inst.Score, 9000000, CycleStatus.MaxScore);
+		Assert.NotNull(Game.Drawn(HudUI.MakeIntoScore(TrackMgr.Inst.Score)));
+		Assert.NotNull(Game.Drawn("Grid Legend"));
 		Assert.Contains("portal: submitGameEvent(no damage taken)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(finished track under 75 seconds)", Game.Output);
 		Assert.Contains("portal: submitGameEvent(gathered all collectibles)", Game.Output);
