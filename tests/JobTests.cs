@@ -232,7 +232,7 @@ public class DemoMenuTests
 
 public class RaceTests
 {
-	static readonly string[] Ranks = { "Rookie", "Rookie", "Rider", "Rider", "Veteran", "Veteran", "Champion", "Champion", "Grid Legend", "Grid Legend", "Rookie" };
+	static readonly string[] Ranks = { "Rookie", "Rookie", "Rider", "Rider", "Veteran", "Veteran", "Champion", "Champion", "Grid Legend", "Grid Legend" };
 
 	[Fact]
 	public void HoldingUpDrivesToTheLastPieceWinsUnlocksSavesAndTheNextTrackIsRiddenRoundItsTurns()
@@ -258,7 +258,7 @@ public class RaceTests
 		// what was collected, and no more, is in the score
 		Assert.NotNull(Game.Drawn(TrackMgr.Inst.collectiblesCollected + "/15"));
 		Assert.InRange(TrackMgr.Inst.Score - 500000 * TrackMgr.Inst.collectiblesCollected - 150000 * TrackMgr.Inst.blackGuardsDerezzed - TrackMgr.Inst.winBonus, -2, 2);
-		Assert.NotNull(Game.Drawn(Ranks[System.Math.Min(TrackMgr.Inst.Score / 1000000, 10)]));
+		Assert.NotNull(Game.Drawn(Ranks[TrackMgr.Inst.Score / 1000000]));
 		Assert.True(TrackMgr.Inst.winBonus > 0);
 		Assert.True(LCGame.Inst.FindTrack("UrbanMed").isUnlocked);
 		Assert.Contains("\"um\":[1,2,60]", File.ReadAllText(Game.Save));

@@ -324,7 +324,8 @@ public class TrackMgr : MonoBehaviour
 				} else {
 					winBonus = Mathf.Lerp(LCGame.Inst.simulationPointsMax, 0.0f, Gauss.NormalizedLogisticCurve(playerTime / LCGame.Inst.simulationExpectedSeconds));
 				}
-				// The bonus fills the score no further than CycleStatus.MaxScore, as every other point does.
+				// The bonus fills the score no further than CycleStatus.MaxScore, as every other
+				// point does.
 				winBonus = Mathf.Min(winBonus, CycleStatus.MaxScore - playerScore);
 				playerScore += winBonus;
 			}
