@@ -160,6 +160,15 @@ public class RiderRuleTests
 		Assert.False(CustomizationMgr.Inst.isBlackGuard);
 		Assert.Equal(CustomizationMgr.Inst.palette[0], CustomizationMgr.Inst.playerMaterials[0].GetColor("_GlowColor"));
 		Assert.NotNull(GameObject.Find("LightCycle(Clone)"));
+		// the secret colour or stealth turned off leaves the chosen colour
+		CustomizationMgr custom = CustomizationMgr.Inst;
+		custom.EnableSecretColor(true);
+		custom.EnableSecretColor(false);
+		Assert.Equal(custom.palette[0], custom.playerMaterials[0].GetColor("_GlowColor"));
+		custom.EnableStealth(true);
+		Assert.Equal(Color.black, custom.playerMaterials[0].GetColor("_GlowColor"));
+		custom.EnableStealth(false);
+		Assert.Equal(custom.palette[0], custom.playerMaterials[0].GetColor("_GlowColor"));
 	}
 }
 
@@ -247,6 +256,11 @@ public class RaceTests
 		Game.Run("key Space", "wait 7");
 		Assert.Equal(TrackMgr.State.Racing, TrackMgr.Inst.state);
 		Assert.Contains("  sound  MusicUrbanEasy", Capture("show"));
+		// the wheels grip as the cycle's friction curve says, in full at a standstill
+		Vehicle vehicle = CycleStatus.Inst.GetComponent<Vehicle>();
+		vehicle.frictionCurve = new WheelFrictionCurve { extremumValue = 20000, asymptoteSlip = 2, asymptoteValue = 10000 };
+		Engine.Step();
+		Assert.Equal(10000, ((WheelCollider)vehicle.GetComponentInChildren(typeof(WheelCollider))).forwardFriction.asymptoteValue);
 		float energy = CycleStatus.Inst.energy;
 		Game.Run("hold UpArrow", "wait 2");
 		Assert.True(CycleStatus.Inst.Actuator.output.speed > 50);
@@ -405,7 +419,7 @@ public class HunterTests
 	public void HuntersDerezOnThePlayersTrailForPointsAndNoticesAndTurnFromWalls()
 	{
 		// on this seed a hunter that overtook the player runs into its trail
-		Game.Race(false, 6);
+		Game.Race(false, 1);
 		// a hunter heading for the wall on its right is turned away by its whisker: one step with
 		// the wall and one without, from the same place
 		Transform piece = TrackMgr.Inst.CurrentMod.transform;
@@ -422,6 +436,12 @@ public class HunterTests
 		};
 		float open = heading(false), walled = heading(true);
 		Assert.True(walled < open);
+		// at fifty frames a second, one step a frame: the step's turn from 30 degrees off the
+		// piece is given in degrees
+		Engine.FrameLength = Time.fixedDeltaTime;
+		double turnedTo = System.Math.Asin(heading(false)) * Mathf.Rad2Deg;
+		Engine.FrameLength = 1f / 30f;
+		Assert.InRange(hunter.DeltaAngle - (30 - turnedTo), -0.5, 0.5);
 		Game.Run("hold UpArrow");
 		int most = 0;
 		float slowest = 1;
@@ -432,6 +452,8 @@ public class HunterTests
 			int derezzed = TrackMgr.Inst.blackGuardsDerezzed;
 			List<BlackGuard> alive = new List<BlackGuard>(BlackGuardMgr.Inst.guards);
 			Engine.Step();
+			// a hunter derezzes once: no more derezzes than hunters gone
+			Assert.InRange(TrackMgr.Inst.blackGuardsDerezzed - derezzed, 0, alive.FindAll(g => !g).Count);
 			// a hunter that had overtaken the player is gone with a derez: it ran into the
 			// player's trail, the only one it does not ignore
 			chased |= TrackMgr.Inst.blackGuardsDerezzed > derezzed && alive.Exists(g => overtook.Contains(g) && !BlackGuardMgr.Inst.guards.Contains(g));
@@ -455,9 +477,9 @@ public class AchievementTests
 	[Fact]
 	public void RaceEndChecksAreSentAndNoticedOneAtATime()
 	{
-		// on this seed a rider who lets go a while derezzes every hunter and gathers all: more
-		// points than the score holds
-		Game.Race(false, 9);
+		// on this seed a rider who lets go a while derezzes hunters and gathers all: more points
+		// than the score holds
+		Game.Race(false, 19);
 		Game.Run("hold UpArrow", "wait 2", "release UpArrow", "wait 4", "hold UpArrow", "wait 15");
 		Assert.InRange(TrackMgr.Inst.Score, 9000000, CycleStatus.MaxScore);
 		Assert.NotNull(Game.Drawn(HudUI.MakeIntoScore(TrackMgr.Inst.Score)));
@@ -526,12 +548,18 @@ public class ArenaTests
 	public void ArenaShowsItsGoalCountsLapsAndIsWonAfterThree()
 	{
 		// on this seed no hunter crosses the arena in front of a rider on its inside
-		Game.Start(false, 1);
+		Game.Start(false, 4);
 		Game.Run("wait 6");
 		UnlockMgr.Inst.UnlockTrack("Arena", false);
 		CustomizationMgr.Inst.SetTrackChoice(3);
 		Game.Run("click Btn_Play", "wait 1", "click Btn_Go", "wait 1", "click Btn_Next", "click Btn_Simulation", "click Btn_Go", "wait 4", "key Space", "wait 1");
 		Assert.NotNull(Game.Drawn("Complete three laps"));
+		// a hunter across the loop's start, more than a piece behind the rider, is let go
+		TrackMod across = System.Array.Find(System.Array.ConvertAll(Object.FindObjectsOfType(typeof(TrackMod)), o => (TrackMod)o), m => m.Index == 2);
+		BlackGuard hunter = ((SpawnBlackGuard)across.GetComponentInChildren(typeof(SpawnBlackGuard))).prefab;
+		hunter = (BlackGuard)Object.Instantiate(hunter, across.transform.TransformPoint(new Vector3(17.5f, 0.3f, 17.5f)), across.transform.rotation);
+		Game.Run("frames 3");
+		Assert.False(hunter);
 		Game.Run("wait 6", "hold LeftArrow");
 		bool secondLap = false;
 		for (int i = 0; i < 600 && !TrackMgr.Inst.HasWon; i++)

@@ -82,15 +82,21 @@ public class VoxelTests
 
 public class AnimationTimeTests
 {
-	// a screen whose one layer runs from 0 to 2 seconds, instantiated from its prefab
-	static AnimationFX Screen(bool loop, float speed)
+	// an image layer with its keys
+	static AnimationData.Layer Layer(string image, params AnimationData.KeyFrame[] keys)
+	{
+		Texture2D texture = new Texture2D();
+		texture.name = image;
+		return new AnimationData.Layer { id = image, image = texture, bounds = new Rect(0, 0, 40, 40), text = new AnimationData.TextFormating(), containerLayerName = "", keyFrames = new List<AnimationData.KeyFrame>(keys) };
+	}
+
+	// a screen with these layers (by default one from 0 to 2 seconds), instantiated from its prefab
+	static AnimationFX Screen(bool loop, float speed, params AnimationData.Layer[] layers)
 	{
 		Engine.Reset();
 		Engine.Output = line => { };
 		AnimationData data = ScriptableObject.CreateInstance(typeof(AnimationData)) as AnimationData;
-		AnimationData.Layer layer = new AnimationData.Layer { id = "Img", text = new AnimationData.TextFormating(), containerLayerName = "" };
-		layer.keyFrames = new List<AnimationData.KeyFrame> { new AnimationData.KeyFrame(), new AnimationData.KeyFrame { time = 2 } };
-		data.layers.Add(layer);
+		data.layers.AddRange(layers.Length > 0 ? layers : new[] { Layer("Img", new AnimationData.KeyFrame(), new AnimationData.KeyFrame { time = 2 }) });
 		GameObject prefab = Engine.MakePrefab(() => new GameObject("Screen"));
 		AnimationFX fx = prefab.AddComponent<AnimationFX>();
 		fx.data = data;
@@ -119,6 +125,20 @@ public class AnimationTimeTests
 		Engine.Wait(3);
 		Assert.True(fx.AtEnd);
 		Assert.Equal(fx.data.Length, fx.time);
+	}
+
+	[Fact]
+	public void AOneKeyLayerIsDrawnAndATextAfterATurnedLayerWhereItsOwnKeyPutsIt()
+	{
+		AnimationData.Layer caption = Layer(null, new AnimationData.KeyFrame { x = 100, y = 50 }, new AnimationData.KeyFrame { x = 100, y = 50, time = 2 });
+		caption.image = null;
+		caption.text = new AnimationData.TextFormating { defaultText = "Caption", bounds = new Rect(0, 0, 80, 20) };
+		Screen(false, 0, Layer("Still", new AnimationData.KeyFrame()), Layer("Turned", new AnimationData.KeyFrame { degrees = 30 }, new AnimationData.KeyFrame { degrees = 30, time = 2 }), caption);
+		Engine.Step();
+		Assert.NotNull(Game.Drawn("Still"));
+		Assert.NotNull(Game.Drawn("Turned"));
+		Assert.Equal(100, Game.Drawn("Caption").rect.x, 3);
+		Assert.Equal(50, Game.Drawn("Caption").rect.y, 3);
 	}
 
 	[Fact]
@@ -261,6 +281,11 @@ public class DerezRuleTests
 		ach.BlackGuardDerezzed(1);
 		Assert.Contains("portal: submitGameEvent(50 opponents de-rezzed)", Game.Output);
 		Assert.Equal(50 << 6, ach.ToMask);
+		// a count past seven bits is kept through a reload too
+		ach.FromMask(199 << 6);
+		ach.BlackGuardDerezzed(1);
+		Assert.Contains("portal: submitGameEvent(200 opponents de-rezzed)", Game.Output);
+		Assert.Equal(200 << 6, ach.ToMask);
 	}
 
 	[Fact]
@@ -281,7 +306,7 @@ public class TrailRuleTests
 {
 	// a trail box across the player's way, its forward along or against the player's, 20 m ahead:
 	// from the start, between the first piece's recharge tile and the next one's
-	static void TrailAhead(float yaw)
+	static GameObject TrailAhead(float yaw)
 	{
 		Transform player = CycleStatus.Inst.transform;
 		GameObject crumb = new GameObject("Crumb");
@@ -292,6 +317,14 @@ public class TrailRuleTests
 		box.isTrigger = true;
 		box.size = new Vector3(6, 2, 0.25f);
 		crumb.AddComponent<Rigidbody>().isKinematic = true;
+		return crumb;
+	}
+
+	// rides on until the player's cycle touches a trail
+	static void RideIntoTrail()
+	{
+		RibbonSensor sensor = CycleStatus.Inst.GetComponent<RibbonSensor>();
+		for (int i = 0; i < 60 && !sensor.IsColliding; i++) Engine.Step();
 	}
 
 	[Fact]
@@ -303,17 +336,30 @@ public class TrailRuleTests
 		// through it and short of the next tile: more than the drain of setting off is gone
 		Game.Run("hold UpArrow", "frames 22");
 		Assert.InRange(CycleStatus.Inst.energy, energy - 0.1f, energy - 0.03f);
+		// a trail box that fades while touched leaves the next touch its own entry, with its sound
+		AudioSource hit = CycleStatus.Inst.GetComponent<CycleFX>().ribbonHitSound;
+		GameObject fading = TrailAhead(0);
+		fading.GetComponent<BoxCollider>().size = new Vector3(6, 2, 10);
+		RideIntoTrail();
+		Object.Destroy(fading);
+		hit.Stop();
+		Engine.Step();
+		TrailAhead(0);
+		RideIntoTrail();
+		Assert.True(hit.isPlaying);
 		TrailAhead(180);
 		Game.Run("wait 1");
 		Assert.Null(CycleStatus.Inst);
+		// the derezzed cycle falls apart once
+		Assert.Single(Object.FindObjectsOfType(typeof(DeresFX)));
 	}
 
 	[Fact]
-	public void TrafficSpawnsUpToOneOverItsLimit()
+	public void TrafficSpawnsUpToItsLimit()
 	{
 		Game.Managers();
 		CivilianTrafficMgr traffic = new GameObject("Track").AddComponent<CivilianTrafficMgr>();
-		traffic.currentCivilianTraffic = traffic.maxCivilianTraffic;
+		traffic.currentCivilianTraffic = traffic.maxCivilianTraffic - 1;
 		Assert.False(traffic.ReachedLimit());
 		traffic.currentCivilianTraffic++;
 		Assert.True(traffic.ReachedLimit());

@@ -18,10 +18,11 @@ public class AchievementMgr : MonoBehaviour
     public float tripleDrezTime = 0.5f;
     /// <summary>
     /// Bit range in the save mask that holds totalDerez. Bits 1..5 hold the five sim-track flags,
-    /// so the two ranges must not overlap.
+    /// so the two ranges must not overlap; the rest of the mask holds counts far past the last
+    /// milestone.
     /// </summary>
     private const int totalDerezPackStartIndex = 6;
-	private const int totalDerezPackEndIndex = 12;
+	private const int totalDerezPackEndIndex = 30;
 
 
 	private static AchievementMgr cInst;

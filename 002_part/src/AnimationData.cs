@@ -157,6 +157,7 @@ public class AnimationData : ScriptableObject
 			style.normal.textColor = defaultColor;
 			localHover.textColor = defaultColor;
 			style.font = font;
+			style.fontSize = fontSize;
 			style.wordWrap = true;
 
 			// A null or unknown alignment falls back to upper-left.
@@ -398,14 +399,15 @@ public class AnimationData : ScriptableObject
 
 			foreach(Layer layer in layers)
 			{
-				// Layers with fewer than two keyframes get no keyframe or text initialisation and
-				// no buttonParent, and they do not count toward Length.
-				if (layer.keyFrames.Count < 2) continue;
+				// Layers without keyframes get no keyframe or text initialisation and no
+				// buttonParent, and they do not count toward Length.
+				if (layer.keyFrames.Count < 1) continue;
 
 				// containerLayerName must not be null here.
 				if (layer.containerLayerName.Length > 0) layer.buttonParent = FindLayer(layer.containerLayerName);
 
-				if (layer.HasText)
+				// Every text gets its style, as an input or a text set later is drawn with it too.
+				if (layer.text != null)
 				{
 					layer.text.Initialize();
 				}
@@ -562,25 +564,25 @@ public class AnimationData : ScriptableObject
 			if (!layer.shouldDraw || !layer.enabled)
 				continue;
 
+			// The flag records whether GUI.matrix holds a layer matrix. The matrix is reset only
+			// when a premultiplied layer follows such a layer, so it holds for the text too.
+			if (!layer.IsPremultiplied)
+			{
+				GUI.matrix = layer.matrix;
+				usingPremultiplied = true;
+			}
+			else if (usingPremultiplied)
+			{
+				GUI.matrix = Matrix4x4.identity;
+				usingPremultiplied = false;
+			}
+
 			//
 			// TEXTURE
 			//
 
 			if (layer.image != null)
 			{
-				// The flag records whether GUI.matrix holds a layer matrix. The matrix is reset
-				// only when a premultiplied layer follows such a layer.
-				if (!layer.IsPremultiplied)
-				{
-					GUI.matrix = layer.matrix;
-					usingPremultiplied = true;
-				}
-				else if (usingPremultiplied)
-				{
-					GUI.matrix = Matrix4x4.identity;
-					usingPremultiplied = false;
-				}
-
 				if (layer.isUnderMouse)
 				{
 					Color c = buttonHoverColor;

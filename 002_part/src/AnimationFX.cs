@@ -93,7 +93,7 @@ public class AnimationFX : MonoBehaviour
 		// The clone lets per-object text and state changes leave the shared asset untouched.
 		if (instanceData) data = data.Clone();
 		mPrevTime = Time.realtimeSinceStartup;
-		data.DoUpdate(mPrevTime);
+		data.DoUpdate(time);
 		if (!audioSource) audioSource = gameObject.AddComponent<AudioSource>();
 		LocalizeText();
 	}

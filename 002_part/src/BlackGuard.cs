@@ -251,7 +251,7 @@ public class BlackGuard : MonoBehaviour {
 
             // Yaw change this step, in degrees, measured in the XZ plane from the previous forward
             // to the new heading.
-            mDeltaAngle = Mathf.DeltaAngle(Mathf.Atan2(prevDir.z, prevDir.x), Mathf.Atan2(dir.z, dir.x));
+            mDeltaAngle = Mathf.DeltaAngle(Mathf.Atan2(prevDir.z, prevDir.x) * Mathf.Rad2Deg, Mathf.Atan2(dir.z, dir.x) * Mathf.Rad2Deg);
 
             // Drives the horizontal velocity toward the target velocity and never lets the speed
             // target fall below mIdleSpeed. Vertical velocity is left to gravity.
@@ -314,10 +314,14 @@ public class BlackGuard : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unregisters before destroying, so the manager's count frees the slot right away.
+    /// Unregisters before destroying, so the manager's count frees the slot right away, and
+    /// stops, so that no later step of the frame kills it again.
     /// </summary>
     private void KillSilently() {
-        BlackGuardMgr.Inst.Unregister(this);
+        if (BlackGuardMgr.Inst) {
+            BlackGuardMgr.Inst.Unregister(this);
+        }
+        enabled = false;
         Destroy(gameObject);
     }
 
@@ -346,7 +350,7 @@ public class BlackGuard : MonoBehaviour {
             float diffA = targetPolePosition - refPolePosition;
             // On arena tracks the pole positions wrap around bootstrapMods.Count. The shorter way
             // round is taken, so with 10 mods, 9 minus 1 gives -2 rather than 8.
-            float diffB = targetPolePosition > refPolePosition ? LCGame.Inst.CurrTrack.bootstrapMods.Count - diffA : LCGame.Inst.CurrTrack.bootstrapMods.Count + diffA;
+            float diffB = targetPolePosition > refPolePosition ? diffA - LCGame.Inst.CurrTrack.bootstrapMods.Count : LCGame.Inst.CurrTrack.bootstrapMods.Count + diffA;
 
             return Mathf.Abs(diffA) < Mathf.Abs(diffB) ? diffA : diffB;
         }

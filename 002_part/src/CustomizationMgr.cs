@@ -118,7 +118,7 @@ public class CustomizationMgr : MonoBehaviour {
         if (stopBlackGuard || stopStealth || usingSecretColor != flag) {
             usingSecretColor = flag;
             stealth = false;
-            SetMaterialColor(secretColor);
+            SetMaterialColor(GlowColor);
             return true;
         }
         else {
@@ -132,7 +132,7 @@ public class CustomizationMgr : MonoBehaviour {
 
         if (stopBlackGuard || stopSecretColor || stealth != flag) {
             stealth = flag;
-            SetMaterialColor(Color.black);
+            SetMaterialColor(GlowColor);
             return true;
         }
         else {

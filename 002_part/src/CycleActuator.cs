@@ -297,7 +297,7 @@ public class CycleActuator : MonoBehaviour {
             
             WheelFrictionCurve curve = mCycle.frictionCurve;
             curve.extremumValue = factor*mCycle.frictionCurve.extremumValue;
-            curve.asymptoteValue = factor*mCycle.frictionCurve.asymptoteSlip;
+            curve.asymptoteValue = factor*mCycle.frictionCurve.asymptoteValue;
             
             mCycle.ForwardFriction(ref curve);
             

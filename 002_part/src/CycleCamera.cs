@@ -292,7 +292,10 @@ public class CycleCamera : MonoBehaviour
 
 	void StartModalCoroutine(IEnumerator handle)
 	{
-		mModal = StartCoroutine(handle);
+		// One modal coroutine at a time: a kill during another kill's focus gets none of its own.
+		if (mModal == null) {
+			mModal = StartCoroutine(handle);
+		}
 	}
 
 	bool ShouldOrbit {

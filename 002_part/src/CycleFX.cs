@@ -347,7 +347,7 @@ public class CycleFX : MonoBehaviour
 		
 		// Clearing the flags when the state ends lets the boost and fall blends fire again on the
 		// next entry.
-		if (!mActuator.output.isGrounded) {
+		if (mActuator.output.isGrounded) {
 			mWasFalling = false;
 		}
 		if (!mActuator.output.isBoosting) {
@@ -361,7 +361,7 @@ public class CycleFX : MonoBehaviour
 	void UpdateFromBlackGuard()
 	{
 		mAnims.lean.normalizedTime = Ease.Towards(mAnims.lean.normalizedTime,
-		                                          Mathf.Clamp01(-50.0f * mBlackGuard.DeltaAngle + 0.5f), leanEasing); 
+		                                          Mathf.Clamp01(-50.0f * Mathf.Deg2Rad * mBlackGuard.DeltaAngle + 0.5f), leanEasing); 
 	}
 	
 	void DupMaterialSetColor(string name, Color c)

@@ -226,6 +226,11 @@ public class CycleStatus : MonoBehaviour
 	
 	public bool DoDrainEnergy(float e)
 	{
+		// A cycle already derezzed, awaiting its destroy, is not derezzed again.
+		if(energy == 0.0f)
+		{
+			return true;
+		}
 		energy = Mathf.Clamp01(energy - e);
 		if(energy == 0.0f)
 		{

@@ -176,7 +176,7 @@ public class CyteraMgr : MonoBehaviour {
     }
 	
 	// Our audio mixer runs out here on its own. Decoupling from our controllers.
-	public void InGameVolumeChange(int volume)
+	public void InGameVolumeChange(float volume)
 	{
 		mInGameVolume = volume;
         // Final volume is the product of portal and in-game volumes: 0.5 and 0.8 give 0.4.

@@ -122,10 +122,13 @@ public class LocalizationMgr : MonoBehaviour
       var www = new WWW(PathUtil.ToURL(localizationFileName));
       yield return www;
 
-      // If the download fails, isPending stays true and the dictionary stays empty apart from any
-      // SetDefault entries.
+      // If the download fails, the dictionary stays empty apart from any SetDefault entries.
       if (www.error != null)
+      {
+        Debug.LogWarning("Localization: " + www.error);
+        isPending = false;
         yield break;
+      }
 
       SmallXmlParser parser = new SmallXmlParser();
       parser.Parse(new StringReader(www.text), new CyteraLocalizationHandler(mLocalizationData));

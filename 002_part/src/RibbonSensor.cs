@@ -68,8 +68,18 @@ public class RibbonSensor : MonoBehaviour
 		if (c.CompareTag("Ribbon"))
 		{
 			this.SetCurrentCollider(c.transform);
-			// Set ignores duplicates, so Count reaches 1 only on the first box touched after being
-			// clear of all boxes.
+			// A box destroyed while touched sends no exit, so it is dropped here. Set ignores
+			// duplicates, so Count reaches 1 only on the first box touched after being clear of all
+			// boxes.
+			Transform[] touched = new Transform[this.mColliders.Count];
+			this.mColliders.CopyTo(touched);
+			foreach (Transform t in touched)
+			{
+				if (t == null)
+				{
+					this.mColliders.Remove(t);
+				}
+			}
 			this.mColliders.Add(this.mCurrentCollider);
 			if (this.mColliders.Count == 1)
 			{

@@ -390,9 +390,8 @@ public class TrackMgr : MonoBehaviour
 		Transform tform = Camera.main.transform;
 		camFade.enabled = true;
 		camFade.SetScreenOverlayColor(Color.black);
-		// Pans over up to three distinct pieces; the loop count is fixed at three rather than
-		// taken from panOverCount.
-		for (int i = 0; i < 3; i ++) {
+		// Pans over up to panOverCount distinct pieces.
+		for (int i = 0; i < panOverCount; i ++) {
 			try {
 				// Random.Range on an empty list yields index 0, so indexing throws once every
 				// piece is used and the catch ends the pan-over.
@@ -490,7 +489,7 @@ public class TrackMgr : MonoBehaviour
 			float startTime = Time.realtimeSinceStartup;
 			while (Time.realtimeSinceStartup - startTime < 1.0f) {
 				yield return null;
-				Time.timeScale = 1.0f - Time.realtimeSinceStartup + startTime;
+				Time.timeScale = Mathf.Max(0.0f, 1.0f - Time.realtimeSinceStartup + startTime);
 			}
 			Time.timeScale = 0.0f;
 			

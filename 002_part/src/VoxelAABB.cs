@@ -469,7 +469,7 @@ public class VoxelAABB
 
 		Color enterColor = Color.blue;
 		enterColor.a = 0.5f;
-		Gizmos.color = Color.blue;
+		Gizmos.color = enterColor;
 
 		if ( enterMatrix.uz == 0 )
 		{

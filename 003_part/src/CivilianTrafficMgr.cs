@@ -15,9 +15,8 @@ public class CivilianTrafficMgr : MonoBehaviour {
 	
 	public virtual bool ReachedLimit()
 	{
-		// Uses strictly greater than, so spawning is still allowed when the count equals
-		// maxCivilianTraffic.
-		if(currentCivilianTraffic > maxCivilianTraffic)
+		// The limit is reached once the count equals maxCivilianTraffic.
+		if(currentCivilianTraffic >= maxCivilianTraffic)
 			return true;
 		else
 			return false;

@@ -18,10 +18,9 @@ public class HDGlowFX : UnityEngine.MonoBehaviour
 		glow.enabled = mode != CustomizationMgr.RenderMode.Light;
 	}
 
-	public virtual void OnDisable()
+	public virtual void OnDestroy()
 	{
-		// Registration happens only in Start, so once this component is disabled and enabled again
-		// it no longer gets mode changes.
+		// Registration happens only in Start, so the listener stays until the component is gone.
 		CustomizationMgr.Inst.RemoveRenderModeListener(new System.Action<CustomizationMgr.RenderMode>(this.ChangeRenderSettings));
 	}
 }

@@ -36,7 +36,7 @@ public class HDReflectionFX : UnityEngine.MonoBehaviour
 		}
 	}
 
-	public virtual void OnDisable()
+	public virtual void OnDestroy()
 	{
 		if(CustomizationMgr.Inst)
 		{

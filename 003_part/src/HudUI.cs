@@ -143,7 +143,7 @@ public class HudUI : MonoBehaviour {
 				if (AudioListener.volume > 0)
 					CyteraMgr.Inst.InGameVolumeChange(0);
 				else{
-					CyteraMgr.Inst.InGameVolumeChange(1);
+					CyteraMgr.Inst.InGameVolumeChange(1f);
 				}
 
 		   		btnMute.enabled = !btnMute.enabled; btnMuteOff.enabled = !btnMuteOff.enabled;

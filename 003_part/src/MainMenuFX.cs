@@ -126,6 +126,10 @@ static bool firstTime=true;
 		initialCameraPosition = cameraRoot.position;
 		initialCameraRotation = cameraRoot.rotation;
 
+		// The SkipIntro attribute suppresses the intro for this session too, because the flag is
+		// static.
+		if (LCGame.Inst && LCGame.Inst.Attribs.ContainsKey("SkipIntro")) firstTime=false;
+
 		// We need to parent the camera to the animation track, but we don't want
 		// to do it in the level editor ...
 		if(firstTime && bikeResPrefab) {
@@ -144,10 +148,6 @@ static bool firstTime=true;
 
 		ribbon = (Ribbon)GetComponent(typeof(Ribbon));
 		ribbon.enabled = false;
-		
-		// The SkipIntro attribute suppresses the intro for this session too, because the flag is
-		// static.
-		if (LCGame.Inst && LCGame.Inst.Attribs.ContainsKey("SkipIntro")) firstTime=false;
 		
 		if(firstTime && bikeResPrefab) {
 			yield return new WaitForSeconds(0.15f);
@@ -169,7 +169,7 @@ static bool firstTime=true;
 			// While this flag is true, camera shake is paused and the intro is reported as
 			// playing.
 			isLoadingOtherCharacter = true;
-			AssetResource resource = ResourceMgr.Inst.Load(blackGuardResourceName);
+			resource = ResourceMgr.Inst.Load(blackGuardResourceName);
 			yield return resource.PendingLoad;
 			prefab = resource.AssetAsGameObject.animation;
 			mainMenu.HideBuffering();

@@ -288,9 +288,8 @@ public class MainMenuUI : MonoBehaviour {
 						}
 				        break;
 				    case "Btn_EnterCode":
-                        // This local hides the modalDialog field, so buffering cannot hide this
-                        // dialog.
-                        AnimationFX modalDialog = (AnimationFX)Instantiate(enterCodeGuiPrefab);
+                        // Kept in the modalDialog field, so buffering can hide this dialog.
+                        modalDialog = (AnimationFX)Instantiate(enterCodeGuiPrefab);
                         while (modalDialog)
                             yield return null;
 						modalDialog = null;

@@ -133,7 +133,7 @@ public class TrackUI : MonoBehaviour
 				unlock.page = Mathf.FloorToInt(i / Extensions.get_length(this.unlockedTrackImages));
 				if (unlock.pair.HasUnlockedSimulationTrack || unlock.pair.HasUnlockedSurvivalTrack)
 				{
-					unlock.iconLayer.SetImage(this.unlockedTrackImages[i]);
+					unlock.iconLayer.SetImage(this.unlockedTrackImages[layerIndex - 1]);
 					if (layerIndex > 1)
 					{
 						unlock.locTextLayer.enabled = false;
@@ -171,12 +171,14 @@ public class TrackUI : MonoBehaviour
 		// 9 can be told apart.
 		no = UnityBuiltins.parseInt(this.anim.Click.id.Substring(Extensions.get_length(this.anim.Click.id) - 1));
 		// Clicks on buttons with no track, or on tracks whose simulation track is not unlocked,
-		// are ignored.
-		if (((System.Array)this.unlocks).Length < no || !this.unlocks[no - 1].pair.HasUnlockedSimulationTrack)
+		// are ignored. The button picks its track on the current page, a page holding one track a
+		// button image.
+		int track = no - 1 + this.currentPage * Extensions.get_length(this.unlockedTrackImages);
+		if (((System.Array)this.unlocks).Length <= track || !this.unlocks[track].pair.HasUnlockedSimulationTrack)
 		{
 			return;
 		}
-		CustomizationMgr.Inst.SetTrackChoice(no - 1 + this.currentPage * Extensions.get_length(this.unlocks));
+		CustomizationMgr.Inst.SetTrackChoice(track);
 		this.targetTime = this.frameSteps[no - 1];
 		self.ShowLocalizedText();
 	}

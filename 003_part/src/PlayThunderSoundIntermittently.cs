@@ -17,9 +17,7 @@ public class PlayThunderSoundIntermittently : MonoBehaviour {
 	
     public virtual void Update() 
     {
-        // Adds fixedDeltaTime every frame, so the timer runs at a rate tied to frame rate rather
-        // than real seconds.
-        timePast += Time.fixedDeltaTime;
+        timePast += Time.deltaTime;
     	
     	if(!thunderSound.isPlaying)
     	{

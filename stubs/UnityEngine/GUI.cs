@@ -17,6 +17,7 @@ namespace UnityEngine
 		public Font font;
 		public bool wordWrap;
 		public TextAnchor alignment;
+		public int fontSize;
 
 		public static implicit operator GUIStyle(string str) { return new GUIStyle(); }
 	}
