@@ -69,12 +69,12 @@ public class AnimationData : ScriptableObject
 			}
 			if (hasSkew)
 			{
-				Matrix4x4 temp = Matrix4x4.identity;
+				Matrix4x4 skewMatrix = Matrix4x4.identity;
 				// The skew is multiplied on the right, so it acts in the layer's local space
 				// before scale, rotation and translation.
-				temp.m01 = -Mathf.Tan(mSkew.x * Mathf.Deg2Rad);
-				temp.m10 = Mathf.Tan(mSkew.y * Mathf.Deg2Rad);
-				result = result * temp;
+				skewMatrix.m01 = -Mathf.Tan(mSkew.x * Mathf.Deg2Rad);
+				skewMatrix.m10 = Mathf.Tan(mSkew.y * Mathf.Deg2Rad);
+				result = result * skewMatrix;
 			}
 			return true;
 		}
@@ -107,10 +107,10 @@ public class AnimationData : ScriptableObject
 			if (hasSkew)
 			{
 				Vector3 skew = Vector3.Lerp(prev.mSkew, next.mSkew, u);
-				Matrix4x4 temp = Matrix4x4.identity;
-				temp.m01 = -Mathf.Tan(skew.x * Mathf.Deg2Rad);
-				temp.m10 = Mathf.Tan(skew.y * Mathf.Deg2Rad);
-				result = result * temp;
+				Matrix4x4 skewMatrix = Matrix4x4.identity;
+				skewMatrix.m01 = -Mathf.Tan(skew.x * Mathf.Deg2Rad);
+				skewMatrix.m10 = Mathf.Tan(skew.y * Mathf.Deg2Rad);
+				result = result * skewMatrix;
 			}
 			return true;
 		}
@@ -152,10 +152,8 @@ public class AnimationData : ScriptableObject
 			style = new GUIStyle();
 			// onNormal gets the same text colour as normal, so the text does not change colour in
 			// the on state.
-			GUIStyleState localHover = style.onNormal;
-			Color defaultColor = color;
-			style.normal.textColor = defaultColor;
-			localHover.textColor = defaultColor;
+			style.normal.textColor = color;
+			style.onNormal.textColor = color;
 			style.font = font;
 			style.fontSize = fontSize;
 			style.wordWrap = true;
@@ -557,7 +555,7 @@ public class AnimationData : ScriptableObject
 	public Layer DoGUI()
 	{
 		Layer clickedLayer = null;
-		bool usingPremultiplied = false;
+		bool usingLayerMatrix = false;
 
 		foreach(Layer layer in layers)
 		{
@@ -569,12 +567,12 @@ public class AnimationData : ScriptableObject
 			if (!layer.IsPremultiplied)
 			{
 				GUI.matrix = layer.matrix;
-				usingPremultiplied = true;
+				usingLayerMatrix = true;
 			}
-			else if (usingPremultiplied)
+			else if (usingLayerMatrix)
 			{
 				GUI.matrix = Matrix4x4.identity;
-				usingPremultiplied = false;
+				usingLayerMatrix = false;
 			}
 
 			//

@@ -124,11 +124,11 @@ public class Ribbon : MonoBehaviour
 		public void ComputeBoxPosition(ref Ribbon.Breadcrumb next)
 		{
 			this.boxRoot.position = 0.25f * (this.positionTop + this.positionBottom + next.positionTop + next.positionBottom);
-			Vector3 vector = next.positionBottom - this.positionBottom;
-			Vector3 upwards = Vector3.Cross(vector, this.positionTop - this.positionBottom);
-			this.boxRoot.rotation = Quaternion.LookRotation(upwards, Vector3.Cross(vector, upwards));
+			Vector3 bottomEdge = next.positionBottom - this.positionBottom;
+			Vector3 upwards = Vector3.Cross(bottomEdge, this.positionTop - this.positionBottom);
+			this.boxRoot.rotation = Quaternion.LookRotation(upwards, Vector3.Cross(bottomEdge, upwards));
 			Vector3 size = this.boxCollider.size;
-			size.x = 0.5f * (vector.magnitude + (next.positionTop - this.positionTop).magnitude);
+			size.x = 0.5f * (bottomEdge.magnitude + (next.positionTop - this.positionTop).magnitude);
 			this.boxCollider.size = size;
 		}
 	}
@@ -189,19 +189,19 @@ public class Ribbon : MonoBehaviour
 	/// </summary>
 	public void RerootChasisButPreserveLocalTransforms(Transform chasis)
 	{
-		Ribbon.LocalTform localTform = new Ribbon.LocalTform(this.roots.top);
-		Ribbon.LocalTform localTform2 = new Ribbon.LocalTform(this.roots.topStart);
-		Ribbon.LocalTform localTform3 = new Ribbon.LocalTform(this.roots.topEnd);
-		Ribbon.LocalTform localTform4 = new Ribbon.LocalTform(this.roots.bottom);
-		Ribbon.LocalTform localTform5 = new Ribbon.LocalTform(this.roots.bottomStart);
-		Ribbon.LocalTform localTform6 = new Ribbon.LocalTform(this.roots.bottomEnd);
+		Ribbon.LocalTform top = new Ribbon.LocalTform(this.roots.top);
+		Ribbon.LocalTform topStart = new Ribbon.LocalTform(this.roots.topStart);
+		Ribbon.LocalTform topEnd = new Ribbon.LocalTform(this.roots.topEnd);
+		Ribbon.LocalTform bottom = new Ribbon.LocalTform(this.roots.bottom);
+		Ribbon.LocalTform bottomStart = new Ribbon.LocalTform(this.roots.bottomStart);
+		Ribbon.LocalTform bottomEnd = new Ribbon.LocalTform(this.roots.bottomEnd);
 		this.RerootChasis(chasis);
-		localTform.Apply();
-		localTform2.Apply();
-		localTform3.Apply();
-		localTform4.Apply();
-		localTform5.Apply();
-		localTform6.Apply();
+		top.Apply();
+		topStart.Apply();
+		topEnd.Apply();
+		bottom.Apply();
+		bottomStart.Apply();
+		bottomEnd.Apply();
 	}
 
 	private void OnPoseReady(Transform chasisRoot)
@@ -217,18 +217,18 @@ public class Ribbon : MonoBehaviour
 		this.mUV = new Vector2[2 * this.meshResolution];
 		this.mFaces = new int[6 * (this.meshResolution - 1)];
 		this.mBreadcrumbs = new Ribbon.Breadcrumb[this.mBreadcrumbCount];
-		GameObject gameObject = new GameObject("LightRibbon");
-		this.mRibbonRoot = gameObject.transform;
-		MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
-		this.mMeshRenderer = gameObject.AddComponent<MeshRenderer>();
+		GameObject part = new GameObject("LightRibbon");
+		this.mRibbonRoot = part.transform;
+		MeshFilter meshFilter = part.AddComponent<MeshFilter>();
+		this.mMeshRenderer = part.AddComponent<MeshRenderer>();
 		this.mMesh = new Mesh();
 		this.mMesh.name = "LightRibbon";
 		meshFilter.mesh = this.mMesh;
 		this.mMeshRenderer.sharedMaterial = this.ribbonMaterial;
-		gameObject = new GameObject("LightRibbonTop");
-		gameObject.transform.parent = this.mRibbonRoot;
-		meshFilter = gameObject.AddComponent<MeshFilter>();
-		MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+		part = new GameObject("LightRibbonTop");
+		part.transform.parent = this.mRibbonRoot;
+		meshFilter = part.AddComponent<MeshFilter>();
+		MeshRenderer meshRenderer = part.AddComponent<MeshRenderer>();
 		this.mTop = new Mesh();
 		this.mTop.name = "LightRibbonTop";
 		meshFilter.mesh = this.mTop;
@@ -236,7 +236,7 @@ public class Ribbon : MonoBehaviour
 		Vector3 pb = this.roots.bottomEnd.position;
 		Vector3 pt = this.roots.topEnd.position;
 		Vector3 d = this.thickness * this.mChasis.right;
-		float magnitude = (this.roots.topEnd.position - this.roots.bottomEnd.position).magnitude;
+		float height = (this.roots.topEnd.position - this.roots.bottomEnd.position).magnitude;
 		for (int i = 0; i < this.mBreadcrumbCount; i++)
 		{
 			this.mBreadcrumbs[i] = new Ribbon.Breadcrumb(pt, pb, d);
@@ -244,26 +244,26 @@ public class Ribbon : MonoBehaviour
 			// parked below the scene until they are first placed.
 			if (this.breadcrumbMaterial && i < this.mBreadcrumbCount - 1 - this.tailBreadcrumbIgnoreCount)
 			{
-				gameObject = new GameObject("LightRibbonBreadcrumb");
-				gameObject.tag = "Ribbon";
-				this.mBreadcrumbs[i].boxRoot = gameObject.transform;
+				part = new GameObject("LightRibbonBreadcrumb");
+				part.tag = "Ribbon";
+				this.mBreadcrumbs[i].boxRoot = part.transform;
 				this.mBreadcrumbs[i].boxRoot.parent = this.mRibbonRoot;
 				this.mBreadcrumbs[i].boxRoot.position = new Vector3(0f, -100f, 0f);
-				this.mBreadcrumbs[i].boxCollider = gameObject.AddComponent<BoxCollider>();
-				this.mBreadcrumbs[i].boxCollider.size = new Vector3(this.metersBetweenBreadcrumbs, magnitude, 10f * this.thickness);
+				this.mBreadcrumbs[i].boxCollider = part.AddComponent<BoxCollider>();
+				this.mBreadcrumbs[i].boxCollider.size = new Vector3(this.metersBetweenBreadcrumbs, height, 10f * this.thickness);
 				this.mBreadcrumbs[i].boxCollider.material = this.breadcrumbMaterial;
 				this.mBreadcrumbs[i].boxCollider.isTrigger = true;
-				Rigidbody rigidbody = gameObject.AddComponent<Rigidbody>();
-				rigidbody.isKinematic = true;
+				Rigidbody body = part.AddComponent<Rigidbody>();
+				body.isKinematic = true;
 			}
 		}
-		float num = 1f / (float)(this.meshResolution - 1);
+		float uStep = 1f / (this.meshResolution - 1);
 		for (int j = 0; j < this.meshResolution; j++)
 		{
 			// U runs from 1 at the vehicle to 0 at the oldest end. With resolution 20 the step is
 			// 1/19.
-			this.mUV[j + j] = new Vector2(1f - num * (float)j, 0f);
-			this.mUV[j + j + 1] = new Vector2(1f - num * (float)j, 1f);
+			this.mUV[j + j] = new Vector2(1f - uStep * j, 0f);
+			this.mUV[j + j + 1] = new Vector2(1f - uStep * j, 1f);
 		}
 		for (int k = 0; k < this.meshResolution - 1; k++)
 		{
@@ -292,13 +292,13 @@ public class Ribbon : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Vector3 vector = this.mChasis.position - this.mCurrWaypoint;
+		Vector3 travelled = this.mChasis.position - this.mCurrWaypoint;
 		// A new crumb is dropped only after moving more than metersBetweenBreadcrumbs. Comparing
 		// squared distances avoids a square root.
-		if (vector.sqrMagnitude > this.metersBetweenBreadcrumbs * this.metersBetweenBreadcrumbs)
+		if (travelled.sqrMagnitude > this.metersBetweenBreadcrumbs * this.metersBetweenBreadcrumbs)
 		{
-			this.mCurrWaypoint += vector;
-			int num = this.mFirstBreadcrumb;
+			this.mCurrWaypoint += travelled;
+			int prevFirst = this.mFirstBreadcrumb;
 			this.mFirstBreadcrumb--;
 			if (this.mFirstBreadcrumb < 0)
 			{
@@ -307,22 +307,22 @@ public class Ribbon : MonoBehaviour
 			// The slot tailBreadcrumbIgnoreCount + 1 steps ahead of the newest is the oldest slot
 			// still holding a box. Its box moves to the newest slot so the newest few stay
 			// box-free, and boxes are never created or destroyed here.
-			int num2 = this.mFirstBreadcrumb - 1 - this.tailBreadcrumbIgnoreCount;
-			if (num2 < 0)
+			int oldestBoxed = this.mFirstBreadcrumb - 1 - this.tailBreadcrumbIgnoreCount;
+			if (oldestBoxed < 0)
 			{
-				num2 += this.mBreadcrumbCount;
+				oldestBoxed += this.mBreadcrumbCount;
 			}
 			this.mBreadcrumbs[this.mFirstBreadcrumb].positionBottom = this.roots.bottomEnd.position;
 			this.mBreadcrumbs[this.mFirstBreadcrumb].positionTop = this.roots.topEnd.position;
 			this.mBreadcrumbs[this.mFirstBreadcrumb].directionRight = this.thickness * this.mChasis.right;
 			if (this.breadcrumbMaterial)
 			{
-				this.mBreadcrumbs[this.mFirstBreadcrumb].boxCollider = this.mBreadcrumbs[num2].boxCollider;
-				this.mBreadcrumbs[this.mFirstBreadcrumb].boxRoot = this.mBreadcrumbs[num2].boxRoot;
-				this.mBreadcrumbs[num2].boxCollider = null;
-				this.mBreadcrumbs[num2].boxRoot = null;
-				// num is the previous newest crumb, so the box spans the gap just travelled.
-				this.mBreadcrumbs[this.mFirstBreadcrumb].ComputeBoxPosition(ref this.mBreadcrumbs[num]);
+				this.mBreadcrumbs[this.mFirstBreadcrumb].boxCollider = this.mBreadcrumbs[oldestBoxed].boxCollider;
+				this.mBreadcrumbs[this.mFirstBreadcrumb].boxRoot = this.mBreadcrumbs[oldestBoxed].boxRoot;
+				this.mBreadcrumbs[oldestBoxed].boxCollider = null;
+				this.mBreadcrumbs[oldestBoxed].boxRoot = null;
+				// prevFirst is the previous newest crumb, so the box spans the gap just travelled.
+				this.mBreadcrumbs[this.mFirstBreadcrumb].ComputeBoxPosition(ref this.mBreadcrumbs[prevFirst]);
 			}
 		}
 	}
@@ -340,9 +340,9 @@ public class Ribbon : MonoBehaviour
 			this.mVerts[3] = this.roots.top.position;
 			for (int i = 2; i < this.meshResolution; i++)
 			{
-				int num = (i - 2 + this.mFirstBreadcrumb) % this.mBreadcrumbCount;
-				this.mVerts[i + i] = this.mBreadcrumbs[num].positionBottom;
-				this.mVerts[i + i + 1] = this.mBreadcrumbs[num].positionTop;
+				int crumb = (i - 2 + this.mFirstBreadcrumb) % this.mBreadcrumbCount;
+				this.mVerts[i + i] = this.mBreadcrumbs[crumb].positionBottom;
+				this.mVerts[i + i + 1] = this.mBreadcrumbs[crumb].positionTop;
 			}
 			this.mMesh.vertices = this.mVerts;
 			this.mMesh.RecalculateBounds();
@@ -354,9 +354,9 @@ public class Ribbon : MonoBehaviour
 			this.mVerts[3] -= this.mBreadcrumbs[this.mFirstBreadcrumb].directionRight;
 			for (int j = 2; j < this.meshResolution; j++)
 			{
-				int num2 = (j - 2 + this.mFirstBreadcrumb) % this.mBreadcrumbCount;
-				this.mVerts[j + j] = this.mVerts[j + j + 1] + this.mBreadcrumbs[num2].directionRight;
-				this.mVerts[j + j + 1] -= this.mBreadcrumbs[num2].directionRight;
+				int crumb = (j - 2 + this.mFirstBreadcrumb) % this.mBreadcrumbCount;
+				this.mVerts[j + j] = this.mVerts[j + j + 1] + this.mBreadcrumbs[crumb].directionRight;
+				this.mVerts[j + j + 1] -= this.mBreadcrumbs[crumb].directionRight;
 			}
 			this.mTop.vertices = this.mVerts;
 			this.mTop.RecalculateBounds();

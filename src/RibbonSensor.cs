@@ -95,9 +95,9 @@ public class RibbonSensor : MonoBehaviour
 	{
 		if (c.CompareTag("Ribbon"))
 		{
-			Transform transform = c.transform;
-			this.mColliders.Remove(transform);
-			if (transform == this.mCurrentCollider)
+			Transform exited = c.transform;
+			this.mColliders.Remove(exited);
+			if (exited == this.mCurrentCollider)
 			{
 				// When the current box leaves, another still-touching box takes over. Destroyed
 				// entries compare equal to null and are skipped. Exit is sent only when none
