@@ -25,11 +25,9 @@ public class CycleBoostFX : UnityEngine.MonoBehaviour
 
 	public virtual void OnBoostBegin()
 	{
-		int i = 0;
-		UnityEngine.Transform[] recv = tforms;
-		for(int p = ((System.Array)recv).Length; i < p; i++)
+		for(int i = 0; i < tforms.Length; i++)
 		{
-			UnityEngine.Transform tform = (UnityEngine.Transform) recv[i];
+			UnityEngine.Transform tform = tforms[i];
 			// Each boost start spawns one new trail per anchor.
 			UnityEngine.TrailRenderer emitter = (UnityEngine.TrailRenderer)UnityEngine.Object.Instantiate(vaporPrefab, tform.position, tform.rotation);
 			emitter.transform.parent = vaporRoot;
@@ -38,12 +36,11 @@ public class CycleBoostFX : UnityEngine.MonoBehaviour
 
 	public virtual void OnBoostEnd()
 	{
-		int i = 0;
 		// Trails are detached and left in the world rather than destroyed here.
-		UnityEngine.Component[] recv = vaporRoot.GetComponentsInChildren(typeof(UnityEngine.TrailRenderer));
-		for(int p = ((System.Array)recv).Length; i < p; i++)
+		UnityEngine.Component[] trails = vaporRoot.GetComponentsInChildren(typeof(UnityEngine.TrailRenderer));
+		for(int i = 0; i < trails.Length; i++)
 		{
-			UnityEngine.TrailRenderer trail = (UnityEngine.TrailRenderer) recv[i];
+			UnityEngine.TrailRenderer trail = (UnityEngine.TrailRenderer) trails[i];
 			trail.transform.parent = null;
 		}
 	}

@@ -6,7 +6,6 @@ public class CyclePointsFX : UnityEngine.MonoBehaviour
 	public virtual void OnPoints(float points)
 	{
 		// Points are floored, so 7.9 shows as 7.
-		float tempPoints = UnityEngine.Mathf.FloorToInt(points);
-		pointsFX.ShowPopup(UnityEngine.Camera.main.WorldToScreenPoint(playerCycle.position), tempPoints, true);
+		pointsFX.ShowPopup(UnityEngine.Camera.main.WorldToScreenPoint(playerCycle.position), UnityEngine.Mathf.FloorToInt(points), true);
 	}
 }

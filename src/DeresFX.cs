@@ -48,11 +48,9 @@ public class DeresFX : UnityEngine.MonoBehaviour
 	{
 		body.animation.Play("death");
 		body.animation["death"].speed = 5f;
-		int i = 0;
-		Shrapnel[] recv = shrapnel;
-		for(int p = ((System.Array)recv).Length; i < p; i++)
+		for(int i = 0; i < shrapnel.Length; i++)
 		{
-			Shrapnel shape = (Shrapnel) recv[i];
+			Shrapnel shape = shrapnel[i];
 			// Tilts each impulse by whole degrees from -25 to 24 about X and Z, so every wreck
 			// scatters differently.
 			shape.impulse = UnityEngine.Quaternion.Euler(UnityEngine.Random.Range(-25,25),0f,UnityEngine.Random.Range(-25,25)) * shape.impulse;
@@ -69,11 +67,9 @@ public class DeresFX : UnityEngine.MonoBehaviour
 	public virtual void Update()
 	{
 		float dt = UnityEngine.Time.deltaTime;
-		int i = 0;
-		Shrapnel[] recv = shrapnel;
-		for(int p = ((System.Array)recv).Length; i < p; i++)
+		for(int i = 0; i < shrapnel.Length; i++)
 		{
-			Shrapnel shape = (Shrapnel) recv[i];
+			Shrapnel shape = shrapnel[i];
 			shape.Update(dt);
 		}
 		// The body pitches back bodyRotationRate degrees per second while it falls under gravity.

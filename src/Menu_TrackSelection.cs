@@ -37,8 +37,7 @@ public class TrackUI : MonoBehaviour
 
 	public virtual void Start()
 	{
-		TrackUI p = this;
-		this.anim = ((AnimationFX)((Component)this).GetComponent(typeof(AnimationFX)));
+		this.anim = (AnimationFX)this.GetComponent(typeof(AnimationFX));
 		this.highlightLayer = this.anim["Btn_TrackSelected"];
 		this.highlightLayer.forceRefresh = true;
 		// The secret-track text layer is optional. Its font, size and text are cached so Update
@@ -53,11 +52,9 @@ public class TrackUI : MonoBehaviour
 		{
 			// Every button starts locked at half alpha. CreateUnlocks must run after this loop
 			// because it overwrites the image and alpha of the unlocked tracks.
-			int trackNumber = 1;
 			int trackLimit = Extensions.get_length(this.unlockedTrackImages) + 1;
-			for (; trackNumber < trackLimit; ++trackNumber)
+			for (int i = 1; i < trackLimit; ++i)
 			{
-				int i = trackNumber;
 				AnimationData.Layer layer = this.anim[RuntimeServices.op_Addition("Btn_Track", i)];
 				layer.SetImage(this.lockedTrackImage);
 				if (i == 5)
@@ -68,18 +65,17 @@ public class TrackUI : MonoBehaviour
 			}
 		}
 		this.CreateUnlocks();
-		p.ShowLocalizedText();
+		this.ShowLocalizedText();
 	}
 
 	public virtual void Update()
 	{
-		TrackUI self = this;
 		// The highlight is invisible until TimeRatio reaches 1/6 and fully opaque from 0.5 on. For
 		// example, a TimeRatio of 0.3 gives an alpha of 0.4.
 		this.highlightLayer.tintMod.a = Mathf.Clamp01(3 * this.anim.TimeRatio - 0.5F);
 		if (this.anim.HasClick && this.anim.Click.id.StartsWith("Btn_Track"))
 		{
-			self.TrackSelection();
+			this.TrackSelection();
 		}
 		if (!RuntimeServices.EqualityOperator(this.anim["BtnTxt_Track5Secret"], null))
 		{
@@ -144,7 +140,7 @@ public class TrackUI : MonoBehaviour
 				unlocksBuilder.Push(unlock);
 			}
 		}
-		this.unlocks = ((TrackChoice[])((TrackChoice[])unlocksBuilder.ToBuiltin(typeof(TrackChoice))));
+		this.unlocks = (TrackChoice[])unlocksBuilder.ToBuiltin(typeof(TrackChoice));
 	}
 
 	public virtual void SetTargetTime(int frameStep)
@@ -164,23 +160,20 @@ public class TrackUI : MonoBehaviour
 
 	private void TrackSelection()
 	{
-		TrackUI self = this;
-		int no;
-		no = 0;
 		// The button number is taken from the last character of the click id, so only buttons 1 to
 		// 9 can be told apart.
-		no = UnityBuiltins.parseInt(this.anim.Click.id.Substring(Extensions.get_length(this.anim.Click.id) - 1));
+		int no = UnityBuiltins.parseInt(this.anim.Click.id.Substring(Extensions.get_length(this.anim.Click.id) - 1));
 		// Clicks on buttons with no track, or on tracks whose simulation track is not unlocked,
 		// are ignored. The button picks its track on the current page, a page holding one track a
 		// button image.
 		int track = no - 1 + this.currentPage * Extensions.get_length(this.unlockedTrackImages);
-		if (((System.Array)this.unlocks).Length <= track || !this.unlocks[track].pair.HasUnlockedSimulationTrack)
+		if (this.unlocks.Length <= track || !this.unlocks[track].pair.HasUnlockedSimulationTrack)
 		{
 			return;
 		}
 		CustomizationMgr.Inst.SetTrackChoice(track);
 		this.targetTime = this.frameSteps[no - 1];
-		self.ShowLocalizedText();
+		this.ShowLocalizedText();
 	}
 }
 
@@ -207,12 +200,11 @@ public class UnlockUI : MonoBehaviour
 		// The notice survives scene loads so it can finish showing after the menu changes.
 		DontDestroyOnLoad(this);
 		float startTime;
-		startTime = 0;
-		AnimationFX anim = ((AnimationFX)((Component)this).GetComponent(typeof(AnimationFX)));
-		if ((bool)UnlockUI.curr)
+		AnimationFX anim = (AnimationFX)this.GetComponent(typeof(AnimationFX));
+		if (UnlockUI.curr)
 		{
 			anim.Pause();
-			while ((bool)UnlockUI.curr)
+			while (UnlockUI.curr)
 			{
 				yield return null;
 			}
@@ -238,6 +230,6 @@ public class UnlockUI : MonoBehaviour
 			yield return null;
 		}
 		UnlockUI.curr = null;
-		Object.Destroy(((Component)this).gameObject);
+		Object.Destroy(this.gameObject);
 	}
 }
