@@ -79,7 +79,7 @@ public class CycleCamera : MonoBehaviour
 
 	void OnPoseReady(Transform poseRoot)
 	{
-		mHead = poseRoot.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_c_spineA/tl_r_v_m_lightBikeStandard:def_c_spineC/tl_r_v_m_lightBikeStandard:def_c_spineD/tl_r_v_m_lightBikeStandard:def_c_neckA");
+		mHead = poseRoot.Find(CycleFX.HeadName);
 	}
 		
 	IEnumerator Start()
@@ -187,10 +187,10 @@ public class CycleCamera : MonoBehaviour
 			ComputeCameraRoot(out p, out q);
 			// Unit vector from the rig camera spot to the kill point; the camera ends
 			// focusDistance short of the point, looking along this line.
-			Vector3 targetToOrigin = (position - p).normalized;
+			Vector3 originToTarget = (position - p).normalized;
 			u = Ease.Towards(u, 1.0f, focusEasing, currTime - prevTime);
-			mCamRoot.position = Vector3.Lerp(p, position - focusDistance * targetToOrigin, u);
-			mCamRoot.rotation = Quaternion.Slerp(q, Quaternion.LookRotation(targetToOrigin), u);
+			mCamRoot.position = Vector3.Lerp(p, position - focusDistance * originToTarget, u);
+			mCamRoot.rotation = Quaternion.Slerp(q, Quaternion.LookRotation(originToTarget), u);
 			mCamera.fieldOfView = Ease.Towards(mCamera.fieldOfView, focusFov, focusEasing);			
 		}
 		

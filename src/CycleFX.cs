@@ -129,9 +129,7 @@ public class CycleFX : MonoBehaviour
 				if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 					DupMaterialSetColor(RiderMeshName, c);
 					DupMaterialSetColor(HelmetMeshName, c);
-					DupMaterialSetColor(
-						"tl_r_v_m_lightBikeStandard:grp_program/tl_r_v_m_lightBikeStandard:grp_hat/tl_r_v_m_lightBikeStandard:grp_hat_m_blackguard/tl_r_v_m_lightBikeStandard:hat_m_blackGuard",
-						c);
+					DupMaterialSetColor(HatMeshName, c);
 				} else {
 					DupMaterialSetColor(FemaleBodyMeshName, c);
 					DupMaterialSetColor(FemaleHelmetBaseMeshName, c);
@@ -143,9 +141,7 @@ public class CycleFX : MonoBehaviour
 				DupMaterialSetColor(BGCycleMeshName, c);
 				DupMaterialSetColor(BGRiderMeshName, c);
 				DupMaterialSetColor(BGHelmetMeshName, c);
-				DupMaterialSetColor(
-					"tl_r_v_m_lightBikeStandard:grp_program/tl_r_v_m_lightBikeStandard:grp_hat/tl_r_v_m_lightBikeStandard:grp_hat_m_blackguard/tl_r_v_m_lightBikeStandard:hat_m_blackGuard",
-					c);
+				DupMaterialSetColor(BGHatMeshName, c);
 			}
 		}
 
@@ -256,17 +252,13 @@ public class CycleFX : MonoBehaviour
 				DupMaterialSetColor(BGCycleMeshName, c);
 				DupMaterialSetColor(BGHelmetMeshName, c);
 				DupMaterialSetColor(BGRiderMeshName, c);
-				DupMaterialSetColor(
-					"tl_r_v_m_lightBikeStandard:grp_program/tl_r_v_m_lightBikeStandard:grp_hat/tl_r_v_m_lightBikeStandard:grp_hat_m_blackguard/tl_r_v_m_lightBikeStandard:hat_m_blackGuard",
-					c);
+				DupMaterialSetColor(BGHatMeshName, c);
 			} else {
 				c = CustomizationMgr.Inst.palette[mPaletteIndex];
 				if (CustomizationMgr.Inst.gender == CustomizationMgr.Gender.Male) {
 					DupMaterialSetColor(RiderMeshName, c);
 					DupMaterialSetColor(HelmetMeshName, c);
-					DupMaterialSetColor(
-						"tl_r_v_m_lightBikeStandard:grp_program/tl_r_v_m_lightBikeStandard:grp_hat/tl_r_v_m_lightBikeStandard:grp_hat_m_blackguard/tl_r_v_m_lightBikeStandard:hat_m_blackGuard",
-						c);
+					DupMaterialSetColor(HatMeshName, c);
 				} else {
 					DupMaterialSetColor(FemaleBodyMeshName, c);
 					DupMaterialSetColor(FemaleHelmetBackMeshName, c);

@@ -342,14 +342,14 @@ public class LCGame : MonoBehaviour
   public void FromJson(string data)
   {
     var hash = (Hashtable)JSON.JsonDecode(data);
-    UnlockMgr.Inst.FromJson((ArrayList)hash["um"]);
+    UnlockMgr.Inst.FromJson((ArrayList)hash[UnlockMgr.JsonKey]);
 
     // The JSON decoder gives every number back as a double, so it is cast to double first and only
     // then converted to int.
-    double cm = (double)hash["cm"];
+    double cm = (double)hash[CustomizationMgr.JsonKey];
     CustomizationMgr.Inst.FromMask(Convert.ToInt32(cm));
 
-    double am = (double)hash["am"];
+    double am = (double)hash[AchievementMgr.JsonKey];
     AchievementMgr.Inst.FromMask(Convert.ToInt32(am));
   }
   public string ToJson
@@ -359,9 +359,9 @@ public class LCGame : MonoBehaviour
       var hash = new Hashtable();
       // The format version is written out here but FromJson never reads it.
       hash["v"] = 1;
-      hash["cm"] = CustomizationMgr.Inst.ToMask;
-      hash["am"] = AchievementMgr.Inst.ToMask;
-      hash["um"] = UnlockMgr.Inst.ToJson();
+      hash[CustomizationMgr.JsonKey] = CustomizationMgr.Inst.ToMask;
+      hash[AchievementMgr.JsonKey] = AchievementMgr.Inst.ToMask;
+      hash[UnlockMgr.JsonKey] = UnlockMgr.Inst.ToJson();
 
       return JSON.JsonEncode(hash);
     }

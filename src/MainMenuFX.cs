@@ -81,32 +81,32 @@ static bool firstTime=true;
 	}
 	
 	public virtual void SwitchCyclePrefab(Animation prefab) {	
-		var go = (Animation)GameObject.Instantiate(prefab, rootJoint.position, rootJoint.rotation);
-		go.Play("lean");
-		var goLean = go["lean"];
+		var newCycle = (Animation)GameObject.Instantiate(prefab, rootJoint.position, rootJoint.rotation);
+		newCycle.Play("lean");
+		var newLean = newCycle["lean"];
 		// Speed zero freezes the lean clip, so normalizedTime works as a manual pose control
 		// rather than playback.
-		goLean.speed=0.0f;
+		newLean.speed=0.0f;
 		// Copying the lean time from the old bike stops the seat from jumping when the model
 		// swaps.
-		goLean.normalizedTime=lean.normalizedTime;
+		newLean.normalizedTime=lean.normalizedTime;
 		GameObject previous = lightCycle.gameObject;
-		lightCycle = go;
-		lean=goLean;  
+		lightCycle = newCycle;
+		lean=newLean;  
 		// Re-reads the root and wheel bones from the new instance. Every later move uses
 		// rootJoint, so this must run before the ribbon is re-rooted.
 		CannabalizeCycle();
 		// The ribbon is re-rooted onto the new bike's chassis bone, keeping its local offsets,
 		// before the old bike is destroyed. Doing it after Destroy would leave the ribbon attached
 		// to a dead transform.
-		ribbon.RerootChasisButPreserveLocalTransforms(rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_main"));
+		ribbon.RerootChasisButPreserveLocalTransforms(rootJoint.Find(CycleFX.ChasisName));
 		Destroy(previous);
 	}
 	
 	void CannabalizeCycle() {
 		rootJoint = lightCycle.transform;
-		frontWheelJoint = rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_c_wheelFront");
-		rearWheelJoint = rootJoint.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_c_wheelRear");
+		frontWheelJoint = rootJoint.Find(CycleFX.FrontWheelName);
+		rearWheelJoint = rootJoint.Find(CycleFX.BackWheelName);
 	}
 	
 	///
@@ -121,7 +121,7 @@ static bool firstTime=true;
 		// Width of one texture tile in world units: world width of the ground divided by the
 		// tiling count. For example, scale 10, mesh width 10 and tiling 50 give a wrap distance of
 		// 2.
-		groundMod = ground.localScale.x*groundMesh.sharedMesh.bounds.size.x/(0+groundTiling);
+		groundMod = ground.localScale.x*groundMesh.sharedMesh.bounds.size.x/groundTiling;
 		
 		initialCameraPosition = cameraRoot.position;
 		initialCameraRotation = cameraRoot.rotation;

@@ -208,7 +208,7 @@ public class Ribbon : MonoBehaviour
 	{
 		// The chassis is looked up by a fixed path under the posed rig, and a missing path gives a
 		// null chassis.
-		this.RerootChasis(chasisRoot.Find("tl_r_v_m_lightBikeStandard:dx_c_root/tl_r_v_m_lightBikeStandard:def_main"));
+		this.RerootChasis(chasisRoot.Find(CycleFX.ChasisName));
 		this.mCurrWaypoint = this.mChasis.position;
 		// Example: meshResolution 20 gives 18 breadcrumbs, 40 vertices and 19 quads, which is 114
 		// indices.

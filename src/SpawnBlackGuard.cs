@@ -9,7 +9,7 @@ public class SpawnBlackGuard : MonoBehaviour {
 	
 	public float onEnterProbability = 0.0f;
 	public float onExitProbability = 1.0f;
-	public int countLimit = 3; // hardcoded max limit of three (input as value larger than this will get reduced to three)
+	public int countLimit = 3; // max limit of three, the hunters' cap (input as value larger than this will get reduced to three)
 	public AudioSource spawnSound;
 	
 	public int maxRibbonLength;
@@ -18,7 +18,7 @@ public class SpawnBlackGuard : MonoBehaviour {
 	
 	public virtual void Awake () {
 		// guard against overrunning the maxed limit
-		countLimit = Mathf.Min(countLimit, 3);
+		countLimit = Mathf.Min(countLimit, BlackGuardMgr.MaxCount);
 		
 		// With no alternate spawn point, guards appear at this trigger's own transform.
 		if(!optionalAlternateSpawnPosition)
@@ -54,10 +54,10 @@ public class SpawnBlackGuard : MonoBehaviour {
 			
 			// playerDistance is divided by 1000, so kmPer values are in thousands of distance
 			// units.
-			float myDistance = TrackMgr.Inst.playerDistance / 1000;
+			float distanceKm = TrackMgr.Inst.playerDistance / 1000;
 			// Example: 7.5 km with kmPerLengthIncrease 2 adds 3 ribbon segments. A value of 0 here
 			// divides by zero.
-			int limitChange = (int)(myDistance / kmPerLengthIncrease);
+			int limitChange = (int)(distanceKm / kmPerLengthIncrease);
 			
 			// Ribbon length is clamped to maxRibbonLength.
 			if((ribbon.meshResolution + limitChange) > maxRibbonLength)
@@ -72,22 +72,22 @@ public class SpawnBlackGuard : MonoBehaviour {
 	//to be called by OnEnter or Exit
 	public virtual int DetermineCountLimit()
 	{
-		int theCount;
+		int limit;
 		
 		if(!LCGame.Inst.SurvivalMode)
 		{
-			theCount = countLimit;
+			limit = countLimit;
 		}
 		else
 		{
 			// Example: 4 km with kmPerCountIncrease 2 adds 2 to countLimit, capped at 3 in total.
-			int count2 = (int)(TrackMgr.Inst.playerDistance / 1000 / kmPerCountIncrease);
+			int countIncrease = (int)(TrackMgr.Inst.playerDistance / 1000 / kmPerCountIncrease);
 			
-			if((countLimit + count2) <= 3)
-				theCount = countLimit + count2;
+			if((countLimit + countIncrease) <= BlackGuardMgr.MaxCount)
+				limit = countLimit + countIncrease;
 			else
-				theCount = 3;
+				limit = BlackGuardMgr.MaxCount;
 		}			
-		return theCount;
+		return limit;
 	}
 }
