@@ -44,13 +44,13 @@ public class AchievementMgr : MonoBehaviour
 
     private float distanceInKM;
 
-    private float doubleDrezStartTime;
-    private float doubleDrezRunningTime;
+    private float doubleDrezClock;
+    private float doubleDrezDeadline;
     private bool doubleDrezClockRunning;
 
-    private float tripleDrezStartTime;
+    private float tripleDrezClock;
     private bool tripleDrezClockRunning;
-    private float tripleDrezRunningTime;
+    private float tripleDrezDeadline;
 
     private MultiDrezState mDerezState;
 
@@ -307,8 +307,8 @@ public class AchievementMgr : MonoBehaviour
         {
             case MultiDrezState.None:
             doubleDrezClockRunning = true;
-            doubleDrezStartTime = Time.realtimeSinceStartup;
-            doubleDrezRunningTime = doubleDrezStartTime + doubleDrezTime;
+            doubleDrezClock = Time.realtimeSinceStartup;
+            doubleDrezDeadline = doubleDrezClock + doubleDrezTime;
 
             mDerezState = MultiDrezState.Double;
             break;
@@ -318,8 +318,8 @@ public class AchievementMgr : MonoBehaviour
             {
                 doubleDrezClockRunning = false;
                 tripleDrezClockRunning = true;
-                tripleDrezStartTime = Time.realtimeSinceStartup;
-                tripleDrezRunningTime = tripleDrezStartTime + tripleDrezTime;
+                tripleDrezClock = Time.realtimeSinceStartup;
+                tripleDrezDeadline = tripleDrezClock + tripleDrezTime;
 
                 mDerezState = MultiDrezState.Triple;
             }
@@ -421,8 +421,8 @@ public class AchievementMgr : MonoBehaviour
         {
             // The deadline was taken from realtimeSinceStartup, but the clock advances by scaled
             // deltaTime.
-            doubleDrezStartTime += Time.deltaTime;
-            if (doubleDrezStartTime > doubleDrezRunningTime)
+            doubleDrezClock += Time.deltaTime;
+            if (doubleDrezClock > doubleDrezDeadline)
             {
                 doubleDrezClockRunning = false;
                 mDerezState = MultiDrezState.None;
@@ -432,8 +432,8 @@ public class AchievementMgr : MonoBehaviour
         {
             // The double is awarded only when the triple window runs out. Hitting a third knockout
             // first awards the triple instead.
-            tripleDrezStartTime += Time.deltaTime;
-            if (tripleDrezStartTime > tripleDrezRunningTime)
+            tripleDrezClock += Time.deltaTime;
+            if (tripleDrezClock > tripleDrezDeadline)
             {
                 tripleDrezClockRunning = false;
                 doubleDrezClockRunning = false;

@@ -54,8 +54,8 @@ public class BlackGuard : MonoBehaviour {
     private RibbonSensor mRibbonSensor;
     
     private Vehicle mCycle;
-    private CycleActuator pActuator;
-    private Vehicle pCycle;
+    private CycleActuator mPlayerActuator;
+    private Vehicle mPlayerCycle;
     
     private Ribbon mRibbon;
 
@@ -65,8 +65,8 @@ public class BlackGuard : MonoBehaviour {
 
     public bool ShouldTriggerCamera {
         get {
-            if (mCycle.sampler.polePosition < pCycle.sampler.polePosition) {
-                Vector3 deltaPos = mCycle.transform.position - pCycle.transform.position;
+            if (mCycle.sampler.polePosition < mPlayerCycle.sampler.polePosition) {
+                Vector3 deltaPos = mCycle.transform.position - mPlayerCycle.transform.position;
                 float distSqr = deltaPos.sqrMagnitude;
                 // Only hunters behind the player trigger the camera, and only in a band between 5
                 // units and cameraTriggerDistance, so one right on the player's wheels does not.
@@ -153,8 +153,8 @@ public class BlackGuard : MonoBehaviour {
         mAccel = Ease.AdjustRateFixed(mAccel);        
         
         GameObject player = CycleStatus.Inst.gameObject;
-        pCycle = player.GetComponent<Vehicle>();
-        pActuator = player.GetComponent<CycleActuator>();
+        mPlayerCycle = player.GetComponent<Vehicle>();
+        mPlayerActuator = player.GetComponent<CycleActuator>();
 
         // Keeps the hunter from colliding with its own trail.
         mCycle.IgnoreRibbon(mRibbon);
@@ -175,11 +175,11 @@ public class BlackGuard : MonoBehaviour {
             }
         }
 
-        if (!mCycle || !pCycle || !mCycle.sampler.hasSample) {
+        if (!mCycle || !mPlayerCycle || !mCycle.sampler.hasSample) {
             return;
         }
 
-        float diff = PoleDiff(mCycle.sampler.polePosition, pCycle.sampler.polePosition);
+        float diff = PoleDiff(mCycle.sampler.polePosition, mPlayerCycle.sampler.polePosition);
 
         // Dropping more than one pole behind the player, or falling below y = -10, removes the
         // hunter without any kill credit.
@@ -207,14 +207,14 @@ public class BlackGuard : MonoBehaviour {
 
                 // Exponential smoothing toward the target speed. With mAccel = 0.5, each step
                 // closes half the remaining gap.
-                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*rate*pActuator.output.speed;
+                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*rate*mPlayerActuator.output.speed;
                 break;
             }
             case RelativeLocation.AheadOfPlayer:
-                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*mRateAhead*pActuator.output.speed;
+                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*mRateAhead*mPlayerActuator.output.speed;
                 break;
             default:
-                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*mRateAround*pActuator.output.speed;
+                mSpeed = (1.0f - mAccel)*mSpeed + mAccel*mRateAround*mPlayerActuator.output.speed;
                 break;
             }
 
@@ -223,7 +223,7 @@ public class BlackGuard : MonoBehaviour {
             if (location == RelativeLocation.AheadOfPlayer) {
                 // Only a hunter ahead of the player pulls toward the player's lateral track
                 // position, to cut it off. Random drift applies in every location.
-                SteerTowards(ref dir, pCycle.sampler.smoothedParam.v, pursuitBias);
+                SteerTowards(ref dir, mPlayerCycle.sampler.smoothedParam.v, pursuitBias);
             }
             
             SteerTowards(ref dir, RandomV, randomBias);

@@ -12,6 +12,6 @@ public class ClickTest : UnityEngine.MonoBehaviour{
 	}
 	
 	public void Update(){
-		if (anim.HasClick) MonoBehaviour.print((object)anim.Click.id);
+		if (anim.HasClick) MonoBehaviour.print(anim.Click.id);
 	}
 }

@@ -115,9 +115,9 @@ public class CycleActuator : MonoBehaviour {
         // Impulse is tilted from forward toward up by upAmount. If rising velocity plus the
         // impulse's y would exceed yVelocityCap, the y part is cut so the total reaches the cap.
         mJumpImpulse = mRoot.TransformDirection(jump.strength * Vector3.Slerp(Vector3.forward, Vector3.up, jump.upAmount));
-        float diff = mBody.velocity.y;
-        if (diff > 0.0f && diff + mJumpImpulse.y > jump.yVelocityCap) {
-            mJumpImpulse.y = jump.yVelocityCap - diff;
+        float risingVelocity = mBody.velocity.y;
+        if (risingVelocity > 0.0f && risingVelocity + mJumpImpulse.y > jump.yVelocityCap) {
+            mJumpImpulse.y = jump.yVelocityCap - risingVelocity;
         }
         
         SendMessage("OnJump", SendMessageOptions.DontRequireReceiver);

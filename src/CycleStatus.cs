@@ -208,7 +208,7 @@ public class CycleStatus : MonoBehaviour
 		if(TrackMgr.Inst && TrackMgr.Inst.state == TrackMgr.State.Racing)
 		{
 			// Score is clamped to 0..MaxScore, so negative points cannot push it below zero.
-			TrackMgr.Inst.playerScore = Mathf.Clamp(TrackMgr.Inst.playerScore + points, 0.0f, (float)MaxScore);
+			TrackMgr.Inst.playerScore = Mathf.Clamp(TrackMgr.Inst.playerScore + points, 0.0f, MaxScore);
 			SendMessage ("OnPoints", points, SendMessageOptions.DontRequireReceiver);
 		}
 	}

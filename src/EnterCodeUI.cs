@@ -8,7 +8,7 @@ public class EnterCodeUI : MonoBehaviour {
 	
 	public virtual System.Collections.IEnumerator Start()
 	{
-		MainMenuFX guiControlScript = FindObjectOfType(typeof(MainMenuFX)) as MainMenuFX;
+		MainMenuFX mainMenuFX = FindObjectOfType(typeof(MainMenuFX)) as MainMenuFX;
 		
 		anim = GetComponent(typeof(AnimationFX)) as AnimationFX;
 		
@@ -29,14 +29,14 @@ public class EnterCodeUI : MonoBehaviour {
 			while(!anim.HasClick)
 				yield return null;
 
-			string resultText = anim.Click.id;
+			string clickedId = anim.Click.id;
 
-			if(resultText == "Btn_Submit")
+			if(clickedId == "Btn_Submit")
 			{
 				// Codes are matched after lower-casing and trimming.
-				string aString = anim["Txt_Code"].InputText.ToLower().Trim();
+				string code = anim["Txt_Code"].InputText.ToLower().Trim();
 
-				if(aString == "gridunknown")
+				if(code == "gridunknown")
 				{
 					//if succeeds, destroy this object - it is short lived
 					if(UnlockMgr.Inst.UnlockTrack("UrbanSecret", true))
@@ -47,13 +47,13 @@ public class EnterCodeUI : MonoBehaviour {
 					else
 						ShowResultText(true);
 				}
-				else if(aString == "sectorpatrol")
+				else if(code == "sectorpatrol")
 				{
 					if(!CustomizationMgr.Inst.isBlackGuard)
 					{
 						CustomizationMgr.Inst.EnableBlackGuard(true);
 						//reload the model
-						yield return StartCoroutine(guiControlScript.LoadModel());
+						yield return StartCoroutine(mainMenuFX.LoadModel());
 						UnlockMgr.Inst.QueueNotification("SecretUnlocked", "BlackGuardUnlockBlurb");
 						Destroy(gameObject);
 						break;
@@ -61,11 +61,11 @@ public class EnterCodeUI : MonoBehaviour {
 					else
 						ShowResultText(true);
 				}
-				else if(aString == "uniqueuser")
+				else if(code == "uniqueuser")
 				{
 					if(CustomizationMgr.Inst.EnableSecretColor(true))
 					{
-						yield return StartCoroutine(guiControlScript.LoadModel());
+						yield return StartCoroutine(mainMenuFX.LoadModel());
 						UnlockMgr.Inst.QueueNotification("SecretUnlocked", "ColorUnlockBlurb");
 						Destroy(gameObject);
 						break;
@@ -76,7 +76,7 @@ public class EnterCodeUI : MonoBehaviour {
 				else
 					ShowResultText(false);
 			}
-			else if(resultText == "Btn_Back")
+			else if(clickedId == "Btn_Back")
 				Destroy(gameObject);
 		}
 	}

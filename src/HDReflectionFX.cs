@@ -21,18 +21,18 @@ public class HDReflectionFX : UnityEngine.MonoBehaviour
 
 	public virtual void ChangeRenderSettings(CustomizationMgr.RenderMode mode)
 	{
-		MirrorReflection glow = (MirrorReflection) GetComponent(typeof(MirrorReflection));
+		MirrorReflection reflection = (MirrorReflection) GetComponent(typeof(MirrorReflection));
 		// Every mode other than HD, not only SD, uses the fallback material and turns off the
 		// reflection.
 		if(mode != CustomizationMgr.RenderMode.HD)
 		{
 			renderer.sharedMaterial = fallbackMaterial;
-			glow.enabled = false;
+			reflection.enabled = false;
 		}
 		else
 		{
 			renderer.sharedMaterial = hdMaterial;
-			glow.enabled = true;
+			reflection.enabled = true;
 		}
 	}
 

@@ -95,22 +95,22 @@ public class HudUI : MonoBehaviour {
 			{
 				// playerDistance is divided by 1000 before display, and the remainder is shown as
 				// two digits. For example, 12345 gives "12" and "34".
-				float playerDistanceMeters = TrackMgr.Inst.playerDistance/1000;
-				int playerDistanceMetersInt = Mathf.FloorToInt(playerDistanceMeters);
-				int playerDistanceMetersRemainder = Mathf.FloorToInt((playerDistanceMeters-playerDistanceMetersInt)*100);
+				float playerDistanceKm = TrackMgr.Inst.playerDistance/1000;
+				int playerDistanceKmInt = Mathf.FloorToInt(playerDistanceKm);
+				int playerDistanceKmRemainder = Mathf.FloorToInt((playerDistanceKm-playerDistanceKmInt)*100);
 				
 				// Above MAXDISTANCE the readout freezes at 999.99. Achievements still get the true
 				// distance.
-				if(playerDistanceMeters <= MAXDISTANCE){
-					anim["Txt_TimeSecond"].ShowText(playerDistanceMetersInt.ToString());
-					anim["Txt_TimeMillisecond"].ShowText(playerDistanceMetersRemainder >= 10 ? playerDistanceMetersRemainder.ToString() : "0" + playerDistanceMetersRemainder.ToString() );
+				if(playerDistanceKm <= MAXDISTANCE){
+					anim["Txt_TimeSecond"].ShowText(playerDistanceKmInt.ToString());
+					anim["Txt_TimeMillisecond"].ShowText(playerDistanceKmRemainder >= 10 ? playerDistanceKmRemainder.ToString() : "0" + playerDistanceKmRemainder.ToString() );
 
 				}else{
 					anim["Txt_TimeSecond"].ShowText("999");
 					anim["Txt_TimeMillisecond"].ShowText("99");
 				}
 
-				AchievementMgr.Inst.Survived(playerDistanceMeters);
+				AchievementMgr.Inst.Survived(playerDistanceKm);
 			}else{
 
 				int t = (int)TrackMgr.Inst.playerTime;

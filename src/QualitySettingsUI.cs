@@ -16,14 +16,13 @@ public class QualitySettingsUI : MonoBehaviour {
 
     /// <summary>
     /// Needs at least three entries, indexed 0 Lite, 1 Normal, 2 HD, matching chosenStep and
-    /// ColorSelection.
+    /// QualitySelection.
     /// </summary>
     public float[] frameSteps;
     public float frameStart;
 
     public virtual void Start () 
 	{
-        MainMenuFX menu = (MainMenuFX)FindObjectOfType(typeof(MainMenuFX));
 		animFX = (AnimationFX)GetComponent(typeof(AnimationFX));
 		highlightLayer = animFX.data.FindLayer("QualitySelect");
 
@@ -45,8 +44,8 @@ public class QualitySettingsUI : MonoBehaviour {
         // The highlight stays hidden until the dialog animation passes frameStart.
         highlightLayer.enabled = animFX.time >= frameStart;
 		if (animFX.HasClick && (animFX.Click.id.StartsWith("Btn_")))
-			ColorSelection();
-		// Btn_Ok also starts with "Btn_", so it goes through ColorSelection first and matches none
+			QualitySelection();
+		// Btn_Ok also starts with "Btn_", so it goes through QualitySelection first and matches none
 		// of its cases.
 		if (animFX.HasClick && (animFX.Click.id == "Btn_Ok"))
 			Destroy(gameObject);
@@ -58,7 +57,7 @@ public class QualitySettingsUI : MonoBehaviour {
         targetTime = frameSteps[frameStep];
     }
 
-    void ColorSelection()
+    void QualitySelection()
 	{
 		// Removes the four-character "Btn_" prefix, so "Btn_HD" gives "HD".
 		string id = animFX.Click.id.Substring(4);

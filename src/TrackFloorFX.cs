@@ -50,8 +50,8 @@ public class TrackFloorFX : MonoBehaviour {
 		rt.position = pos;
 		
 		z = Mathf.Floor((p.z + ratio*f.z*cam.farClipPlane)/dx)*dx;
-		Vector3 pos2 = rt.position;
-		pos2.z = z;
-		rt.position = pos2;
+		pos = rt.position;
+		pos.z = z;
+		rt.position = pos;
 	}
 }

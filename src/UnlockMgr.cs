@@ -61,8 +61,6 @@ public class UnlockMgr : MonoBehaviour
 		}
 	}
 	
-	private static Comparison<TrackPair> bc;	
-	
 	public void QueueNotification(string label, string msg)
 	{
 		AnimationFX gui = Instantiate(trackUnlockedGuiPrefab) as AnimationFX;

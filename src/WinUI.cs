@@ -32,7 +32,7 @@ public class WinUI : MonoBehaviour
 
 	public virtual IEnumerator Start()
 	{
-		this.anim = ((AnimationFX)((Component)this).GetComponent(typeof(AnimationFX)));
+		this.anim = (AnimationFX)this.GetComponent(typeof(AnimationFX));
 		// In survival, the intro jumps to its midpoint at normal speed and the bonus popup shows
 		// right away. Otherwise the intro plays slowly until Update restores speed 1 past time
 		// 0.5.
@@ -49,7 +49,6 @@ public class WinUI : MonoBehaviour
 			this.anim.speed = this.trackCompleteTextSpeed;
 			this.winSound.Play();
 		}
-		CycleStatus status = ((CycleStatus)Object.FindObjectOfType(typeof(CycleStatus)));
 		score = TrackMgr.Inst.Score;
 		if (LCGame.Inst.SurvivalMode)
 		{
@@ -57,15 +56,15 @@ public class WinUI : MonoBehaviour
 			// becomes "12.34", and 1005 m becomes "1.00" with the zero padding. Anything over
 			// MAXDISTANCE is shown as the cap.
 			float distanceInKM = TrackMgr.Inst.playerDistance / 1000;
-			int meterWholeNumber = Mathf.FloorToInt(distanceInKM);
-			int remainder = Mathf.FloorToInt((distanceInKM - meterWholeNumber) * 100);
+			int kmWholeNumber = Mathf.FloorToInt(distanceInKM);
+			int remainder = Mathf.FloorToInt((distanceInKM - kmWholeNumber) * 100);
 			if (!(distanceInKM <= this.MAXDISTANCE))
 			{
 				this.anim["Txt_TimeNum"].ShowText(this.MAXDISTANCE.ToString());
 			}
 			else
 			{
-				this.anim["Txt_TimeNum"].ShowText(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(meterWholeNumber.ToString(), "."), remainder >= 10 ? remainder.ToString() : RuntimeServices.op_Addition("0", remainder.ToString())), " "), LocalizationMgr.Inst["DistanceUnits"]));
+				this.anim["Txt_TimeNum"].ShowText(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(kmWholeNumber.ToString(), "."), remainder >= 10 ? remainder.ToString() : RuntimeServices.op_Addition("0", remainder.ToString())), " "), LocalizationMgr.Inst["DistanceUnits"]));
 			}
 			this.anim["Txt_TrackComplete"].ShowLocalizedText("SurvivalTrackComplete");
 		}
@@ -89,20 +88,20 @@ public class WinUI : MonoBehaviour
 		// The rank comes from the millions of the score: 2-3 gives Rank2 through 8-9 giving Rank5.
 		// Scores under 2,000,000 or at 10,000,000 and above fall to Rank1. For example, 4,500,000
 		// gives Rank3.
-		int firstNum = TrackMgr.Inst.Score / 1000000;
-		if (firstNum == 2 || firstNum == 3)
+		int millions = TrackMgr.Inst.Score / 1000000;
+		if (millions == 2 || millions == 3)
 		{
 			this.anim["Txt_GradeLetter"].ShowLocalizedText("Rank2");
 		}
-		else if (firstNum == 4 || firstNum == 5)
+		else if (millions == 4 || millions == 5)
 		{
 			this.anim["Txt_GradeLetter"].ShowLocalizedText("Rank3");
 		}
-		else if (firstNum == 6 || firstNum == 7)
+		else if (millions == 6 || millions == 7)
 		{
 			this.anim["Txt_GradeLetter"].ShowLocalizedText("Rank4");
 		}
-		else if (firstNum == 8 || firstNum == 9)
+		else if (millions == 8 || millions == 9)
 		{
 			this.anim["Txt_GradeLetter"].ShowLocalizedText("Rank5");
 		}
@@ -141,20 +140,20 @@ public class WinUI : MonoBehaviour
 		// Button clicks are ignored while a confirmation dialog is open.
 		if (!ConfirmUI.IsOpen && this.anim.HasClick)
 		{
-			string opt0 = this.anim.Click.id;
-			if (opt0 == "Btn_PlayAgain")
+			string clickedId = this.anim.Click.id;
+			if (clickedId == "Btn_PlayAgain")
 			{
 				this.RestartTrack();
 			}
-			else if (opt0 == "Btn_Continue")
+			else if (clickedId == "Btn_Continue")
 			{
 				this.ReturnToMainMenu();
 			}
-			else if (opt0 == "Btn_MainMenu")
+			else if (clickedId == "Btn_MainMenu")
 			{
 				this.ReturnToMainMenu();
 			}
-			else if (opt0 == "Btn_PlayFullVersion")
+			else if (clickedId == "Btn_PlayFullVersion")
 			{
 				CyteraMgr.Inst.Track(MinigameAPIClasses.TrackEvent.DemoEnd);
 				Application.OpenURL(LocalizationMgr.Inst["FullVersionURL"]);
