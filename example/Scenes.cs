@@ -123,7 +123,7 @@ public static class Scenes
 		Piece("Finish", VoxelAABB.Side.North, 0),
 	};
 
-	// the tracks of JOBS "Content": five pairs, or a single ordinary track in the demo
+	// the tracks: five pairs, or a single ordinary track in the demo
 	public static LCPublishData PublishData(bool demo)
 	{
 		Dictionary<string, Object> scenes = new Dictionary<string, Object>();

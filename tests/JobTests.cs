@@ -1,4 +1,4 @@
-// One test a job of shared/JOBS.md, run through the example as a user runs it.
+// One test a job of the game, run through the example as a user runs it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
